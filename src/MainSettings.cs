@@ -1,0 +1,49 @@
+using MysteryMatch;
+using UnityEngine;
+
+/// <summary>
+/// Settings panel actions. Each plays the click sound first.
+/// </summary>
+public class MainSettings : MysterySettings
+{	
+    public OnSettingButtonClicked OnResetProfileButtonClick;
+	public OnSettingButtonClicked OnOpenLevelsButtonClick;
+
+	/// <summary>
+	/// Application.Quit ends the player build. In the Unity editor it has no effect.
+	/// </summary>
+	public void ExitInGame()
+    {
+		AudioManager.Instance().PlaySoundOnce(SfxClipType.SFX_CLICK);
+		Application.Quit();
+    }
+
+    /// <summary>
+    /// These handlers currently only play the click sound.
+    /// </summary>
+    public void FAQ()
+    {
+		AudioManager.Instance().PlaySoundOnce(SfxClipType.SFX_CLICK);
+	}
+
+    public void RateGame()
+    {
+		AudioManager.Instance().PlaySoundOnce(SfxClipType.SFX_CLICK);
+	}
+
+    public void AboutGame()
+	{
+		AudioManager.Instance().PlaySoundOnce(SfxClipType.SFX_CLICK);
+	}
+
+    public void ChangeLanguageToRu()
+    {
+        AudioManager.Instance().PlaySoundOnce(SfxClipType.SFX_CLICK);
+	}
+
+    public void ChangeLanguageToEn()
+    {
+		AudioManager.Instance().PlaySoundOnce(SfxClipType.SFX_CLICK);
+	}
+
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Uses the base task panel behaviour unchanged.
+/// </summary>
+public class MysteryWinWindow : WinLoseWindow {
+
+}

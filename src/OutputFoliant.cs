@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// This component has no fields or behaviour of its own.
+/// </summary>
+public class OutputFoliant : MonoBehaviour
+{
+    public OutputFoliant()
+    {
+
+    }
+}
