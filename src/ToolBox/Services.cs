@@ -1,0 +1,4 @@
+// Imported by StartCustomButton; no type of it is used.
+namespace ToolBox.Services
+{
+}
