@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using MysteryMatch.GamePiece;
+using static MysteryMatch.GamePiece;
 
 /// <summary>
 /// Plain data record for one tutorial hint; fields are public and mutable so a serializer can fill

@@ -7,7 +7,7 @@ using System.Linq;
 using GameGeneral;
 using ToolBox;
 using Utils;
-using GameGeneral.MedDecorTypes;
+using static GameGeneral.MedDecorTypes;
 
 namespace MysteryMatch
 {

@@ -9,7 +9,7 @@ using ToolBox;
 using GameGeneral;
 using GameGeneral.Managers;
 using GameGeneral.Data.JSON;
-using GameGeneral.MedDecorTypes;
+using static GameGeneral.MedDecorTypes;
 using MysteryMatch.MedForces;
 
 namespace MysteryMatch

@@ -299,7 +299,7 @@ namespace MysteryMatch
             }
             if (!GamePiece.IsGemIndexValid(gemIndex))
             {
-                gemIndex = (int)GamePiece.MatchValueType.Ant_red;
+                gemIndex = (int)GamePiece.MatchValueType.Red;
             }
             return gemIndex;
         }

@@ -1,0 +1,4 @@
+// Imported by DebugCheatPanel; no type of it is used.
+namespace Utils.SafeCurrency
+{
+}
