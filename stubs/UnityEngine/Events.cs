@@ -9,15 +9,23 @@ namespace UnityEngine.Events
 
     public abstract class UnityEventBase
     {
-        private readonly List<KeyValuePair<Object, string>> mPersistentCalls = new List<KeyValuePair<Object, string>>();
+        private readonly List<PersistentCall> mPersistentCalls = new List<PersistentCall>();
         protected readonly List<UnityAction> mCalls = new List<UnityAction>();
 
-        /// <summary>
-        /// A listener as a scene file stores it: the method named on the target component.
-        /// </summary>
-        public void AddPersistentListener(Object target, string methodName)
+        private class PersistentCall
         {
-            mPersistentCalls.Add(new KeyValuePair<Object, string>(target, methodName));
+            public Object Target;
+            public string Method;
+            public object Argument;
+        }
+
+        /// <summary>
+        /// A listener as a scene file stores it: the method named on the target component, with
+        /// an optional constant argument.
+        /// </summary>
+        public void AddPersistentListener(Object target, string methodName, object argument = null)
+        {
+            mPersistentCalls.Add(new PersistentCall { Target = target, Method = methodName, Argument = argument });
         }
 
         public void RemoveAllListeners()
@@ -27,20 +35,25 @@ namespace UnityEngine.Events
 
         protected void InvokePersistent()
         {
-            foreach (var call in mPersistentCalls.ToArray())
+            foreach (PersistentCall call in mPersistentCalls.ToArray())
             {
-                if (call.Key is Component && call.Key != null)
-                    FrameLoop.SendMessage((Component)call.Key, call.Value);
+                if (call.Target == null)
+                    continue;
+                object[] args = call.Argument == null ? new object[0] : new[] { call.Argument };
+                if (call.Target is Component)
+                    FrameLoop.SendMessage((Component)call.Target, call.Method, args);
+                else
+                    call.Target.GetType().GetMethod(call.Method, System.Array.ConvertAll(args, a => a.GetType())).Invoke(call.Target, args);
             }
         }
 
         internal UnityEventBase CloneFor(Dictionary<Object, Object> map)
         {
             var copy = (UnityEventBase)System.Activator.CreateInstance(GetType(), true);
-            foreach (var call in mPersistentCalls)
+            foreach (PersistentCall call in mPersistentCalls)
             {
                 Object target;
-                copy.mPersistentCalls.Add(new KeyValuePair<Object, string>(map.TryGetValue(call.Key, out target) ? target : call.Key, call.Value));
+                copy.mPersistentCalls.Add(new PersistentCall { Target = map.TryGetValue(call.Target, out target) ? target : call.Target, Method = call.Method, Argument = call.Argument });
             }
             return copy;
         }

@@ -71,6 +71,29 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>
+        /// The first active object with the name; a name with '/' is a path from a root object.
+        /// </summary>
+        public static GameObject Find(string name)
+        {
+            string[] path = name.Split('/');
+            foreach (GameObject go in FrameLoop.sObjects)
+            {
+                if (go.mDestroyed || !go.activeInHierarchy || go.name != path[path.Length - 1])
+                    continue;
+                Transform t = go.mTransform;
+                int i = path.Length - 1;
+                while (i > 0 && t.mParent != null && t.mParent.gameObject.name == path[i - 1])
+                {
+                    t = t.mParent;
+                    i--;
+                }
+                if (i == 0 && (path.Length == 1 || t.mParent == null))
+                    return go;
+            }
+            return null;
+        }
+
         public void SetActive(bool value)
         {
             if (mActiveSelf == value)

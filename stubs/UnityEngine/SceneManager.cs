@@ -12,6 +12,17 @@ namespace UnityEngine.SceneManagement
         internal string mName;
 
         public string name { get { return mName; } }
+
+        public GameObject[] GetRootGameObjects()
+        {
+            var roots = new List<GameObject>();
+            foreach (GameObject go in FrameLoop.sObjects)
+            {
+                if (!go.mDestroyed && go.transform.parent == null && go.mSceneName == mName)
+                    roots.Add(go);
+            }
+            return roots.ToArray();
+        }
     }
 
     public static class SceneManager
