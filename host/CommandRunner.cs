@@ -16,7 +16,8 @@ namespace Host
     ///   key CHORD           press keys together, e.g. Ctrl+T
     ///   wait SECONDS        let game time pass
     ///   print               print the screen
-    /// NAME is an object's name or a path of names from a root ("Map/RoundMenu/Element1").
+    /// NAME is an object's name or a path of names from a root ("Map/RoundMenu/Element1"); a name
+    /// with spaces goes in quotes ("Tile [2:3]").
     /// Every input takes one frame.
     /// </summary>
     public class CommandRunner
@@ -43,7 +44,7 @@ namespace Host
 
         public void Execute(string line)
         {
-            string[] parts = line.Trim().Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] parts = Tokens(line);
             if (parts.Length == 0 || parts[0].StartsWith("#"))
                 return;
 
@@ -80,6 +81,32 @@ namespace Host
                 default:
                     throw new ArgumentException("unknown command: " + parts[0]);
             }
+        }
+
+        /// <summary>
+        /// Words split on spaces; a name with spaces goes in quotes: "Tile [2:3]".
+        /// </summary>
+        private static string[] Tokens(string line)
+        {
+            var tokens = new System.Collections.Generic.List<string>();
+            var current = new System.Text.StringBuilder();
+            bool quoted = false;
+            foreach (char c in line.Trim())
+            {
+                if (c == '"')
+                    quoted = !quoted;
+                else if (char.IsWhiteSpace(c) && !quoted)
+                {
+                    if (current.Length > 0)
+                        tokens.Add(current.ToString());
+                    current.Clear();
+                }
+                else
+                    current.Append(c);
+            }
+            if (current.Length > 0)
+                tokens.Add(current.ToString());
+            return tokens.ToArray();
         }
 
         private static string Need(string[] parts, int index)

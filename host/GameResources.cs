@@ -13,7 +13,7 @@ namespace Host
     public static class GameResources
     {
         /// <summary>
-        /// Every "$" key the game resolves: key, English, Russian.
+        /// Every "$" key the game resolves, items.json's names included: key, English, Russian.
         /// </summary>
         public static readonly string[][] Literals =
         {
@@ -41,6 +41,22 @@ namespace Host
             new[] { "$MedallionBlocked", "The medallion is blocked", "Медальон заблокирован" },
             new[] { "$MedallionCharged", "Medallion charged", "Медальон заряжен" },
             new[] { "$MedallionNotCharged", "The medallion is not charged", "Медальон не заряжен" },
+            new[] { "$Claw", "Claw", "Коготь" },
+            new[] { "$SilverClaw", "Silver claw", "Серебряный коготь" },
+            new[] { "$GoldClaw", "Gold claw", "Золотой коготь" },
+            new[] { "$Tornado", "Tornado", "Смерч" },
+            new[] { "$Lightning", "Lightning", "Молния" },
+            new[] { "$HorizontalLightning", "Horizontal lightning", "Горизонтальная молния" },
+            new[] { "$VerticalLightning", "Vertical lightning", "Вертикальная молния" },
+            new[] { "$LowFoliant", "Small tome", "Малый фолиант" },
+            new[] { "$MiddleFoliant", "Tome", "Фолиант" },
+            new[] { "$HighFoliant", "Great tome", "Большой фолиант" },
+            new[] { "$MedallionFirefly", "Firefly medallion", "Медальон светлячков" },
+            new[] { "$MedallionLizard", "Lizard medallion", "Медальон ящериц" },
+            new[] { "$MedallionButton", "Button medallion", "Медальон пуговиц" },
+            new[] { "$MedallionRune", "Rune medallion", "Медальон рун" },
+            new[] { "$MedallionForest", "Forest medallion", "Лесной медальон" },
+            new[] { "$MedallionForce", "Force medallion", "Медальон силы" },
         };
 
         public static ResourceHolder Create()

@@ -23,5 +23,13 @@ namespace Host
         public RoundMenu RoundMenu;
         public MysteryInventory Inventory;
         public InventoryPanel InventoryPanel;
+
+        /// <summary>The board itself (BoardScreen.Board), for the tutorial's stencil.</summary>
+        public LevelBoard LevelBoard;
+        /// <summary>The board's medallion and booster buttons, for parts that point at them.</summary>
+        public BoardMedallion Medallion;
+        public BoosterButton[] BoosterButtons;
+        /// <summary>The tutorial's stencil (on ctx.Tutorial.Trafaret), for parts that place its blockers.</summary>
+        public TutorialTrafaret TutorialTrafaret;
     }
 }

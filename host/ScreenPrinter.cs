@@ -4,6 +4,7 @@ using MysteryMatch;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using UnityEngine.Video;
 
 namespace Host
 {
@@ -46,6 +47,9 @@ namespace Host
             TextMesh mesh = go.GetComponent<TextMesh>();
             if (mesh != null && !string.IsNullOrEmpty(mesh.text))
                 output.WriteLine(go.name + ": " + mesh.text);
+            VideoPlayer video = go.GetComponent<VideoPlayer>();
+            if (video != null && video.isPlaying && video.clip != null)
+                output.WriteLine("Video: " + video.clip.name);
             Button button = go.GetComponent<Button>();
             if (button != null && button.enabled)
                 output.WriteLine("[" + go.name + "]" + (button.interactable ? string.Empty : " (off)"));

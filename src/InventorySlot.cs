@@ -150,7 +150,7 @@ public class InventorySlot : MonoBehaviour, IDragHandler, IPointerDownHandler, I
     {
         InventorySlot createSlot = CreateNewSlot(this);
         InventorySlot createSlot2 = CreateNewSlot(Inventory.DraggedItem.LinkToCurrentSlot);
-        if (createSlot != null || Inventory.DraggedItem.LinkToCurrentSlot == null) { return; }
+        if (createSlot2 == null || Inventory.DraggedItem.LinkToCurrentSlot == null) { return; }
         
         if(IsSlotActive && Inventory.DraggedItem.LinkToCurrentSlot.IsSlotActive)
         {

@@ -86,7 +86,12 @@ namespace MysteryMatch
         public SettingsInGame InGameSettingsPopup;
 
         // типы игровых предметов на бустерных слотах
-        protected ItemType[] mBoosterActiveItemTypes;
+        // Three entries, one per booster button; each stays NONE until RefreshBoosterSlots
+        // finds a stack of at least one in that slot. Allocated here, not in Start: the game
+        // controller's Start calls RefreshBoosterSlots, and it may run before this Start.
+        protected ItemType[] mBoosterActiveItemTypes = new ItemType[] {ItemType.NONE,
+                                                                     ItemType.NONE,
+                                                                     ItemType.NONE};
 
         // id выбранного бустера на уровне
         [HideInInspector]
@@ -110,12 +115,6 @@ namespace MysteryMatch
 
         void Start()
         {
-            // Three entries, one per booster button; each stays NONE until RefreshBoosterSlots
-            // finds a stack of at least one in that slot.
-            mBoosterActiveItemTypes = new ItemType[] {ItemType.NONE,
-                                                    ItemType.NONE,
-                                                    ItemType.NONE};
-
             WinPopup.OnExitClick = OnCloseFinalPopupClick;
             WinPopup.OnLevelRestart = OnRestartLevelClick;
             WinPopup.OnNextLevelClick = OnNextLevelClick;

@@ -304,7 +304,8 @@ namespace MysteryMatch
         /// </summary>
         protected IEnumerator ShowStartScreenRoutine(BasicGameScreen startScreenRef)
         {
-            var externalLevelFound = false;
+            // A level file named on the command line opens that level instead of the start screen.
+            var externalLevelFound = TryToStartLevel();
 
             if (externalLevelFound)
             {

@@ -117,13 +117,14 @@ namespace DG.Tweening
             Remove();
             if (mOnComplete == null)
                 return;
+            // As DOTween's safe mode: an exception in a callback is reported as a warning.
             try
             {
                 mOnComplete();
             }
             catch (Exception e)
             {
-                Debug.LogException(e);
+                Debug.LogWarning("DOTween safe mode captured an error in OnComplete: " + e.GetType().Name + ": " + e.Message);
             }
         }
 

@@ -89,8 +89,9 @@ namespace UnityEngine.SceneManagement
             if (sPendingOp == null)
                 return;
             sPendingFrames++;
+            // Progress stops at 0.9 until the scene activates, as Unity's does.
             sPendingOp.mProgress = Math.Min(0.9f, sPendingFrames * 0.3f);
-            if (sPendingFrames < 3)
+            if (sPendingFrames < 4)
                 return;
             AsyncOperation op = sPendingOp;
             sPendingOp = null;

@@ -1,0 +1,90 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text.RegularExpressions;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Runs the game's start (host/) as a player would: a process fed with commands on standard
+    /// input, with its own persistent-data folder and, when asked, its own copy of the data files.
+    /// </summary>
+    public sealed class HostRun : IDisposable
+    {
+        public readonly string Dir = Path.Combine(Path.GetTempPath(), "game-host-" + Guid.NewGuid().ToString("N"));
+
+        public string PersistentDir { get { return Path.Combine(Dir, "Persistent"); } }
+        public string DataDir { get { return Path.Combine(Dir, "StreamingAssets"); } }
+
+        private bool mOwnData;
+
+        /// <summary>
+        /// A copy of the shipped data files with config.json's keys replaced, e.g. "\"Lang\": \"ru\"".
+        /// </summary>
+        public void SetConfig(params string[] keyValues)
+        {
+            CopyDir(Path.Combine(AppContext.BaseDirectory, "StreamingAssets"), DataDir);
+            mOwnData = true;
+            string path = Path.Combine(DataDir, "config.json");
+            string config = File.ReadAllText(path);
+            foreach (string kv in keyValues)
+            {
+                string key = kv.Substring(0, kv.IndexOf(':'));
+                config = Regex.Replace(config, Regex.Escape(key) + @"\s*:\s*[^,\n}]+", kv);
+            }
+            File.WriteAllText(path, config);
+        }
+
+        /// <summary>
+        /// Runs the game with the commands; returns what it printed. Errors it logged go to Errors.
+        /// </summary>
+        public string Play(string commands, string levelFile = null)
+        {
+            var info = new ProcessStartInfo("dotnet")
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                UseShellExecute = false
+            };
+            info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Host.dll"));
+            if (levelFile != null)
+                info.ArgumentList.Add(levelFile);
+            info.Environment["GAME_PERSISTENT_DATA"] = PersistentDir;
+            if (mOwnData)
+                info.Environment["GAME_STREAMING_ASSETS"] = DataDir;
+
+            using (Process p = Process.Start(info))
+            {
+                var stderr = p.StandardError.ReadToEndAsync();
+                p.StandardInput.Write(commands.Replace(";", "\n") + "\n");
+                p.StandardInput.Close();
+                string stdout = p.StandardOutput.ReadToEnd();
+                if (!p.WaitForExit(120000))
+                {
+                    p.Kill();
+                    throw new TimeoutException("the game did not end");
+                }
+                Errors = stderr.Result;
+                return stdout;
+            }
+        }
+
+        public string Errors { get; private set; }
+
+        private static void CopyDir(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (string file in Directory.GetFiles(from))
+                File.Copy(file, Path.Combine(to, Path.GetFileName(file)), true);
+            foreach (string dir in Directory.GetDirectories(from))
+                CopyDir(dir, Path.Combine(to, Path.GetFileName(dir)));
+        }
+
+        public void Dispose()
+        {
+            if (Directory.Exists(Dir))
+                Directory.Delete(Dir, true);
+        }
+    }
+}
