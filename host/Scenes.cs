@@ -25,7 +25,7 @@ namespace Host
         /// <summary>
         /// Seconds each blank video clip lasts.
         /// </summary>
-        public const double ClipLength = 3.0;
+        public const double ClipLength = 10.0;
 
         public static void Register()
         {
