@@ -11,7 +11,7 @@ namespace Host
     /// input (see CommandRunner). At the end of input the game quits.
     /// The persistent data folder (PlayerPrefs, output.log, Logs/) is GAME_PERSISTENT_DATA when
     /// set, else PersistentData beside the binary; the data files are GAME_STREAMING_ASSETS when
-    /// set, else StreamingAssets beside the binary. A level file named on the command line
+    /// set, else StreamingAssets beside the binary. GAME_RANDOM_SEED makes the random draws repeatable. A level file named on the command line
     /// (e.g. /Levels/001.json) opens that level.
     /// </summary>
     public static class Program
@@ -22,6 +22,9 @@ namespace Host
                 ?? Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
             Application.persistentDataPath = Environment.GetEnvironmentVariable("GAME_PERSISTENT_DATA")
                 ?? Path.Combine(AppContext.BaseDirectory, "PersistentData");
+            string seed = Environment.GetEnvironmentVariable("GAME_RANDOM_SEED");
+            if (seed != null)
+                UnityEngine.Random.InitState(int.Parse(seed));
             Application.logMessageReceived += (message, stackTrace, type) =>
             {
                 if (type == LogType.Error || type == LogType.Exception)

@@ -19,6 +19,11 @@ namespace Game.Tests
         private bool mOwnData;
 
         /// <summary>
+        /// The seed of the game's random draws, so that a run repeats.
+        /// </summary>
+        public int Seed = 1;
+
+        /// <summary>
         /// A copy of the shipped data files with config.json's keys replaced, e.g. "\"Lang\": \"ru\"".
         /// </summary>
         public void SetConfig(params string[] keyValues)
@@ -51,6 +56,7 @@ namespace Game.Tests
             if (levelFile != null)
                 info.ArgumentList.Add(levelFile);
             info.Environment["GAME_PERSISTENT_DATA"] = PersistentDir;
+            info.Environment["GAME_RANDOM_SEED"] = Seed.ToString();
             if (mOwnData)
                 info.Environment["GAME_STREAMING_ASSETS"] = DataDir;
 
