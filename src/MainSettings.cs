@@ -10,6 +10,24 @@ public class MainSettings : MysterySettings
 	public OnSettingButtonClicked OnOpenLevelsButtonClick;
 
 	/// <summary>
+	/// The reset-profile and open-all-levels buttons; the screen that owns the popup answers
+	/// through the delegates.
+	/// </summary>
+	public void ResetProfile()
+	{
+		AudioManager.Instance().PlaySoundOnce(SfxClipType.SFX_CLICK);
+		if (OnResetProfileButtonClick != null)
+			OnResetProfileButtonClick();
+	}
+
+	public void OpenLevels()
+	{
+		AudioManager.Instance().PlaySoundOnce(SfxClipType.SFX_CLICK);
+		if (OnOpenLevelsButtonClick != null)
+			OnOpenLevelsButtonClick();
+	}
+
+	/// <summary>
 	/// Application.Quit ends the player build. In the Unity editor it has no effect.
 	/// </summary>
 	public void ExitInGame()

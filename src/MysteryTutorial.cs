@@ -1681,8 +1681,8 @@ public partial class MysteryTutorial : MonoBehaviour
     {
         if (IsTutorialOn == false)
         {
-            // With tutorials off, tiles are free, but boosters, the medallion, settings and the
-            // bag report as blocked (true).
+            // With tutorials off nothing is blocked: tiles, boosters, the medallion, settings
+            // and the bag are all free.
             return false;
         }
 
@@ -1698,7 +1698,7 @@ public partial class MysteryTutorial : MonoBehaviour
     {
         if (IsTutorialOn == false)
         {
-            return true;
+            return false;
         }
 
         return Trafaret.IsBoosterBlocked(blockNumber);
@@ -1712,7 +1712,7 @@ public partial class MysteryTutorial : MonoBehaviour
     {
         if (IsTutorialOn == false)
         {
-            return true;
+            return false;
         }
         return Trafaret.IsMedalionBlocked();
     }
@@ -1766,7 +1766,7 @@ public partial class MysteryTutorial : MonoBehaviour
     {
         if (IsTutorialOn == false)
         {
-            return true;
+            return false;
         }
 
         return IsActive;
@@ -1780,7 +1780,7 @@ public partial class MysteryTutorial : MonoBehaviour
     {
         if (IsTutorialOn == false)
         {
-            return true;
+            return false;
         }
 
         return IsActive;

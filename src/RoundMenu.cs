@@ -188,6 +188,7 @@ public class RoundMenu : MonoBehaviour
                     {
                         Elements[levelCounter].StarsCount = starsCount;
                         Elements[levelCounter].LevelId = mapLocations[mapLocationCounter].LocationLevels[levelCounter].LevelId;
+                        Elements[levelCounter].AllowedMedallions = mapLocations[mapLocationCounter].LocationLevels[levelCounter].AllowedMedallions;
                         // The star count is cast directly to the progress state, so the enum must
                         // line up with counts 0 to 3.
                         mapLocations[mapLocationCounter].LocationLevels[levelCounter].LevelState = (MapLevelInfo.ProgressState)starsCount;

@@ -472,6 +472,11 @@ namespace MysteryMatch
       return val;
     }
 
+    public RefillTurnParams Copy()
+    {
+      return (RefillTurnParams)MemberwiseClone();
+    }
+
     public override string ToString()
     {
       return "TURN #" + TurnNo + " AutoMatch: " + AutoMatchPoss + ", AutoBonus: " + AutoBonusPoss + ", Bonus: " + BonusValuePoss;

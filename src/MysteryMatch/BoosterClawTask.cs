@@ -82,9 +82,6 @@ namespace MysteryMatch
 
 					yield return mBoard.StartCoroutine( mBoard.ClearAndRefillBoardRoutine(bonusCombos, true) );
 				}
-
-				// check last/few turns after claw task
-				mBoard.ScheduleEveryTurnTasks();
 			}
 
 			yield return null;

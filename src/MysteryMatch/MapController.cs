@@ -18,6 +18,11 @@ namespace MysteryMatch
         public const int MAP_LOCATIONS_COUNT = 10;
         public MysteryMapPanel MapPanel;
         public MapScreen GameMapScreen;
+        /// <summary>
+        /// The older level list's briefing, if the scene has one; it asks this controller for a
+        /// level's goals and diary text.
+        /// </summary>
+        public BriffingWindow Briffing;
 
         private AvatarState mAvatarState;
         /// <summary>
@@ -128,10 +133,13 @@ namespace MysteryMatch
         }
 
         /// <summary>
-        /// The medallion argument is not used here; only the level id is passed on.
+        /// A picked medallion (an item type id; -1 when none was picked) becomes the board
+        /// medallion's power for the level; without a pick the medallion keeps its power.
         /// </summary>
         public void OnEnterLevel(int LevelId, int selectedMedallionItemTypeId)
         {
+            if (selectedMedallionItemTypeId >= 0)
+                GameMapScreen.GameBoardScreen.Board.Medallion.SetCurrentPowerItemType((ItemType)selectedMedallionItemTypeId);
             GameMapScreen.OnEnterMapLevel(LevelId);
             AudioManager.Instance().PlaySoundOnce(SfxClipType.SFX_STARTBUTTON);
         }
@@ -238,13 +246,19 @@ namespace MysteryMatch
         }
 
         /// <summary>
-        /// Wires the panel callbacks; done in Start, so the panel has no handlers before then.
+        /// Wires the panel and briefing callbacks; done in Start, so they have no handlers before
+        /// then.
         /// </summary>
         private void SubscribeToDelegates()
         {
             MapPanel.IsMovementAvaliable = IsMovementAvaliable;
             MapPanel.OnAvatarMovementComplete = OnAvatarMovementComplete;
             MapPanel.OnEnterLevel = OnEnterLevel;
+            if (Briffing != null)
+            {
+                Briffing.SetCondition = OnSetConditionHandler;
+                Briffing.OnGetLevelDiaryText = GetLevelDiaryText;
+            }
         }
 
         #region Tests

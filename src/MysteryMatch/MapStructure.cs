@@ -25,8 +25,8 @@ namespace MysteryMatch
     {        
         /// <summary>
         /// Parses map.json. Each location needs locationId and levels, and each level needs
-        /// levelId, fileName and blockNo; mist, finalClip, starsToUnlock and defaultMedallion are
-        /// optional.
+        /// levelId, fileName and blockNo; mist, finalClip, starsToUnlock, defaultMedallion and
+        /// allowedMedallions are optional.
         /// </summary>
         public static MapStructure ParseMapStructureData(string rawText)
         {
@@ -46,6 +46,9 @@ namespace MysteryMatch
                 locInfo.StarsToUnlock = locationData.Keys.Contains("starsToUnlock") ? (int)locationData["starsToUnlock"] : 0;
                 // Level defaultMedallion overrides the location one, which falls back to 111.
                 int defaultMedallion = locationData.Keys.Contains("defaultMedallion") ? (int)locationData["defaultMedallion"] : 111;
+                // The medallions (item type ids) the level popup offers; a level's list overrides
+                // the location one, and none means null (nothing to pick).
+                int[] allowedMedallions = locationData.Keys.Contains("allowedMedallions") ? PlayerProfile.GetArrayInt(locationData, "allowedMedallions") : null;
 
                 JsonData locLevels = locationData["levels"];                
                 for (int j = 0; j < locLevels.Count; j++)
@@ -61,6 +64,7 @@ namespace MysteryMatch
                     mapLevelInfo.LevelState = MapLevelInfo.ProgressState.ZERO_STAR;
                     mapLevelInfo.Avaliable = true;
                     mapLevelInfo.DefaultMedallionType = levelData.Keys.Contains("defaultMedallion") ? (int) levelData["defaultMedallion"] : defaultMedallion;
+                    mapLevelInfo.AllowedMedallions = levelData.Keys.Contains("allowedMedallions") ? PlayerProfile.GetArrayInt(levelData, "allowedMedallions") : allowedMedallions;
 
                     // Levels are keyed by levelId across all locations; a repeated id replaces the
                     // earlier level.

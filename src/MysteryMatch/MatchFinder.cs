@@ -80,9 +80,8 @@ namespace MysteryMatch
             int nextX;
             int nextY;
             int maxValue = (BoardWidth > BoardHeight) ? BoardWidth : BoardHeight;
-            // The loop stops one short of the longer side, so a run can reach at most maxValue - 1
-            // pieces; on an 8 wide board that is 7.
-            for (int i = 1; i < maxValue - 1; i++)
+            // A run can reach the full length of the board's longer side.
+            for (int i = 1; i < maxValue; i++)
             {
                 nextX = startX + (int)Mathf.Clamp(searchDirection.x, -1, 1) * i;
                 nextY = startY + (int)Mathf.Clamp(searchDirection.y, -1, 1) * i;
@@ -233,9 +232,7 @@ namespace MysteryMatch
                 colorA = (int)combo2[0].MatchValue;
 
                 ComboInfo info2 = new ComboInfo(combo2, mDetectBoard, mBoard);
-                // When both sides match, this overwrites hasBonus from the first side instead of
-                // combining the two.
-                hasBonus = info2.DetectBonusCombo();
+                hasBonus |= info2.DetectBonusCombo();
             }
 
             //  revert swap

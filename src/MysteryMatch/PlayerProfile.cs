@@ -118,11 +118,11 @@ namespace MysteryMatch {
         }
 
         /// <summary>
-        /// Scans tutorial entries, not level progress, looking for the last level of a location to
-        /// find the highest finished location.
+        /// Scans the won levels for the last level of a location to find the highest finished
+        /// location.
         /// </summary>
         public void DetectMaxSavedLocation(MapStructure map) {
-            foreach (KeyValuePair<int, int> kvp in mLevelsTutorial) {
+            foreach (KeyValuePair<int, int> kvp in mLevelsProgress) {
                 if (!map.IsLastLocationLevel(kvp.Key)) {
                     continue;
                 }

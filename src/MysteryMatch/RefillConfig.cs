@@ -34,7 +34,7 @@ namespace MysteryMatch {
 
             for (int i = 0; i < TurnParams.Length; i++) {
                 if (turnNo == TurnParams[i].TurnNo) {
-                    return TurnParams[i];
+                    return TurnParams[i].Copy();
                 }
                 if (srcParams == null && TurnParams[i].TurnNo < turnNo) {
                     srcParams = TurnParams[i];
@@ -53,11 +53,12 @@ namespace MysteryMatch {
             }
 
             // Past the last configured turn the last one is used; before the first, the first.
-            // With no usable turns at all both stay null and the blend below fails.
+            // With no usable turns at all both stay null and the blend below fails. Stored rows
+            // are handed out as copies, so a caller's changes never reach the level's config.
             if (srcParams != null && dstParams == null) {
-                return srcParams;
+                return srcParams.Copy();
             } else if (srcParams == null && dstParams != null) {
-                return dstParams;
+                return dstParams.Copy();
             }
 
             // Between two configured turns: for configured turns 5 and 10, turn 7 gives

@@ -174,7 +174,7 @@ namespace MysteryMatch.MedForces
                     {
                         // Compares with maxCount, not realMaxCount, so in modes 4 and 5 the list
                         // can still grow past the bucket total.
-                        if (selectedPieces.Count >= maxCount)
+                        if (selectedPieces.Count > 0 && selectedPieces.Count >= maxCount)
                         {
                             selectedPieces.RemoveAt(0); //заменим первый
                         }
