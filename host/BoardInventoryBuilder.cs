@@ -12,7 +12,7 @@ namespace Host
     ///   BagTabShare, BagTabBoosters, BagTabCrystals, BagTabFoliant, BagTabItems, BagTabRunes  (tabs)
     ///   Buy_CLAW, Buy_TORNADO, ... (a shop lot's buy button, "Buy_" + ItemType), BuyConfirmButton, BuyCancelButton
     ///   EquipBooster1..3, EquipRune1..3, EquipItem (equip slots), BoostersSlot1.. (storage slots,
-    ///   tab name + number), DragIcon, BagCloseButton.
+    ///   tab name + number), DragIcon, BagCloseButton. Every icon carries a "Sprite" caption.
     /// </summary>
     public static class BoardInventoryBuilder
     {
@@ -22,8 +22,20 @@ namespace Host
         public static InventoryPanel Build(SceneContext ctx, Transform parent, Transform holder)
         {
             var panel = UI("InventoryPanel", parent).AddComponent<InventoryPanel>();
+            MysteryInventory inv = BuildBag(panel.transform, holder);
+            inv.gameObject.SetActive(false);
+            panel.Inventory = inv;
+            ctx.Inventory = inv;
+            ctx.InventoryPanel = panel;
+            return panel;
+        }
 
-            GameObject bag = UI("Bag", panel.transform);
+        /// <summary>
+        /// The "Bag" object with its MysteryInventory and everything it references, active.
+        /// </summary>
+        public static MysteryInventory BuildBag(Transform parent, Transform holder)
+        {
+            GameObject bag = UI("Bag", parent);
             bag.tag = "Inventory";
             var inv = bag.AddComponent<MysteryInventory>();
             bag.AddComponent<Image>();
@@ -87,6 +99,7 @@ namespace Host
 
             var buy = UI("BuyWindow", bag.transform).AddComponent<BuySellInventoryWindow>();
             buy.DescImg = UI("BuyItemIcon", buy.transform).AddComponent<Image>();
+            SpriteLabel(buy.DescImg);
             buy.Name = Label("BuyItemName", buy.transform);
             buy.Desc = Label("BuyItemDesc", buy.transform);
             buy.Cost = Label("BuyItemCost", buy.transform);
@@ -98,12 +111,7 @@ namespace Host
             inv.BuySellWindow = buy.gameObject;
 
             Btn("BagCloseButton", bag.transform, inv, "Hide");
-
-            bag.SetActive(false);
-            panel.Inventory = inv;
-            ctx.Inventory = inv;
-            ctx.InventoryPanel = panel;
-            return panel;
+            return inv;
         }
 
         /// <summary>
@@ -119,6 +127,7 @@ namespace Host
             var slot = go.AddComponent<InventorySlot>();
             slot.DescImg = UI("Icon", go.transform);
             slot.MainImg = slot.DescImg.AddComponent<Image>();
+            SpriteLabel(slot.MainImg);
             slot.DescImg.SetActive(false);
             slot.CountT = Label("Count", go.transform);
             slot.CountGO = slot.CountT.gameObject;
@@ -144,6 +153,7 @@ namespace Host
             var lot = go.AddComponent<InventoryItem>();
             lot.DescImg = UI("Icon", go.transform);
             lot.MainImg = lot.DescImg.AddComponent<Image>();
+            SpriteLabel(lot.MainImg);
             var caption = go.AddComponent<BagCaption>();
             caption.FixedName = string.Empty;
             caption.Caption = Label("Name", go.transform);
@@ -151,6 +161,16 @@ namespace Host
             lot.CostT = Label("Price", go.transform);
             lot.BuyB = Btn("BuyButton", go.transform);
             return go;
+        }
+
+        /// <summary>
+        /// "Sprite: CLAW" under an icon: the sprite it shows.
+        /// </summary>
+        private static void SpriteLabel(Image icon)
+        {
+            var caption = icon.gameObject.AddComponent<SpriteCaption>();
+            caption.Source = icon;
+            caption.Caption = Label("Sprite", icon.transform);
         }
     }
 }

@@ -267,41 +267,8 @@ public class MysteryInventory : MonoBehaviour
                 // Needs at least one existing free slot in this tab, because the new slot number
                 // is taken from the last one.
                 InventorySlot newSlot = CreateNewSlot((int)TabType);
+                // Also adds the new slot to the occupied list.
                 ChangeItemSlot(newSlot, count, type);
-
-                switch (TabType)
-                {
-                    case ShopTabType.SHARE:
-                    {
-                        itemSlotsShare.Add(newSlot);
-                        break;
-                    }
-                    case ShopTabType.BOOSTERS:
-                    {
-                        itemSlotsBoosters.Add(newSlot);
-                        break;
-                    }
-                    case ShopTabType.CRYSTALS:
-                    {
-                        itemSlotsCrystals.Add(newSlot);
-                        break;
-                    }
-                    case ShopTabType.FOLIANT:
-                    {
-                        itemSlotsFoliant.Add(newSlot);
-                        break;
-                    }
-                    case ShopTabType.ITEMS:
-                    {
-                        itemSlotsItems.Add(newSlot);
-                        break;
-                    }
-                    case ShopTabType.BONUS_RUNES:
-                    {
-                        itemSlotsBonusRunes.Add(newSlot);
-                        break;
-                    }
-                }
             }
             else
             {
@@ -760,7 +727,7 @@ public class MysteryInventory : MonoBehaviour
             }
             case ShopTabType.CRYSTALS:
             {
-                MainDesc.text = CRYSTALS_NAME;
+                MainDesc.text = LocaleManager.Instance.Resolve(CRYSTALS_NAME);
                 
                 Tab[2].Toggle.transform.GetChild(0).gameObject.SetActive(true);
                 Tab[2].Toggle.transform.GetChild(1).gameObject.SetActive(false);
@@ -1645,9 +1612,45 @@ public class MysteryInventory : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// The same move as AutoMoveBoosters, into the rune equip slots.
+    /// </summary>
     private void AutoMoveBonusRunes(ItemType type)
     {
-        
+        int count = itemSlotsBonusRunes.Count;
+        for (int i = 0; i < ActiveRunesSlots.Length; i++)
+        {
+            if (!ActiveRunesSlots[i].IsSlotActive)
+            {
+                for (int j = 0; j < itemSlotsBonusRunes.Count; j++)
+                {
+                    if (itemSlotsBonusRunes[j].IsSlotActive && itemSlotsBonusRunes[j].Type == type)
+                    {
+                        ActiveRunesSlots[i].IsSlotActive = true;
+                        ActiveRunesSlots[i].ActiveSlot = true;
+                        ActiveRunesSlots[i].Count = itemSlotsBonusRunes[j].Count;
+                        ActiveRunesSlots[i].Type = itemSlotsBonusRunes[j].Type;
+                        ActiveRunesSlots[i].DescImg.SetActive(true);
+                        ActiveRunesSlots[i].CountGO.SetActive(true);
+                        ActiveRunesSlots[i].MainImg.sprite = GetSpriteFromType(itemSlotsBonusRunes[j].Type);
+                        ActiveRunesSlots[i].CountT.text = ActiveRunesSlots[i].Count.ToString();
+
+                        itemSlotsEmptyBonusRunes[j].IsSlotActive = false;
+                        itemSlotsEmptyBonusRunes[j].Type = ItemType.NONE;
+                        itemSlotsEmptyBonusRunes[j].Count = 0;
+                        itemSlotsEmptyBonusRunes[j].DescImg.SetActive(false);
+                        itemSlotsEmptyBonusRunes[j].CountGO.SetActive(false);
+                        itemSlotsBonusRunes.Remove(itemSlotsBonusRunes[j]);
+                        break;
+                    }
+                }
+            }
+        }
+
+        if (count > 1)
+        {
+            AutoMoveItemsSlots();
+        }
     }
 
     /// <summary>
@@ -2413,9 +2416,9 @@ public class MysteryInventory : MonoBehaviour
 
     private void AutoClearEmptySlots(List<InventorySlot> slots)
     {
-        for (int i = 0; i < slots.Count; i++)
+        for (int i = slots.Count - 1; i >= 0; i--)
         {
-            if (!slots[i].ActiveSlot)
+            if (!slots[i].IsSlotActive)
             {
                 slots.Remove(slots[i]);
             }

@@ -67,10 +67,11 @@ public class OuterScript : MonoBehaviour {
 				}
 			}
 		}
-		// Location 9 gets eight more levels, ids 8 to 15, in block 1.
-		for (Int32 i = 0; i < 8; i++) {
+		// Location 9 gets up to eight more levels in block 1, as many as the round menu has places,
+		// with ids after its own (97 on).
+		for (Int32 i = 0; i < 8 && mysteryMap.MapLocations[8].LocationLevels.Count < mysteryMap.MyRoundMenu.Elements.Length; i++) {
 			mli = new MapLevelInfo();
-			mli.LevelId = i + 8;
+			mli.LevelId = (9 - 1) * 11 + 9 + i;
 			mli.BlockNo = 1;
 			mysteryMap.AddLocationData(9, mli);
 
