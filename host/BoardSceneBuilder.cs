@@ -253,7 +253,7 @@ namespace Host
             return window;
         }
 
-        private static TaskAndAwardPanel[] GoalPanels(Transform parent, bool visible)
+        internal static TaskAndAwardPanel[] GoalPanels(Transform parent, bool visible)
         {
             string[] sides = { "Left", "Center", "Right" };
             var panels = new TaskAndAwardPanel[sides.Length];
@@ -285,7 +285,7 @@ namespace Host
         /// call them), the sound and music toggles with their on/off sprites, restart, exit and
         /// close. Hidden until the settings button opens it.
         /// </summary>
-        private static SettingsInGame Settings(Transform content)
+        internal static SettingsInGame Settings(Transform content)
         {
             GameObject go = UI("SettingsWindow", content);
             go.AddComponent<Image>();
@@ -295,7 +295,11 @@ namespace Host
             settings.BlockDescT = Label("SettingsBlockText", go.transform);
             settings.LevelDescT = Label("SettingsLevelText", go.transform);
             settings.Panels = GoalPanels(go.transform, false);
-            settings.CenterPanelBGs = new[] { UI("CenterPanelNotDone", go.transform), UI("CenterPanelDone", go.transform) };
+            settings.CenterPanelBGs = new[]
+            {
+                Label("CenterBackground", go.transform, "not done").gameObject,
+                Label("CenterBackground", go.transform, "done").gameObject,
+            };
             settings.CenterPanelBGs[1].SetActive(false);
 
             settings.OnOffSoundS = new[] { Sprite("SoundOff"), Sprite("SoundOn") };

@@ -84,7 +84,7 @@ namespace Host
             GameObject go = UI(prefix + "Window", root.transform);
             var window = go.AddComponent<T>();
             Label(prefix + "Title", go.transform, title);
-            window.Panels = GoalPanels(go.transform);
+            window.Panels = BoardSceneBuilder.GoalPanels(go.transform, false);
 
             // The goal icons, indexed by WinConditionType (first name of each value).
             var icons = new GameObject[Enum.GetValues(typeof(WinConditionType)).Length];
@@ -113,72 +113,16 @@ namespace Host
         }
 
         /// <summary>
-        /// Goal panels "LeftGoal", "CenterGoal", "RightGoal": a not-done and a done mark, the count
-        /// text with its outline and the rune image.
-        /// </summary>
-        private static TaskAndAwardPanel[] GoalPanels(Transform parent)
-        {
-            string[] sides = { "Left", "Center", "Right" };
-            var panels = new TaskAndAwardPanel[sides.Length];
-            for (int i = 0; i < sides.Length; i++)
-            {
-                GameObject panel = UI(sides[i] + "Goal", parent);
-                GameObject notDone = Label(sides[i] + "NotDoneMark", panel.transform, "not done").gameObject;
-                GameObject done = Label(sides[i] + "DoneMark", panel.transform, "done").gameObject;
-                done.SetActive(false);
-                Text desc = Label(sides[i] + "Count", panel.transform);
-                desc.gameObject.AddComponent<CustomOutline>();
-                panels[i] = new TaskAndAwardPanel
-                {
-                    Panel = panel,
-                    Stars = new[] { notDone, done },
-                    Desc = desc,
-                    RuneI = UI(sides[i] + "Rune", panel.transform).AddComponent<Image>(),
-                };
-                panel.SetActive(false);
-            }
-            return panels;
-        }
-
-        /// <summary>
         /// The in-game settings window as child 0 of the returned root: block and level texts, the
         /// goal panels with the centre background, the sound and music toggles and the buttons.
         /// </summary>
         private static GameObject SettingsInGame(Transform canvas)
         {
             GameObject root = UI("SettingsPreview", canvas);
-            GameObject go = UI("SettingsWindow", root.transform);
-            var settings = go.AddComponent<SettingsInGame>();
-            settings.MyGO = go;
-            Label("SettingsTitle", go.transform, "Settings");
-            settings.BlockDescT = Label("SettingsBlockText", go.transform, "Block");
-            settings.LevelDescT = Label("SettingsLevelText", go.transform);
-            settings.Panels = GoalPanels(go.transform);
-            settings.CenterPanelBGs = new[]
-            {
-                Label("CenterBackground", go.transform, "not done").gameObject,
-                Label("CenterBackground", go.transform, "done").gameObject,
-            };
-            settings.CenterPanelBGs[1].SetActive(false);
-
-            settings.OnOffSoundS = new[] { Sprite("SoundOff"), Sprite("SoundOn") };
-            settings.OnOffMusicS = new[] { Sprite("MusicOff"), Sprite("MusicOn") };
-            settings.SoundI = Toggle("SoundToggle", go.transform, settings, "ChangeSoundToggle", settings.OnOffSoundS[1]);
-            settings.MusicI = Toggle("MusicToggle", go.transform, settings, "ChangeMusicToggle", settings.OnOffMusicS[1]);
-            Btn("SettingsRestartButton", go.transform, settings, "RestartLevel");
-            Btn("SettingsExitButton", go.transform, settings, "Next");
-            Btn("SettingsCloseButton", go.transform, settings, "CloseWindow");
+            SettingsInGame settings = BoardSceneBuilder.Settings(root.transform);
+            settings.BlockDescT.text = "Block";
+            settings.gameObject.SetActive(true);
             return root;
-        }
-
-        private static Image Toggle(string name, Transform parent, Component target, string method, Sprite sprite)
-        {
-            Image image = Btn(name, parent, target, method).GetComponent<Image>();
-            image.sprite = sprite;
-            var caption = image.gameObject.AddComponent<SpriteCaption>();
-            caption.Source = image;
-            caption.Caption = Label(name.Replace("Toggle", "State"), image.transform);
-            return image;
         }
 
         /// <summary>
