@@ -1,19 +1,27 @@
 /// <summary>
-/// Reward tables of the low tome, one entry per map block in the per-block arrays. Item tables
-/// are "id-weight;id-weight" with ItemType ids.
+/// What every tome's tables hold: the dust and crystal ranges, and the dust multiplier of each
+/// map block.
 /// </summary>
-public class LowFoliant
+public class FoliantTable
 {
     public float DustAmountMin;
     public float DustAmountMax;
     public int CrystalAmountMin;
     public int CrystalAmountMax;
+    public float[] DustMultipliers;
+}
+
+/// <summary>
+/// Reward tables of the low tome, one entry per map block in the per-block arrays. Item tables
+/// are "id-weight;id-weight" with ItemType ids.
+/// </summary>
+public class LowFoliant : FoliantTable
+{
     /// <summary>
     /// Chance out of 100 of crystals instead of a booster.
     /// </summary>
     public int CrystalOrBoosterProbability;
     public string[] Boosters;
-    public float[] DustMultipliers;
 
     public void Init()
     {
@@ -31,18 +39,13 @@ public class LowFoliant
 /// Reward tables of the middle tome: dust and crystals, then a booster, a medallion or more
 /// crystals by BoosterOrForcesOrCrystals weights out of 100.
 /// </summary>
-public class MiddleFoliant
+public class MiddleFoliant : FoliantTable
 {
-    public float DustAmountMin;
-    public float DustAmountMax;
-    public int CrystalAmountMin;
-    public int CrystalAmountMax;
     public int Crystal2AddAmountMin;
     public int Crystal2AddAmountMax;
     public int[] BoosterOrForcesOrCrystals;
     public string[] Boosters;
     public string[] Forces;
-    public float[] DustMultipliers;
 
     public void Init()
     {
@@ -63,12 +66,8 @@ public class MiddleFoliant
 /// Reward tables of the high tome: dust and crystals, a mid or strong booster or more crystals,
 /// and always a medallion from the level 2 table (Forces2OrForces1 out of 100) or the level 1 one.
 /// </summary>
-public class HightFoliant
+public class HightFoliant : FoliantTable
 {
-    public float DustAmountMin;
-    public float DustAmountMax;
-    public int CrystalAmountMin;
-    public int CrystalAmountMax;
     public int Crystal2AddAmountMin;
     public int Crystal2AddAmountMax;
     public int[] MidBoosterOrStrongBoosterOrCrystals;
@@ -77,7 +76,6 @@ public class HightFoliant
     public int Forces2OrForces1;
     public string[] Forces1;
     public string[] Forces2;
-    public float[] DustMultipliers;
 
     public void Init()
     {
