@@ -136,6 +136,15 @@ namespace Host
         private void Click(string name)
         {
             GameObject go = Find(name);
+            // The event system's part: an image that catches rays over the object takes the click.
+            foreach (GameObject root in UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects())
+            {
+                foreach (ClickBlocker blocker in root.GetComponentsInChildren<ClickBlocker>())
+                {
+                    if (blocker.Covers == go && blocker.GetComponent<Image>().raycastTarget)
+                        throw new ArgumentException(name + " is covered by " + blocker.name);
+                }
+            }
             Input.SetMouseButton(0, true);
             Send(go, "OnMouseDown");
             foreach (IPointerDownHandler h in go.GetComponents<IPointerDownHandler>())
@@ -198,5 +207,14 @@ namespace Host
             }
             return keys;
         }
+    }
+
+    /// <summary>
+    /// On an image laid over another object: while the image catches rays, a click on that object
+    /// lands on the image instead.
+    /// </summary>
+    public class ClickBlocker : MonoBehaviour
+    {
+        public GameObject Covers;
     }
 }

@@ -29,6 +29,9 @@ namespace Host
             {
                 if (type == LogType.Error || type == LogType.Exception)
                     Console.Error.WriteLine(type + ": " + message + "\n" + stackTrace);
+                // Warnings too, as the console shows them: one line each.
+                if (type == LogType.Warning)
+                    Console.Error.WriteLine("Warning: " + message.Replace("\n", " / "));
             };
 
             Scenes.Register();

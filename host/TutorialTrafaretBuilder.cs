@@ -16,7 +16,7 @@ namespace Host
     /// </summary>
     public static class TutorialTrafaretBuilder
     {
-        private const int LightImages = 8;
+        private const int LightImages = 4;
 
         public static TutorialTrafaret Build(SceneContext ctx, MysteryTutorial tutorial, Transform panel)
         {
@@ -68,8 +68,8 @@ namespace Host
         }
 
         /// <summary>
-        /// An overlay for one stencil kind: hard and soft shadows faded in and out, and eight light
-        /// images pulsed (TrafaretUI's loop rides on the eighth one). Off until a hint shows it.
+        /// An overlay for one stencil kind: hard and soft shadows faded in and out, and four light
+        /// images pulsed at its corners. Off until a hint shows it.
         /// </summary>
         private static TrafaretUI Overlay(string name, Transform parent)
         {
@@ -96,8 +96,7 @@ namespace Host
         /// <summary>
         /// The cell prefab. Its own sprite dims the cell; the corner, border, inner-corner and
         /// open pieces shade the edges of an opening; OpenLightGo's four sprites pulse on an
-        /// opening. Cells start open (IsHide), as DiactivateCells leaves them, so no tile is
-        /// blocked before a stencil is shown.
+        /// opening.
         /// </summary>
         private static GameObject FieldCellPrefab(Transform holder)
         {
@@ -108,7 +107,6 @@ namespace Host
             var cell = go.GetComponent<TrafaretFieldCell>();
             cell.NormalColor = Shown;
             cell.UnvisibleColor = Hidden;
-            cell.IsHide = true;
 
             cell.CornersGo = Pieces("Corner", go.transform, 4);
             cell.BordersGo = Pieces("Border", go.transform, 4);

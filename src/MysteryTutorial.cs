@@ -1245,6 +1245,7 @@ public partial class MysteryTutorial : MonoBehaviour
     /// <param name="message"></param>
     private void ShowWarning(string message)
     {
+        ErrorMsgBox.ShowMessageBox(message);
     }
 
     /// <summary>
@@ -1544,7 +1545,8 @@ public partial class MysteryTutorial : MonoBehaviour
     /// </summary>
     public void OnOpenShop()
     {
-        if (!IsTutorialOn)
+        // A level's hint that waits for the bag keeps the tutorial to itself.
+        if (!IsTutorialOn || IsActive)
         {
             return;
         }
@@ -1783,7 +1785,8 @@ public partial class MysteryTutorial : MonoBehaviour
             return false;
         }
 
-        return IsActive;
+        // A hint that waits for the bag to open lets it open.
+        return IsActive && Trafaret.CurrentActionType != TutorialActionType.OPEN_INVENTORY;
     }
 
     /// <summary>

@@ -136,9 +136,8 @@ public class TrafaretUI : MonoBehaviour
 
             lightTweens[i].SetEase(Ease.Linear);
 
-            // Callback is tied to index 7 (16 / 2 - 1), so the loop continues only if LightImgs
-            // has at least 8 images; with fewer the pulse stops after one phase.
-            if (i == lightTweens.Length / 2 - 1)
+            // The last image's tween carries the loop on.
+            if (i == LightImgs.Length - 1)
             {
                 lightTweens[i].OnComplete(() => { OnChangeLightColorToUnvisible(); });
             }
@@ -154,7 +153,7 @@ public class TrafaretUI : MonoBehaviour
 
             lightTweens[i].SetEase(Ease.Linear);
 
-            if (i == lightTweens.Length / 2 - 1)
+            if (i == LightImgs.Length - 1)
             {
                 lightTweens[i].OnComplete(() => { OnChangeLightColorToVisible();});
             }

@@ -79,11 +79,9 @@ public class TutorialDialog : TutorialHelpText {
 		}
 		currentDToTrafType = curTutorJ.TypeDialogToTrafaret;
 		InitTime(curTutorial);
-		timeToLoadGirl = curTutorial[0].TimeToLoadGirl;
-		timeToOffGirl = curTutorial[0].TimeToOffGirl;
+		timeToLoadGirl = curTutorial[MainTutorial.CurrentTutorialId].TimeToLoadGirl;
+		timeToOffGirl = curTutorial[MainTutorial.CurrentTutorialId].TimeToOffGirl;
 		
-		// The step data is indexed with MainTutorial.CurrentTutorialId, while the timings come
-		// from entry 0. The list must therefore hold both indices.
 		for(int i=0; i<curTutorial[MainTutorial.CurrentTutorialId].Filling.Count; i++){
 			currentDialog = curTutorJ.DialogWindowNumber;
 			TakeCurrentDialog();

@@ -123,19 +123,18 @@ public class TutorialHelpText : MonoBehaviour
 	
 
 	/// <summary>
-	/// Only the first entry's timings are read, so the list must be non-empty and later entries'
-	/// timings are ignored.
+	/// The timings of the script being shown.
 	/// </summary>
 	protected void InitTime(List<TutorialJson> curTutorial)
 	{
-		timeToLoadPanel = curTutorial[0].TimeToLoadPanel;
-		timeToLoadBase = curTutorial[0].TimeToLoadBase;
-		timeToLoadDoll = curTutorial[0].TimeToLoadDoll;
-		timeToLoadText = curTutorial[0].TimeToLoadText;
-		timeToOffPanel = curTutorial[0].TimeToOffPanel;
-		timeToOffBase = curTutorial[0].TimeToOffBase;
-		timeToOffDoll = curTutorial[0].TimeToOffDoll;
-		timeToOffText = curTutorial[0].TimeToOffText;
+		timeToLoadPanel = curTutorial[MainTutorial.CurrentTutorialId].TimeToLoadPanel;
+		timeToLoadBase = curTutorial[MainTutorial.CurrentTutorialId].TimeToLoadBase;
+		timeToLoadDoll = curTutorial[MainTutorial.CurrentTutorialId].TimeToLoadDoll;
+		timeToLoadText = curTutorial[MainTutorial.CurrentTutorialId].TimeToLoadText;
+		timeToOffPanel = curTutorial[MainTutorial.CurrentTutorialId].TimeToOffPanel;
+		timeToOffBase = curTutorial[MainTutorial.CurrentTutorialId].TimeToOffBase;
+		timeToOffDoll = curTutorial[MainTutorial.CurrentTutorialId].TimeToOffDoll;
+		timeToOffText = curTutorial[MainTutorial.CurrentTutorialId].TimeToOffText;
 	}
 
 	protected void OnOffBaseComplete()
@@ -162,7 +161,11 @@ public class TutorialHelpText : MonoBehaviour
 	{
 		MainTutorial.IsTutorialActive = false;
 		isClickOffWindow = false;
-		// Dequeue throws on an empty queue, so a step must still be queued when the window closes.
+		// A cancelled tutorial has emptied the queue: nothing is left to go on with.
+		if (MainTutorial.TutorialQueue.Count == 0)
+		{
+			return;
+		}
 		MainTutorial.TutorialQueue.Dequeue();
 
 		// Count is never negative, so this branch always runs and the else branch below is never

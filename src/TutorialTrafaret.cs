@@ -312,6 +312,9 @@ public class TutorialTrafaret : MonoBehaviour {
                 fieldCell.X = i;
                 fieldCell.Y = j;
                 fieldCell.MyCellType = GetCellType(i, j);
+                // Open, as DiactivateCells leaves them: a level that starts no tutorial (a misty
+                // one) finds every tile free.
+                fieldCell.IsHide = true;
 
                 currentCells.Add(fieldCell);
             }

@@ -820,7 +820,9 @@ namespace MysteryMatch
                 return false;
             }
 
-            return CurrentProfile.IsTutorialCompleted(tutId + TUTORIAL_ID_OUTER_OFFSET);
+            // Level tutorials are saved under their level id, the others under id + offset.
+            bool isLevelTutorial = GameBoardScreen.TutorialPanel.CurrentTutorialType == TutorialType.TUTORIAL_IN_GAME;
+            return CurrentProfile.IsTutorialCompleted(isLevelTutorial ? tutId : tutId + TUTORIAL_ID_OUTER_OFFSET);
         }
         
         public void SetLevelStatsDbgText(string s)

@@ -27,7 +27,7 @@ namespace Game.Tests
         {
             string profile = "{\"dustValue\":" + dust + ",\"crystalsValue\":7,\"activeSlotsItems\":[" + active
                 + "],\"activeSlotsCounts\":[" + counts + "],\"saveSlotsItems\":[" + stored + "],\"saveSlotsCounts\":[" + storedCounts
-                + "],\"tutorialCompleted\":[10001,1,1,1,20201,1,20202,1],\"inventoryEnabled\":" + (bag ? "true" : "false") + "}";
+                + "],\"tutorialCompleted\":[10001,1,1,1,2,1,20201,1,20202,1],\"inventoryEnabled\":" + (bag ? "true" : "false") + "}";
             Directory.CreateDirectory(run.PersistentDir);
             File.WriteAllText(Path.Combine(run.PersistentDir, "PlayerPrefs.json"),
                 JsonSerializer.Serialize(new { Ints = new { }, Floats = new { }, Strings = new { PlayerProfile = profile } }));

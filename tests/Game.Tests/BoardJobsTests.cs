@@ -176,6 +176,8 @@ namespace Game.Tests
                 // Written over level 5, whose map entry gives the rune medallion (forces.json: 5
                 // runes of its colour at charge 2). Medallion colours: yellow and blue; the refill
                 // brings neither, so only the player's lines touch the medallion.
+                // Its tutorial, which sets the medallion, is off.
+                run.SetConfig("\"TutorialEnabled\": false");
                 string level = Level(run, "005", "\"possibilities\":[0,0,100,100,100,0,0],\"medallionActive\":true," +
                     "\"medallionColors\":[true,true,false,false,false,false,false],\"medallionStartColor\":0,\"mainWinConditionType01\":3,\"mainWinConditionValue01\":20",
                     "B V B R B G B", "G B V G R V G", "V G R V G R V", "R Y G B V Y R", "Y R B G Y V G", "Y G B V Y R V");

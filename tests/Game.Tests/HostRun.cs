@@ -71,12 +71,17 @@ namespace Game.Tests
                     p.Kill();
                     throw new TimeoutException("the game did not end");
                 }
-                Errors = stderr.Result;
+                // Warnings come one a line; the rest are errors.
+                string[] lines = stderr.Result.Split('\n');
+                Warnings = string.Join("\n", Array.FindAll(lines, l => l.StartsWith("Warning: ")));
+                Errors = string.Join("\n", Array.FindAll(lines, l => !l.StartsWith("Warning: ")));
                 return stdout;
             }
         }
 
         public string Errors { get; private set; }
+
+        public string Warnings { get; private set; }
 
         private static void CopyDir(string from, string to)
         {
