@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Game.Tests.HostRun;
 
 namespace Game.Tests
 {
@@ -147,7 +148,7 @@ namespace Game.Tests
                 Assert.NotEqual(Rows(Board(prints[3])), Rows(Board(prints[4])));
                 Assert.DoesNotContain("[Booster3]", prints[4]);
                 Assert.All(prints, p => Assert.Contains("TurnsText: 20", p));
-                Assert.Contains("\"activeSlotsCounts\":[0,0,0]", Profile(run));
+                Assert.Contains("\"activeSlotsCounts\":[0,0,0]", run.SavedPrefs());
             }
             using (var run = new HostRun())
             {
@@ -164,7 +165,7 @@ namespace Game.Tests
                 Assert.Equal("......", Rows(Board(prints[3]))[5 - 2]);
                 Assert.DoesNotContain("[Booster3]", prints[3]);
                 Assert.All(prints, p => Assert.Contains("TurnsText: 20", p));
-                Assert.Contains("\"activeSlotsItems\":[111,2,111],\"activeSlotsCounts\":[0,1,0]", Profile(run));
+                Assert.Contains("\"activeSlotsItems\":[111,2,111],\"activeSlotsCounts\":[0,1,0]", run.SavedPrefs());
             }
         }
 
@@ -296,7 +297,7 @@ namespace Game.Tests
                 Assert.Contains("WinTitle: Level complete", prints[3]);
                 Assert.Contains("[PlayButton]", prints[4]);
                 Assert.DoesNotContain("Level 2 locked", prints[4]);
-                Assert.Matches("\"crystalsValue\":2,.*\"levelsProgress\":\\[1,3\\]", Profile(run));
+                Assert.Matches("\"crystalsValue\":2,.*\"levelsProgress\":\\[1,3\\]", run.SavedPrefs());
             }
             using (var run = new HostRun())
             {
@@ -436,15 +437,6 @@ namespace Game.Tests
                 "{\"Ints\":{},\"Floats\":{},\"Strings\":{\"PlayerProfile\":\"" + profile.Replace("\"", "\\\"") + "\"}}");
         }
 
-        private static string Profile(HostRun run)
-        {
-            return File.ReadAllText(Path.Combine(run.PersistentDir, "PlayerPrefs.json")).Replace("\\u0022", "\"").Replace("\\\"", "\"");
-        }
-
-        private static string[] Prints(string output)
-        {
-            return output.Replace("\r", string.Empty).Split("=== Main at ").Skip(1).ToArray();
-        }
 
         /// <summary>
         /// The print's board as cells [x, y] (y = 0 the bottom row) of three characters: gem

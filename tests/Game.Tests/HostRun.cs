@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 
 namespace Game.Tests
@@ -82,6 +83,22 @@ namespace Game.Tests
         public string Errors { get; private set; }
 
         public string Warnings { get; private set; }
+
+        /// <summary>
+        /// The screens of the output, each from its time on ("3.0s ===\n...").
+        /// </summary>
+        public static string[] Prints(string output)
+        {
+            return output.Replace("\r", string.Empty).Split("=== Main at ").Skip(1).ToArray();
+        }
+
+        /// <summary>
+        /// The saved prefs file with the profile's quoting undone, for matching as plain text.
+        /// </summary>
+        public string SavedPrefs()
+        {
+            return File.ReadAllText(Path.Combine(PersistentDir, "PlayerPrefs.json")).Replace("\\u0022", "\"").Replace("\\\"", "\"");
+        }
 
         private static void CopyDir(string from, string to)
         {

@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Game.Tests.HostRun;
 
 namespace Game.Tests
 {
@@ -125,7 +126,7 @@ namespace Game.Tests
             using (var run = new HostRun())
             {
                 string[] prints = Prints(run.Play(ReadDialog + YellowSwap + "wait 4;click ReloadLevelButton;wait 6;print", "/Levels/001.json"));
-                Assert.Contains("tutorialCompleted\":[1,1]", Profile(run));
+                Assert.Contains("tutorialCompleted\":[1,1]", run.SavedPrefs());
                 Assert.DoesNotContain("Dialog", prints[0]);
                 Assert.DoesNotContain("Dialog", run.Play("wait 4;print", "/Levels/001.json"));
             }
@@ -143,7 +144,7 @@ namespace Game.Tests
                 Assert.Contains("TooltipMain: Well done! Your bag is open now", prints[0]);
                 Assert.Contains("TooltipMain: This is the shop.", prints[1]);
                 Assert.DoesNotContain("Tooltip", prints[2]);
-                Assert.Contains("tutorialCompleted\":[10001,1,1,1,20201,1,20202,1]", Profile(run));
+                Assert.Contains("tutorialCompleted\":[10001,1,1,1,20201,1,20202,1]", run.SavedPrefs());
 
                 string again = run.Play("wait 1;click StartButton;wait 4;click InventoryButton;wait 3;print");
                 Assert.DoesNotContain("Tooltip", again);
@@ -157,16 +158,6 @@ namespace Game.Tests
                     + "[{\"PriorityId\":1,\"DescText\":[\"Girl\",\"Doll\"],\"MessageText\":\"8\"}]}]}");
                 Assert.Contains("DialogFullMain: The path goes on", run.Play("wait 1;click StartButton;wait 2.5;mousedown;wait 2;mouseup;wait 3;print"));
             }
-        }
-
-        private static string Profile(HostRun run)
-        {
-            return File.ReadAllText(Path.Combine(run.PersistentDir, "PlayerPrefs.json")).Replace("\\u0022", "\"").Replace("\\\"", "\"");
-        }
-
-        private static string[] Prints(string output)
-        {
-            return output.Replace("\r", string.Empty).Split("=== Main at ").Skip(1).ToArray();
         }
     }
 }
