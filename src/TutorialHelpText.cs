@@ -127,14 +127,15 @@ public class TutorialHelpText : MonoBehaviour
 	/// </summary>
 	protected void InitTime(List<TutorialJson> curTutorial)
 	{
-		timeToLoadPanel = curTutorial[MainTutorial.CurrentTutorialId].TimeToLoadPanel;
-		timeToLoadBase = curTutorial[MainTutorial.CurrentTutorialId].TimeToLoadBase;
-		timeToLoadDoll = curTutorial[MainTutorial.CurrentTutorialId].TimeToLoadDoll;
-		timeToLoadText = curTutorial[MainTutorial.CurrentTutorialId].TimeToLoadText;
-		timeToOffPanel = curTutorial[MainTutorial.CurrentTutorialId].TimeToOffPanel;
-		timeToOffBase = curTutorial[MainTutorial.CurrentTutorialId].TimeToOffBase;
-		timeToOffDoll = curTutorial[MainTutorial.CurrentTutorialId].TimeToOffDoll;
-		timeToOffText = curTutorial[MainTutorial.CurrentTutorialId].TimeToOffText;
+		TutorialJson shown = curTutorial[MainTutorial.CurrentTutorialId];
+		timeToLoadPanel = shown.TimeToLoadPanel;
+		timeToLoadBase = shown.TimeToLoadBase;
+		timeToLoadDoll = shown.TimeToLoadDoll;
+		timeToLoadText = shown.TimeToLoadText;
+		timeToOffPanel = shown.TimeToOffPanel;
+		timeToOffBase = shown.TimeToOffBase;
+		timeToOffDoll = shown.TimeToOffDoll;
+		timeToOffText = shown.TimeToOffText;
 	}
 
 	protected void OnOffBaseComplete()
