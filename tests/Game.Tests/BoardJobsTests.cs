@@ -209,6 +209,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AMarkMedallionAddsItsMarksToTheField()
+        {
+            using (var run = new HostRun())
+            {
+                // Written over level 11, whose map entry gives the firefly medallion (forces.json: 2
+                // fireflies at charge 2); the level keeps one firefly.
+                string level = Level(run, "011", "\"medallionActive\":true,\"firefliesActive\":true,\"firefliesMinValue\":1,\"firefliesMaxValue\":1",
+                    "B V B R B G", "G B V G R V", "V G R V G R", "R Y G B V Y", "Y R B G Y V", "Y G B V Y R");
+                string[] prints = Prints(run.Play("wait 8;print;key Ctrl+M;key Ctrl+M;click Medallion;wait 3;print", "/Levels/011.json"));
+                Assert.Single(Cells(Board(prints[0])), c => c[1] == 'f');
+                Assert.Contains("charge 0/3", prints[1]);
+                Assert.Equal(3, Cells(Board(prints[1])).Count(c => c[1] == 'f'));
+                Assert.Equal(string.Empty, run.Errors);
+            }
+        }
+
+        [Fact]
         public void MarksAppearOnSpawnTilesMoveAndCountWhenClearedBlockersLoseALayer()
         {
             using (var run = new HostRun())

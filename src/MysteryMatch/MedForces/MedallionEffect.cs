@@ -31,6 +31,22 @@ namespace MysteryMatch.MedForces
         public int Mode { get { return mMode; } }
 
         /// <summary>
+        /// The effect's size (pieces to remove, marks to add): the sum of all strength values.
+        /// </summary>
+        public int Strength
+        {
+            get
+            {
+                int total = 0;
+                for (int i = 0; i < mStrength.Length; i++)
+                {
+                    total += mStrength[i];
+                }
+                return total;
+            }
+        }
+
+        /// <summary>
         /// Runs the effect. An effect that needs a colour is parked on the board instead, and the
         /// board calls SetValueType and ApplyWithColor once the player picks a piece.
         /// </summary>

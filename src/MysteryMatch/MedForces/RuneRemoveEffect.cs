@@ -14,22 +14,6 @@ namespace MysteryMatch.MedForces
         }
 
         /// <summary>
-        /// The number of pieces to remove: the sum of all strength values.
-        /// </summary>
-        public int Strength
-        {
-            get
-            {
-                int total = 0;
-                for (int i = 0; i < mStrength.Length; i++)
-                {
-                    total += mStrength[i];
-                }
-                return total;
-            }
-        }
-
-        /// <summary>
         /// The strength of one bucket of modes 4 and 5 (0 random colour, 1 medallion colour,
         /// 2 important colours); a missing bucket gives 0.
         /// </summary>
