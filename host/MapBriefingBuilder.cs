@@ -10,8 +10,7 @@ namespace Host
     /// The older level list and its briefing: LevelUI, a panel that slides in from the right with
     /// the current location's levels in blocks (by their blockNo) that fold and unfold, and
     /// BriffingWindow, which shows a level's goals and diary text (asked of MapController) and
-    /// starts it. No map script fills LevelUI any more (MysteryMapPanel's block methods are
-    /// empty), so the button that slides the panel fills it first (LevelListFeeder).
+    /// starts it. The map panel fills LevelUI when the avatar arrives at a location.
     /// Names: LevelListButton, Block1Header..Block4Header, Block1Level1..Block1Level16 (per
     /// block), BriffingPlayButton, BriffingExitButton, BriffingCloseButton.
     /// </summary>
@@ -25,9 +24,10 @@ namespace Host
         private const float BlockHeaderHeight = 80f;
         private const float LevelButtonHeight = 60f;
 
-        private static BriffingWindow BuildLevelList(Transform content)
+        private static BriffingWindow BuildLevelList(Transform content, MysteryMapPanel panel)
         {
             var list = UI("LevelList", content).AddComponent<LevelUI>();
+            panel.MyLevelUI = list;
             Transform t = list.transform;
             list.BehaviourUI = Ease.OutQuad;
             list.NormalTextLevelColor = Color.white;
@@ -54,9 +54,6 @@ namespace Host
                 list.Blocks[b] = BuildLevelBlock(list, listContent.transform, b);
 
             list.Briffing = BuildBriffing(content);
-            var feeder = toggle.gameObject.AddComponent<LevelListFeeder>();
-            feeder.List = list;
-            toggle.onClick.AddPersistentListener(feeder, "Refresh");
             toggle.onClick.AddPersistentListener(list, "HideUnhideLevelPanel");
             view.AddComponent<LevelListMask>().List = list;
             return list.Briffing;
@@ -73,6 +70,7 @@ namespace Host
             go.GetComponent<RectTransform>().sizeDelta = new Vector2(300f, BlockHeaderHeight);
             go.AddComponent<VerticalLayoutGroup>();
             var block = go.AddComponent<BlockStruct>();
+            go.AddComponent<LevelBlockLayout>().Block = block;
             block.MyGO = go;
             block.SeparatorGO = UI(name + "Separator", parent);
 
@@ -208,37 +206,28 @@ namespace Host
     }
 
     /// <summary>
-    /// Fills the level list with the levels of the location the avatar stands at, as the map
-    /// script did when the list was in use: each level's button in the block of its blockNo, at
-    /// its place within the location; then LevelUI paints their states and stars. Unfolded
-    /// blocks get the height of what they show.
+    /// Layout stand-in: a block that comes on gets the height of what it shows, unless it is
+    /// folded; LevelUI's tweens fold and unfold it from there.
     /// </summary>
-    public class LevelListFeeder : MonoBehaviour
+    public class LevelBlockLayout : MonoBehaviour
     {
-        public LevelUI List;
+        public BlockStruct Block;
+        private bool mPending;
 
-        public void Refresh()
+        private void OnEnable()
         {
-            MysteryMapPanel map = GameObject.FindWithTag("Map").GetComponent<MysteryMapPanel>();
-            MapLocationInfo location = map.MapLocations[map.CurrentLocationId - 1];
-            List.DiactivateAllLevels();
-            List.DiactivateAllBlocks();
-            for (int k = 0; k < location.LocationLevels.Count; k++)
-            {
-                MapLevelInfo level = location.LocationLevels[k];
-                List.ActivateBlock(level.BlockNo);
-                List.ActivateLevelBInBlock(level.BlockNo, k, level.LevelId);
-            }
-            List.LoadLevelStatus(map.CurrentLocationId, map.MapLocations);
+            mPending = true;
+        }
 
-            foreach (BlockStruct block in List.Blocks)
-            {
-                if (!block.MyGO.activeSelf || block.IsHide)
-                    continue;
-                RectTransform rt = block.MyGO.GetComponent<RectTransform>();
-                rt.sizeDelta = new Vector2(rt.sizeDelta.x, OpenHeight(block));
-            }
-            List.Resizer.ResizeVertical();
+        private void LateUpdate()
+        {
+            if (!mPending)
+                return;
+            mPending = false;
+            if (Block.IsHide)
+                return;
+            RectTransform rt = Block.MyGO.GetComponent<RectTransform>();
+            rt.sizeDelta = new Vector2(rt.sizeDelta.x, OpenHeight(Block));
         }
 
         /// <summary>
@@ -271,7 +260,7 @@ namespace Host
             float height = block.MyGO.GetComponent<RectTransform>().sizeDelta.y;
             if (block.IsHide)
                 return height > 80.5f ? "folding" : "folded";
-            return height < LevelListFeeder.OpenHeight(block) - 0.5f ? "unfolding" : "open";
+            return height < LevelBlockLayout.OpenHeight(block) - 0.5f ? "unfolding" : "open";
         }
 
         private void LateUpdate()

@@ -82,6 +82,8 @@ public class BriffingMiddlePanel : MonoBehaviour
 	/// </summary>
 	public void ChangeStarPanel(int numberStarPanel, GameObject runeGo, string Count, bool IsOn)
 	{
+		// A panel hidden for an earlier level's condition shows again.
+		Stars[numberStarPanel].StarPanelGO.SetActive(true);
 		Runes.Add(runeGo);
 		runeGo.transform.SetParent(Stars[numberStarPanel].RuneI.transform);
 		if(runeGo.HasComponent<RectTransform>())

@@ -181,8 +181,8 @@ public class BriffingWindow : MonoBehaviour
 
 			for(int i = 0; i < conditions.Length; i ++)
 			{
-				// Score-limit conditions get no rune; their star panel is hidden instead.
-				if (conditions[i].WinType != WinConditionType.SCORE_LIMIT)
+				// Score-limit and missing conditions get no rune; their star panel is hidden instead.
+				if (conditions[i].WinType != WinConditionType.SCORE_LIMIT && conditions[i].WinType != WinConditionType.DISABLED)
 				{
 					bool IsSCFilled = GetIsStarComplete(conditions[i].ConditionCount, conditions[i].CurrentCount);
 					ChangeStarPanel(i, GetRuneByType(conditions[i].WinType), conditions[i].ConditionCount.ToString(), IsSCFilled);

@@ -294,7 +294,7 @@ public class MapLocationInfo : MonoBehaviour
     /// <summary>
     /// Collects the distinct BlockNo values from 0 to 3 found in LocationLevels, in the order they
     /// first appear. Any other block number is ignored. For example, block numbers 1, 0, 1, 5 give
-    /// the list [1, 0].
+    /// the list [1, 0]. Then the map panel shows the location's levels in the level list.
     /// </summary>
     public void ActivateLevels()
     {
@@ -326,6 +326,8 @@ public class MapLocationInfo : MonoBehaviour
                     blocks.Add(LocationLevels[i].BlockNo);
             }
         }
+
+        MysteryMap.UpdateLocation(LocationId, this);
     }
     #endregion
 

@@ -40,6 +40,10 @@ public class MysteryMapPanel : MonoBehaviour {
 
 	public GameObject MenuGO;
 	public RoundMenu MyRoundMenu;
+	/// <summary>
+	/// The older level list, if the scene has one.
+	/// </summary>
+	public LevelUI MyLevelUI;
 
 	public IsMovementAvaliableHandler IsMovementAvaliable;
 	public OnAvatarMovementCompleteHandler OnAvatarMovementComplete;
@@ -94,7 +98,21 @@ public class MysteryMapPanel : MonoBehaviour {
 	#endregion
 
 	#region Публичные функции
+	/// <summary>
+	/// Shows the location's levels in the level list: each level's button in the block of its
+	/// BlockNo, at its place within the location, painted by its state.
+	/// </summary>
 	public void UpdateLocation(Int32 locationId, MapLocationInfo locInfo) {
+		if (MyLevelUI == null)
+			return;
+
+		MyLevelUI.DiactivateAllLevels();
+		MyLevelUI.DiactivateAllBlocks();
+		for (Int32 i = 0; i < locInfo.LocationLevels.Count; i++) {
+			MyLevelUI.ActivateBlock(locInfo.LocationLevels[i].BlockNo);
+			MyLevelUI.ActivateLevelBInBlock(locInfo.LocationLevels[i].BlockNo, i, locInfo.LocationLevels[i].LevelId);
+		}
+		MyLevelUI.LoadLevelStatus(locationId, MapLocations);
 	}
 
 	/// <summary>
@@ -175,12 +193,18 @@ public class MysteryMapPanel : MonoBehaviour {
 	/// </summary>
 	public void SetLevelStatus(Int32 levelNo, Int32 starsCount, LevelStateType newStatus) {
 		MyRoundMenu.SetLevelStatus(levelNo, starsCount, newStatus, MapLocations);
-		// The whole round menu is reloaded for the current location after each single level
-		// change.
+		// The whole round menu and level list are reloaded for the current location after each
+		// single level change.
 		MyRoundMenu.LoadLevelStatus(CurrentLocationId, MapLocations);
+		if (MyLevelUI != null) {
+			MyLevelUI.SetLevelStatus(levelNo, starsCount, newStatus, MapLocations);
+			MyLevelUI.LoadLevelStatus(CurrentLocationId, MapLocations);
+		}
 	}
 
 	public void SetNeedStarsToBlock(Int32 AvatarStars, Int32 NeedToBlockStars, Int32 blockNo) {
+		if (MyLevelUI != null)
+			MyLevelUI.SetNeedStarsToBlock(AvatarStars, NeedToBlockStars, blockNo);
 	}
 
 	public void SetDescImageToBlock(Sprite DescImage, Int32 blockNo) {

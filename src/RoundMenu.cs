@@ -293,6 +293,18 @@ public class RoundMenu : MonoBehaviour
                 }
             }
         }
+
+        // Slots past the location's levels show no level, also while the menu is closed.
+        if (mapLocations[currentLocation - 1] != null)
+        {
+            for (int levelCounter = mapLocations[currentLocation - 1].LocationLevels.Count; levelCounter < Elements.Length; levelCounter++)
+            {
+                Elements[levelCounter].LevelId = 0;
+                Elements[levelCounter].StarsCount = 0;
+                Elements[levelCounter].LevelType = LevelStateType.LOCK;
+                SetElementActive(levelCounter, false);
+            }
+        }
     }
 
     public void ChangeLevelSprite(int elementN, Sprite sprite)

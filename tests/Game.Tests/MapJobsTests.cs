@@ -163,6 +163,8 @@ namespace Game.Tests
                 Assert.Contains("AvatarLabel: girl Idle at Location3 Mill", prints[4]);
                 Assert.Contains("Location3Label: Mill (Active)", prints[4]);
                 Assert.Contains("RoundElement1Label: Level 7 highlighted ☆☆☆", prints[4]);
+                // Location 3 has two levels: the third slot keeps nothing of location 2.
+                Assert.Contains("RoundElement3Label: no level", prints[4]);
                 Assert.Equal(3, Profile(run).GetProperty("mapLocationId").GetInt32());
 
                 // Up from location 5 to 6 the avatar walks away from the viewer.
@@ -230,24 +232,34 @@ namespace Game.Tests
         {
             using (HostRun run = Seeded("1,3,2,3,3,3,4,2", 2))
             {
+                run.SetConfig();
+                EasyLevel(run, "005");
                 string[] prints = run.Play(Start + "print;click LevelListButton;wait 1.5;click Block1Header;wait 0.5;print;wait 1;print;"
-                    + "click Block1Header;wait 1.5;print;click Block1Level2;wait 0.5;print;click BriffingPlayButton;wait 3;print").Split("=== Main");
+                    + "click Block1Header;wait 1.5;print;click Block1Level2;wait 0.5;print;click BriffingCloseButton;click Block1Level1;wait 0.5;print;"
+                    + "click BriffingCloseButton;click Block1Level2;click BriffingPlayButton;wait 3;click TutorialSkipButton;wait 1;" + WinEasyLevel
+                    + "print").Split("=== Main");
 
                 Assert.DoesNotContain("[Block1Header]", prints[1]);
                 Assert.Contains("Block1Label: Block 1: folding", prints[2]);
                 Assert.Contains("Block1Label: Block 1: folded", prints[3]);
                 Assert.DoesNotContain("[Block1Level1]", prints[3]);
+                // The map panel filled the list with the location's levels when the avatar arrived.
                 Assert.Contains("Block1Label: Block 1: open", prints[4]);
                 Assert.Contains("Block1Level1Number: 4", prints[4]);
                 Assert.Contains("Block1Level1Label: open ★★☆", prints[4]);
                 Assert.Contains("Block1Level2Label: new ☆☆☆", prints[4]);
                 Assert.Contains("Block1Level3Label: locked ☆☆☆", prints[4]);
-                // Goals and diary come from MapController's handlers.
+                // Level 5 has only a score limit: no goal panel shows.
                 Assert.Contains("BriffingLevelTitle: Level 5", prints[5]);
-                Assert.Contains("BriffingGoal1Label: SCORE_VIOLET", prints[5]);
-                Assert.Contains("BriffingGoal1Count: 15", prints[5]);
-                Assert.Contains("BriffingDiary: The medallion wakes up", prints[5]);
-                Assert.Contains("GoalMain1Type: SCORE_VIOLET", prints[6]);
+                Assert.DoesNotContain("BriffingGoal", prints[5]);
+                // Goals and diary come from MapController's handlers; the first panel shows again.
+                Assert.Contains("BriffingGoal1Label: FIREFLIES_TOTAL", prints[6]);
+                Assert.Contains("BriffingGoal2Count: 2", prints[6]);
+                Assert.DoesNotContain("BriffingGoal3", prints[6]);
+                Assert.Contains("BriffingDiary: Fireflies sit on the runes", prints[6]);
+                // The won level shows in the list without sliding the panel again.
+                Assert.Contains("Block1Level2Label: open ★★★", prints[7]);
+                Assert.Contains("Block1Level3Label: new ☆☆☆", prints[7]);
             }
         }
     }
