@@ -1,3 +1,4 @@
+using GameGeneral.Managers;
 using MysteryMatch;
 using UnityEngine;
 
@@ -37,7 +38,7 @@ public class MainSettings : MysterySettings
     }
 
     /// <summary>
-    /// These handlers currently only play the click sound.
+    /// FAQ, RateGame and AboutGame only play the click sound.
     /// </summary>
     public void FAQ()
     {
@@ -54,14 +55,19 @@ public class MainSettings : MysterySettings
 		AudioManager.Instance().PlaySoundOnce(SfxClipType.SFX_CLICK);
 	}
 
+    /// <summary>
+    /// The language buttons switch the locale; every registered LocaleItem follows.
+    /// </summary>
     public void ChangeLanguageToRu()
     {
         AudioManager.Instance().PlaySoundOnce(SfxClipType.SFX_CLICK);
+        LocaleManager.Instance.SetLocale(MuiLanguage.ML_RUSSIAN);
 	}
 
     public void ChangeLanguageToEn()
     {
 		AudioManager.Instance().PlaySoundOnce(SfxClipType.SFX_CLICK);
+		LocaleManager.Instance.SetLocale(MuiLanguage.ML_ENGLISH);
 	}
 
 }

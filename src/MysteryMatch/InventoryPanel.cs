@@ -117,6 +117,26 @@ namespace MysteryMatch
                 Utils.MyLog.AddLog("[DEBUG][BOOSTERS][SAVE-SLOT] item: " + savedItem + ", slot: " + savedItemSlotIndex + ", count: " + savedCount);
             }
 
+            // The items tab as RefreshBoosterSlots saves it: active slot 0, then the save slots.
+            for (var i = 0; i < CurrentPlayerProfile.ProfileData.itemsTabItemTypes.Length; i++)
+            {
+                var savedItem = CurrentPlayerProfile.ProfileData.itemsTabItemTypes[i];
+                if (savedItem == 111)
+                {
+                    continue;
+                }
+
+                var savedCount = CurrentPlayerProfile.ProfileData.itemsTabItemCounts[i];
+                if (i == 0)
+                {
+                    Inventory.RestoreItemToActiveSlot(MysteryInventory.ShopTabType.ITEMS, 0, (ItemType) savedItem, savedCount);
+                }
+                else
+                {
+                    Inventory.RestoreItemToSaveSlot(MysteryInventory.ShopTabType.ITEMS, i - 1, (ItemType) savedItem, savedCount);
+                }
+            }
+
             Inventory.DustValueText.text = CurrentPlayerProfile.ProfileData.dustValue.ToString();
             Inventory.CrystalValueText.text = CurrentPlayerProfile.ProfileData.crystalsValue.ToString();
 

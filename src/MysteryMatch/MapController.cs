@@ -134,12 +134,15 @@ namespace MysteryMatch
 
         /// <summary>
         /// A picked medallion (an item type id; -1 when none was picked) becomes the board
-        /// medallion's power for the level; without a pick the medallion keeps its power.
+        /// medallion's power for the level; without a pick the level plays with the bag's
+        /// medallion (items active slot 0, which RefreshBoosterSlots hands to the board).
         /// </summary>
         public void OnEnterLevel(int LevelId, int selectedMedallionItemTypeId)
         {
             if (selectedMedallionItemTypeId >= 0)
                 GameMapScreen.GameBoardScreen.Board.Medallion.SetCurrentPowerItemType((ItemType)selectedMedallionItemTypeId);
+            else
+                GameMapScreen.GameBoardScreen.RefreshBoosterSlots();
             GameMapScreen.OnEnterMapLevel(LevelId);
             AudioManager.Instance().PlaySoundOnce(SfxClipType.SFX_STARTBUTTON);
         }

@@ -164,13 +164,18 @@ namespace Game.Tests
                 Assert.Equal("2,6", Saved(run, "saveSlotsItems"));
                 Assert.Equal("999,3", Saved(run, "saveSlotsCounts"));
                 Assert.Equal("10,11,12", Saved(run, "itemsTabItemTypes"));
+                // The next start restores the items tab.
+                string restored = run.Play(OpenMapBag + "click BagTabItems;print").Replace("\r", string.Empty);
+                Assert.Contains(Slot("ItemsSlot1", "MEDALLION_LIZARD", 1) + Slot("ItemsSlot2", "MEDALLION_BUTTON", 1), restored);
+                Assert.Contains(Slot("EquipItem", "MEDALLION_FIREFLY", 1), restored);
 
                 // Nine lots on the items tab: the ninth purchase takes a slot past the seven of the row.
                 SetShopTabs(run, "7:4", "8:4", "9:4", "13:4", "14:4", "15:4");
                 SetProfile(run, 10000);
                 string buys = string.Concat(new[] { 10, 11, 12, 13, 14, 15, 7, 8, 9 }.Select(
                     id => "click Buy_" + (ItemType)id + ";click BuyConfirmButton;"));
-                run.Play(OpenMapBag + "click BagTabItems;" + buys + "click BagCloseButton");
+                // Quitting with the bag open saves its slots.
+                run.Play(OpenMapBag + "click BagTabItems;" + buys);
                 Assert.Equal("10,11,12,13,14,15,7,8,9", Saved(run, "itemsTabItemTypes"));
                 Assert.Equal(string.Empty, run.Errors);
             }

@@ -104,7 +104,8 @@ namespace Game.Tests
             using (HostRun run = Seeded("1,3,2,3,3,3,4,2", 2))
             {
                 string[] prints = run.Play(Start + "click RoundElement1;wait 0.5;print;click RoundElement2;click MedallionButton;wait 0.5;print;"
-                    + "click ForceElement(Clone)_1;click ForceCloseButton;wait 0.5;print;click PlayButton;wait 3;print").Split("=== Main");
+                    + "click ForceElement(Clone)_1;click ForceCloseButton;wait 0.5;print;click PlayButton;wait 3;print;"
+                    + "click TutorialSkipButton;wait 1;click BoardSettingsButton;wait 0.5;click SettingsExitButton;wait 3;click RoundElement2;wait 0.5;click PlayButton;wait 3;print").Split("=== Main");
 
                 Assert.Contains("LevelTitle: Level 4", prints[1]);
                 Assert.Contains("PopUpStars: ★★☆", prints[1]);
@@ -116,6 +117,8 @@ namespace Game.Tests
                 Assert.Contains("MedallionIconLabel: medallion MEDALLION_FIREFLY", prints[3]);
                 Assert.Contains("GoalMain1Type: SCORE_VIOLET", prints[4]);
                 Assert.Contains("MedallionPower: MEDALLION_FIREFLY", prints[4]);
+                // Without a pick the level plays with the bag's medallion: none, so the level's own.
+                Assert.Contains("MedallionPower: NONE (MEDALLION_RUNE)", prints[5]);
             }
         }
 
@@ -199,13 +202,14 @@ namespace Game.Tests
             using (HostRun run = Seeded("1,3,2,3,3,3,4,3", 2))
             {
                 run.SetConfig("\"AndroidFileLogEnabled\": true");
-                string[] prints = run.Play(Start + "click SettingsButton;click SoundToggle;click MusicToggle;click OpenLevelsButton;wait 1;print;"
+                string[] prints = run.Play(Start + "click SettingsButton;click SoundToggle;click MusicToggle;click OpenLevelsButton;click LanguageRuButton;wait 1;print;"
                     + "key Ctrl+T;click CheatStars2;click CheatAddDust;click CheatCompleteTutorials;click CheatReloadForces;key Ctrl+T;"
                     + "wait 1;print;click RoundElement2;wait 0.5;click PlayButton;wait 3;click BoardSettingsButton;key Ctrl+T;"
                     + "click CheatChargeMedallion;print").Split("=== Main");
 
                 Assert.Contains("RoundElement3Label: Level 6 ☆☆☆", prints[1]);
                 Assert.Contains("SoundToggleLabel: Sound off", prints[1]);
+                Assert.Contains("DustCaption: Пыль", prints[1]);
                 Assert.Contains("DustValueText: 10500", prints[2]);
                 Assert.Contains("LevelStarsValueText: 52", prints[2]);
                 // The board's settings show what AudioManager got from the map's toggles.

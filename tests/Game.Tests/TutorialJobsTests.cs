@@ -65,9 +65,9 @@ namespace Game.Tests
             }
             using (var run = new HostRun())
             {
-                // Level 2's first hint names the horizontal lightning for the middle slot.
+                // Level 2's first hint names the lightning a fresh profile holds in the middle slot.
                 string screen = run.Play("wait 6;print", "/Levels/002.json");
-                Assert.Contains("BoosterType: HORIZONTAL_LIGHTNING", screen);
+                Assert.Contains("[Booster2]\nBoosterType: LIGHTNING\nAmount: 1", screen.Replace("\r", string.Empty));
                 Assert.Contains("TooltipAvatarLabel: girl", screen);
             }
             using (var run = new HostRun())
@@ -97,7 +97,7 @@ namespace Game.Tests
                 // Up to full, then down again.
                 Assert.Contains(lights.SkipWhile(l => l <= 90), l => l < 90);
                 Assert.DoesNotContain("TooltipTitle: Boosters", prints[4]);
-                Assert.Contains("BoosterType: HORIZONTAL_LIGHTNING (selected)", prints[4]);
+                Assert.Contains("BoosterType: LIGHTNING (selected)", prints[4]);
                 Assert.Contains("TooltipTitle: The bag", prints[5]);
                 Assert.Contains("BagDust:", prints[6]);
                 Assert.DoesNotContain("TooltipTitle", prints[6]);
