@@ -147,7 +147,10 @@ namespace Host
             panel.MapScroll = UI("MapScroll", panelGo.transform).AddComponent<ScrollRect>();
             panel.MapScroll.horizontalScrollbar = UI("HorizontalScrollbar", panel.MapScroll.transform).AddComponent<Scrollbar>();
             panel.MapScroll.verticalScrollbar = UI("VerticalScrollbar", panel.MapScroll.transform).AddComponent<Scrollbar>();
-            Transform world = panel.MapScroll.transform;
+            // Pixels scaled to world units, and the walk's speed, as in the game's map.
+            Transform world = UI("MapWorld", panel.MapScroll.transform).transform;
+            world.localScale = new Vector3(MapSceneBuilder.MapWorldScale, MapSceneBuilder.MapWorldScale, MapSceneBuilder.MapWorldScale);
+            panel.MoveAvatarSpeed = MapSceneBuilder.AvatarSpeed;
 
             panel.MapLocations = new MapLocationInfo[MapController.MAP_LOCATIONS_COUNT];
             for (int id = 1; id <= panel.MapLocations.Length; id++)

@@ -12,7 +12,8 @@ namespace Host
     /// The persistent data folder (PlayerPrefs, output.log, Logs/) is GAME_PERSISTENT_DATA when
     /// set, else PersistentData beside the binary; the data files are GAME_STREAMING_ASSETS when
     /// set, else StreamingAssets beside the binary. GAME_RANDOM_SEED makes the random draws repeatable. A level file named on the command line
-    /// (e.g. /Levels/001.json) opens that level.
+    /// (e.g. /Levels/001.json) opens that level; "--preview NAME" opens a preview scene instead
+    /// of the title (PreviewScenes.Names).
     /// </summary>
     public static class Program
     {
@@ -35,8 +36,15 @@ namespace Host
             };
 
             Scenes.Register();
-            SceneManager.LoadScene(MysteryMatch.GameScreensController.TITLE_SCREEN_NAME);
-            CommandRunner.Step();
+            if (args.Length > 1 && args[0] == "--preview")
+            {
+                PreviewScenes.Load(args[1]);
+            }
+            else
+            {
+                SceneManager.LoadScene(MysteryMatch.GameScreensController.TITLE_SCREEN_NAME);
+                CommandRunner.Step();
+            }
 
             var runner = new CommandRunner(Console.Out);
             string line;

@@ -392,7 +392,8 @@ namespace Game.Tests
                     Assert.Contains(Lot(item, string.Empty, 1, 10), bag[1]);
                 Assert.Contains(Slot("EquipBooster1", "CLAW", 1), bag[2]);
 
-                string map = Preview("OuterScript", "wait 1;print");
+                string[] maps = Screens(Preview("OuterScript", "wait 1;print;click Location3;wait 6;print"));
+                string map = maps[1];
                 for (int id = 1; id <= 10; id++)
                     Assert.Contains("Location" + id + "Label: Location " + id + " STATE_01\n", map);
                 Assert.Contains("AvatarLabel: at Location 1\n", map);
@@ -401,6 +402,9 @@ namespace Game.Tests
                 Assert.Contains("RoundElement4Label: Level 4 NEW ☆☆☆\n", map);
                 Assert.Contains("RoundElement8Label: Level 8 LOCK ☆☆☆\n", map);
                 Assert.Contains("LevelTitle: Level 4\n", map);
+                // The walk arrives: the ring opens again.
+                Assert.Contains("AvatarLabel: at Location 3\n", maps[2]);
+                Assert.Contains("[RoundMenuButton]\n", maps[2]);
             }
             finally
             {
