@@ -137,9 +137,8 @@ namespace Host
         }
 
         /// <summary>
-        /// Three booster buttons: a collider for OnMouseUp (a Button with no click lists them on
-        /// screen), the parent for the booster's idle/active visual, the amount as a UI text and as
-        /// a (hidden) text mesh.
+        /// Three booster buttons: a collider for OnMouseUp, the parent for the booster's
+        /// idle/active visual, the amount as a UI text and as a (hidden) text mesh.
         /// </summary>
         private static void BuildBoosters(BoardScreen screen, Transform content, Transform holder)
         {
@@ -153,7 +152,6 @@ namespace Host
             {
                 GameObject go = UI("Booster" + (i + 1), panel.transform);
                 go.AddComponent<BoxCollider2D>();
-                go.AddComponent<Button>();
                 var button = go.AddComponent<BoosterButton>();
                 button.BoosterPrefabParent = UI("Visual", go.transform);
                 button.BoosterIdlePrefabs = idle;
@@ -176,7 +174,6 @@ namespace Host
             GameObject go = Go("Medallion", content);
             go.transform.localPosition = new Vector3(-2f, 2f, 0f);
             go.AddComponent<BoxCollider2D>().size = new Vector2(1.5f, 1.5f);
-            go.AddComponent<Button>();
             var medallion = go.AddComponent<BoardMedallion>();
             medallion.GameBoardScreen = screen;
 

@@ -25,6 +25,7 @@ namespace Host
         public const float FrameTime = 1f / 30f;
 
         private readonly TextWriter mOutput;
+        private GameObject mPressed;
 
         public CommandRunner(TextWriter output)
         {
@@ -124,13 +125,27 @@ namespace Host
             return go;
         }
 
-        private static void Send(GameObject go, string message, params object[] args)
+        // Unity sends OnMouseDown and OnMouseEnter only to an enabled collider's object, and
+        // OnMouseUp to the object that took the press; each to every behaviour, enabled or not.
+        private void Send(GameObject go, string message, params object[] args)
         {
-            foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+            if (message == "OnMouseUp")
             {
-                if (mb.isActiveAndEnabled || message.StartsWith("OnMouse"))
-                    FrameLoop.SendMessage(mb, message, args);
+                go = mPressed;
+                mPressed = null;
             }
+            else
+            {
+                Collider2D collider = go.GetComponent<Collider2D>();
+                if (collider == null || !collider.isActiveAndEnabled)
+                    return;
+                if (message == "OnMouseDown")
+                    mPressed = go;
+            }
+            if (go == null)
+                return;
+            foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+                FrameLoop.SendMessage(mb, message, args);
         }
 
         private void Click(string name)

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Reflection;
 using System.Text;
 using MysteryMatch;
 using UnityEngine;
@@ -10,7 +11,7 @@ namespace Host
 {
     /// <summary>
     /// The renderer's stand-in: writes what a player would see as plain text — the visible texts
-    /// and buttons of the active objects (screens, popups, floating texts) and, while a level is
+    /// and buttons (and objects that take the mouse) of the active objects (screens, popups, floating texts) and, while a level is
     /// on, the board as a grid.
     /// </summary>
     public static class ScreenPrinter
@@ -53,8 +54,29 @@ namespace Host
             Button button = go.GetComponent<Button>();
             if (button != null && button.enabled)
                 output.WriteLine("[" + go.name + "]" + (button.interactable ? string.Empty : " (off)"));
+            else if (TakesMouse(go))
+                output.WriteLine("[" + go.name + "]");
             for (int i = 0; i < go.transform.childCount; i++)
                 Walk(go.transform.GetChild(i).gameObject, output);
+        }
+
+        /// <summary>
+        /// An enabled collider whose behaviours answer OnMouse… messages.
+        /// </summary>
+        private static bool TakesMouse(GameObject go)
+        {
+            Collider2D collider = go.GetComponent<Collider2D>();
+            if (collider == null || !collider.enabled)
+                return false;
+            foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+            {
+                foreach (MethodInfo m in mb.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    if (m.Name.StartsWith("OnMouse"))
+                        return true;
+                }
+            }
+            return false;
         }
 
         /// <summary>

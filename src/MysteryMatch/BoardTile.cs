@@ -179,15 +179,9 @@ namespace MysteryMatch
             }
         }
 
-        // Unity sends the mouse messages only to enabled colliders; the checks below keep that
-        // rule when they are sent directly.
         protected bool IsInputAccepted()
         {
-            if (mBoard == null)
-            {
-                return false;
-            }
-            return mCollider == null || mCollider.enabled;
+            return mBoard != null;
         }
 
         protected bool IsHintModeActive()

@@ -27,13 +27,15 @@ namespace Game.Tests
         {
             using (var run = new HostRun())
             {
-                // Level 001 fixes every tile: the board is the file's, with its turns and goal.
-                string start = Prints(run.Play("wait 2;print", "/Levels/001.json"))[0];
+                // Level 001 fixes every tile: the board is the file's, with its turns and goal. Its
+                // medallion is hidden, with its collider off: a click on it does nothing.
+                string start = Prints(run.Play("wait 3;click Medallion;print", "/Levels/001.json"))[0];
                 Assert.Equal(Level001, Rows(Board(start)));
                 Assert.Contains("TurnsText: 15", start);
                 Assert.Contains("GoalMain1Type: SCORE_YELLOW", start);
                 Assert.Contains("GoalMain1Count: 0/10", start);
                 Assert.DoesNotContain("Medallion", start);
+                Assert.DoesNotContain("The medallion is blocked", start);
 
                 // Random tiles take only colours with weight; the fixed bottom row keeps its gems
                 // (P, Y, C weigh 0, so they can never line up), blockers sit where the file says.

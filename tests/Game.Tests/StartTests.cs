@@ -17,6 +17,7 @@ namespace Game.Tests
                 string screen = run.Play("wait 1;print;click StartButton;wait 0.6;print;wait 0.03;print;wait 0.03;print;wait 0.03;print;wait 0.03;print;wait 1");
 
                 Assert.Contains("=== TitleScreen", screen);
+                Assert.Contains("[StartButton]", screen);
                 Assert.Contains("BuildInfoText: 0048", screen);
                 // Russian loading phrase climbing to 100%, then the main scene.
                 Assert.Matches(@"LoadingText: (Зажигаем фонари|Будим светлячков|Открываем старую книгу)\.\.\. 33%", screen);
