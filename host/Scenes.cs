@@ -153,19 +153,24 @@ namespace Host
         }
 
         /// <summary>
-        /// The intro clip "b01" and the final clip of every location map.json names.
+        /// The intro clip "b01" and the final clip of every location map.json names; a map.json
+        /// the game cannot read (missing or malformed) names none here: the game's own parse shows
+        /// its error.
         /// </summary>
         private static VideoClip[] VideoClips()
         {
             var names = new List<string> { "b01" };
             string mapText = FileRoutines.LoadTextFromExistentSource("/map.json");
-            if (mapText != null)
+            try
             {
                 foreach (MysLocationInfo location in MapJsonHelper.ParseMapStructureData(mapText).Locations.Values)
                 {
                     if (!string.IsNullOrEmpty(location.ClipName) && !names.Contains(location.ClipName))
                         names.Add(location.ClipName);
                 }
+            }
+            catch (System.Exception)
+            {
             }
             return names.ConvertAll(n => new VideoClip { name = n, length = ClipLength }).ToArray();
         }

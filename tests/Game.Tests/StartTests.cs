@@ -62,6 +62,11 @@ namespace Game.Tests
                 string log = File.ReadAllText(Path.Combine(run.PersistentDir, "output.log"));
                 Assert.Contains("COMMAND LINE ARG: /Levels/missing.json", log);
                 Assert.Contains("ArgumentNullException", log);
+
+                // A malformed map.json: the host starts, the game's own parse shows the error.
+                string map = Path.Combine(run.DataDir, "map.json");
+                File.WriteAllText(map, File.ReadAllText(map).Replace("\"fileName\": \"001\"", "\"fileName\": 2"));
+                Assert.Contains("ErrorText: InvalidCastException", run.Play("wait 1;click StartButton;wait 4;print"));
             }
         }
 
