@@ -78,15 +78,15 @@ namespace Host
                 inv.Tab[i] = new InventoryTab { Toggle = toggle.gameObject, Tab = shop, DownPanelTab = store };
             }
 
-            // Equip slots: three for boosters, three for bonus runes, one for the medallion item.
-            GameObject equip = UI("BagEquip", bag.transform);
+            // Equip slots, each row on its tab's storage panel: three for boosters, three for bonus
+            // runes, one for the medallion item.
             inv.ActiveBoostersSlots = new InventorySlot[3];
             inv.ActiveRunesSlots = new InventorySlot[3];
             for (int i = 0; i < 3; i++)
-                inv.ActiveBoostersSlots[i] = Slot("EquipBooster" + (i + 1), equip.transform);
+                inv.ActiveBoostersSlots[i] = Slot("EquipBooster" + (i + 1), inv.Tab[(int)MysteryInventory.ShopTabType.BOOSTERS].DownPanelTab.transform);
             for (int i = 0; i < 3; i++)
-                inv.ActiveRunesSlots[i] = Slot("EquipRune" + (i + 1), equip.transform);
-            inv.ActiveItemSlot = Slot("EquipItem", equip.transform);
+                inv.ActiveRunesSlots[i] = Slot("EquipRune" + (i + 1), inv.Tab[(int)MysteryInventory.ShopTabType.BONUS_RUNES].DownPanelTab.transform);
+            inv.ActiveItemSlot = Slot("EquipItem", inv.Tab[(int)MysteryInventory.ShopTabType.ITEMS].DownPanelTab.transform);
 
             inv.InventoryPrefab = Slot("BagSlot", holder, false).gameObject;
             inv.ShopPrefab = ShopLot(holder);

@@ -184,18 +184,21 @@ namespace Game.Tests
                 SetProfile(run, 0, "0,3,111", "3,3,0", "2,6", "5,4");
                 string[] screens = Screens(run.Play(OpenMapBag + "click BoostersSlot1;click BoostersSlot1;print;"
                     + "click BoostersSlot1;click BoostersSlot1;print;drag EquipBooster1 EquipBooster3;drag BoostersSlot1 EquipBooster2;"
-                    + "drag EquipBooster1 BoostersSlot2;drag BoostersSlot1 BoostersSlot2;print;click BagCloseButton"));
+                    + "drag EquipBooster1 BoostersSlot2;drag BoostersSlot1 BoostersSlot2;drag BoostersSlot1 EquipRune1;drag BoostersSlot2 EquipItem;print;"
+                    + "click BagCloseButton"));
 
                 // The double tap equips into the free slot, then shifts the full row.
                 Assert.Contains(Slot("BoostersSlot1", "VERTICAL_LIGHTNING", 4) + "[BoostersSlot2]\n", screens[1]);
                 Assert.Contains(Slot("EquipBooster1", "CLAW", 3) + Slot("EquipBooster2", "TORNADO", 3) + Slot("EquipBooster3", "GOLD_CLAW", 5), screens[1]);
                 Assert.Contains(Slot("BoostersSlot1", "GOLD_CLAW", 5) + "[BoostersSlot2]\n", screens[2]);
                 Assert.Contains(Slot("EquipBooster1", "VERTICAL_LIGHTNING", 4) + Slot("EquipBooster2", "CLAW", 3) + Slot("EquipBooster3", "TORNADO", 3), screens[2]);
-                // Drags: equip with equip, storage with equip, equip into an empty storage slot, storage with storage.
+                // Drags: equip with equip, storage with equip, equip into an empty storage slot, storage with storage;
+                // the rune and item equip rows show on their own tabs only, out of a booster's reach.
                 string moved = Slot("BoostersSlot1", "TORNADO", 3) + Slot("BoostersSlot2", "CLAW", 3) + "[BoostersSlot3]\n";
                 string equipped = "[EquipBooster1]\n" + Slot("EquipBooster2", "GOLD_CLAW", 5) + Slot("EquipBooster3", "VERTICAL_LIGHTNING", 4);
                 Assert.Contains(moved, screens[3]);
                 Assert.Contains(equipped, screens[3]);
+                Assert.DoesNotContain("[EquipRune1]", screens[3]);
                 Assert.Equal("111,2,6", Saved(run, "activeSlotsItems"));
                 Assert.Equal("0,5,4", Saved(run, "activeSlotsCounts"));
                 Assert.Equal("3,0", Saved(run, "saveSlotsItems"));
