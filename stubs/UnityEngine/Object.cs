@@ -48,10 +48,10 @@ namespace UnityEngine
 
         public override bool Equals(object other)
         {
-            Object o = other as Object;
-            if (other != null && o == null)
-                return false;
-            return this == o;
+            // An object equals itself only, destroyed or not; a destroyed one also equals null.
+            if (other == null)
+                return mDestroyed;
+            return ReferenceEquals(this, other);
         }
 
         public override int GetHashCode()

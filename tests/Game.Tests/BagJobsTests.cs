@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json;
 using System.Text.RegularExpressions;
 using Host;
@@ -399,6 +400,9 @@ namespace Game.Tests
                 Assert.Contains("RoundElement4Label: Level 4 NEW ☆☆☆\n", map);
                 Assert.Contains("RoundElement8Label: Level 8 LOCK ☆☆☆\n", map);
                 Assert.Contains("LevelTitle: Level 4\n", map);
+                // The scenes left behind are out of the frame loop's lists.
+                var objects = (List<GameObject>)typeof(FrameLoop).GetField("sObjects", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                Assert.DoesNotContain(objects, go => go == null);
             }
             finally
             {
