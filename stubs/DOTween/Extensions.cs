@@ -56,13 +56,6 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T Play<T>(this T t) where T : Tween
-        {
-            if (t != null)
-                t.mPaused = false;
-            return t;
-        }
-
         public static bool IsPlaying(this Tween t)
         {
             return t != null && t.mActive && !t.mPaused;
@@ -187,8 +180,8 @@ namespace DG.Tweening
         }
     }
 
-    // Builds the shortcut tweens; the lerps are unclamped so overshooting eases and incremental
-    // loops go past the end value.
+    // Builds the shortcut tweens; the lerps are unclamped so overshooting eases go past the end
+    // value.
     internal static class Tweens
     {
         internal static TweenerCore<T, T, TOptions> Create<T, TOptions>(UnityEngine.Object target, Func<T> getter, Action<T> setter, T endValue, Func<T, T, float, T> lerp, float duration) where TOptions : struct

@@ -12,24 +12,18 @@ namespace DG.Tweening
     // Numbered as in DOTween, so a serialized or unset (0) value means the same thing.
     public enum Ease
     {
-        Unset = 0,
         Linear = 1,
         InSine = 2,
-        OutSine = 3,
-        InQuad = 5,
         OutQuad = 6,
         InOutQuad = 7,
         InCubic = 8,
-        OutCubic = 9,
-        InBack = 26,
-        OutBack = 27
+        InBack = 26
     }
 
     public enum LoopType
     {
         Restart,
-        Yoyo,
-        Incremental
+        Yoyo
     }
 
     public interface IDOTweenInit
@@ -63,7 +57,7 @@ namespace DG.Tweening
         private double mLoopTime;
 
         // Writes the value at k, where 0 is the start value and 1 the end value (beyond for
-        // incremental loops and overshooting eases).
+        // overshooting eases).
         internal abstract void Write(float k);
 
         internal bool TargetDestroyed
@@ -98,8 +92,7 @@ namespace DG.Tweening
             float f = (float)(mLoopTime / mDuration);
             if (mLoopType == LoopType.Yoyo && mLoopIndex % 2 == 1)
                 f = 1f - f;
-            float e = EaseCurves.Evaluate(mEase, f);
-            Write(mLoopType == LoopType.Incremental ? mLoopIndex + e : e);
+            Write(EaseCurves.Evaluate(mEase, f));
         }
 
         // Writes the end value, removes the tween and fires OnComplete once.
@@ -110,8 +103,6 @@ namespace DG.Tweening
             float k = 1f;
             if (mLoops > 0 && mLoopType == LoopType.Yoyo)
                 k = mLoops % 2 == 0 ? 0f : 1f;
-            else if (mLoops > 0 && mLoopType == LoopType.Incremental)
-                k = mLoops;
             Write(k);
             mComplete = true;
             Remove();
@@ -224,24 +215,14 @@ namespace DG.Tweening
                     return t;
                 case Ease.InSine:
                     return 1f - (float)Math.Cos(t * Math.PI / 2);
-                case Ease.OutSine:
-                    return (float)Math.Sin(t * Math.PI / 2);
-                case Ease.InQuad:
-                    return t * t;
                 case Ease.InOutQuad:
                     return t < 0.5f ? 2f * t * t : -1f + (4f - 2f * t) * t;
                 case Ease.InCubic:
                     return t * t * t;
-                case Ease.OutCubic:
-                    t -= 1f;
-                    return t * t * t + 1f;
                 case Ease.InBack:
                     return t * t * ((BackOvershoot + 1f) * t - BackOvershoot);
-                case Ease.OutBack:
-                    t -= 1f;
-                    return t * t * ((BackOvershoot + 1f) * t + BackOvershoot) + 1f;
                 default:
-                    // OutQuad, DOTween's default, also for Unset.
+                    // OutQuad, DOTween's default, also for an unset (0) value.
                     return -t * (t - 2f);
             }
         }
@@ -290,8 +271,6 @@ namespace DG.Tweening.Plugins.Core.PathCore
 {
     public struct ControlPoint
     {
-        public Vector3 a;
-        public Vector3 b;
     }
 }
 

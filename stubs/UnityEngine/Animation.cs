@@ -133,7 +133,6 @@ namespace UnityEngine
         [NonSerialized] private readonly List<string> mTriggers = new List<string>();
         [NonSerialized] private readonly Dictionary<string, bool> mBools = new Dictionary<string, bool>();
         [NonSerialized] private readonly Dictionary<string, float> mFloats = new Dictionary<string, float>();
-        [NonSerialized] private readonly Dictionary<string, int> mInts = new Dictionary<string, int>();
         [NonSerialized] private string mStateName;
         [NonSerialized] private float mStateTime;
 
@@ -168,11 +167,6 @@ namespace UnityEngine
                 mTriggers.Add(name);
         }
 
-        public void ResetTrigger(string name)
-        {
-            mTriggers.Remove(name);
-        }
-
         public void SetBool(string name, bool value)
         {
             if (CanSetParameters)
@@ -189,24 +183,6 @@ namespace UnityEngine
         {
             if (CanSetParameters)
                 mFloats[name] = value;
-        }
-
-        public float GetFloat(string name)
-        {
-            float value;
-            return mFloats.TryGetValue(name, out value) ? value : 0f;
-        }
-
-        public void SetInteger(string name, int value)
-        {
-            if (CanSetParameters)
-                mInts[name] = value;
-        }
-
-        public int GetInteger(string name)
-        {
-            int value;
-            return mInts.TryGetValue(name, out value) ? value : 0;
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
@@ -229,7 +205,6 @@ namespace UnityEngine
             mTriggers.Clear();
             mBools.Clear();
             mFloats.Clear();
-            mInts.Clear();
             mStateName = null;
             mStateTime = 0f;
         }

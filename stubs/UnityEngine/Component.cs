@@ -21,19 +21,10 @@ namespace UnityEngine
             set { mGameObject.name = value; }
         }
 
-        public string tag
-        {
-            get { return mGameObject.tag; }
-            set { mGameObject.tag = value; }
-        }
-
         public bool CompareTag(string tag) { return mGameObject.CompareTag(tag); }
-        public Component GetComponent(Type type) { return mGameObject.GetComponent(type); }
         public T GetComponent<T>() { return mGameObject.GetComponent<T>(); }
-        public T[] GetComponents<T>() { return mGameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return mGameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() { return mGameObject.GetComponentsInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return mGameObject.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return mGameObject.GetComponentInParent<T>(); }
 
         internal override void DestroyNow()
@@ -107,12 +98,6 @@ namespace UnityEngine
             }
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-                routine.Stop();
-        }
-
         public void StopAllCoroutines()
         {
             foreach (Coroutine co in mCoroutines.ToArray())
@@ -163,24 +148,6 @@ namespace UnityEngine
             set { mLocalEulerAngles = value; }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return mParent == null ? mLocalEulerAngles : mParent.eulerAngles + mLocalEulerAngles; }
-            set { mLocalEulerAngles = mParent == null ? value : value - mParent.eulerAngles; }
-        }
-
-        public Quaternion localRotation
-        {
-            get { return Quaternion.Euler(mLocalEulerAngles.x, mLocalEulerAngles.y, mLocalEulerAngles.z); }
-            set { mLocalEulerAngles = value.eulerAngles; }
-        }
-
-        public Quaternion rotation
-        {
-            get { Vector3 e = eulerAngles; return Quaternion.Euler(e.x, e.y, e.z); }
-            set { eulerAngles = value.eulerAngles; }
-        }
-
         public Vector3 lossyScale
         {
             get { return mParent == null ? mLocalScale : Vector3.Scale(mParent.lossyScale, mLocalScale); }
@@ -215,21 +182,11 @@ namespace UnityEngine
             set { SetParent(value, true); }
         }
 
-        public Transform root
-        {
-            get { return mParent == null ? this : mParent.root; }
-        }
-
         public int childCount { get { return mChildren.Count; } }
 
         public Transform GetChild(int index)
         {
             return mChildren[index];
-        }
-
-        public int GetSiblingIndex()
-        {
-            return mParent == null ? 0 : mParent.mChildren.IndexOf(this);
         }
 
         public void SetSiblingIndex(int index)
@@ -239,11 +196,6 @@ namespace UnityEngine
             List<Transform> siblings = mParent.mChildren;
             siblings.Remove(this);
             siblings.Insert(Mathf.Clamp(index, 0, siblings.Count), this);
-        }
-
-        public void SetAsLastSibling()
-        {
-            SetSiblingIndex(int.MaxValue);
         }
 
         public void SetParent(Transform parent)
@@ -277,22 +229,18 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// anchoredPosition is the local x/y; rect is sizeDelta around the pivot.
+    /// anchoredPosition is the local x/y; rect is sizeDelta around the centre.
     /// </summary>
     public class RectTransform : Transform
     {
         private Vector2 mSizeDelta = new Vector2(100, 100);
-        private Vector2 mPivot = new Vector2(0.5f, 0.5f);
 
         internal override void CopyTransformFrom(Transform other)
         {
             base.CopyTransformFrom(other);
             RectTransform rt = other as RectTransform;
             if (rt != null)
-            {
                 mSizeDelta = rt.mSizeDelta;
-                mPivot = rt.mPivot;
-            }
         }
 
         public Vector2 anchoredPosition
@@ -307,15 +255,9 @@ namespace UnityEngine
             set { mSizeDelta = value; }
         }
 
-        public Vector2 pivot
-        {
-            get { return mPivot; }
-            set { mPivot = value; }
-        }
-
         public Rect rect
         {
-            get { return new Rect(-mPivot.x * mSizeDelta.x, -mPivot.y * mSizeDelta.y, mSizeDelta.x, mSizeDelta.y); }
+            get { return new Rect(-mSizeDelta.x / 2f, -mSizeDelta.y / 2f, mSizeDelta.x, mSizeDelta.y); }
         }
     }
 }

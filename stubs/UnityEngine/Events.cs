@@ -66,11 +66,6 @@ namespace UnityEngine.Events
             mCalls.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            mCalls.Remove(call);
-        }
-
         public void Invoke()
         {
             InvokePersistent();

@@ -41,8 +41,6 @@ namespace UnityEngine
 
         public Transform transform { get { return mTransform; } }
 
-        public GameObject gameObject { get { return this; } }
-
         public bool activeSelf { get { return mActiveSelf; } }
 
         public bool activeInHierarchy

@@ -22,7 +22,6 @@ namespace UnityEngine
         private static readonly List<BoxCollider2D> sColliders = new List<BoxCollider2D>();
 
         private Vector2 mSize = Vector2.one;
-        private Vector2 mOffset = Vector2.zero;
 
         public BoxCollider2D()
         {
@@ -35,25 +34,17 @@ namespace UnityEngine
             set { mSize = value; }
         }
 
-        public Vector2 offset
-        {
-            get { return mOffset; }
-            set { mOffset = value; }
-        }
-
         internal bool IsLive { get { return !mDestroyed && mGameObject != null && !mGameObject.mDestroyed && isActiveAndEnabled; } }
 
-        // World-space box: offset and size scaled by lossyScale around the position.
+        // World-space box: size scaled by lossyScale around the position.
         private void GetBounds(out Vector2 min, out Vector2 max)
         {
             Vector3 scale = transform.lossyScale;
             Vector3 pos = transform.position;
-            float cx = pos.x + mOffset.x * scale.x;
-            float cy = pos.y + mOffset.y * scale.y;
             float hx = Mathf.Abs(mSize.x * scale.x) / 2f;
             float hy = Mathf.Abs(mSize.y * scale.y) / 2f;
-            min = new Vector2(cx - hx, cy - hy);
-            max = new Vector2(cx + hx, cy + hy);
+            min = new Vector2(pos.x - hx, pos.y - hy);
+            max = new Vector2(pos.x + hx, pos.y + hy);
         }
 
         private static bool Overlap(BoxCollider2D a, BoxCollider2D b)

@@ -61,23 +61,10 @@ namespace UnityEngine
             Save();
         }
 
-        public static void DeleteAll()
-        {
-            sStore = new Store();
-            sLoadedPath = FilePath;
-            Save();
-        }
-
         public static int GetInt(string key, int defaultValue = 0)
         {
             int v;
             return Data.Ints.TryGetValue(key, out v) ? v : defaultValue;
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            float v;
-            return Data.Floats.TryGetValue(key, out v) ? v : defaultValue;
         }
 
         public static string GetString(string key, string defaultValue = "")
@@ -90,13 +77,6 @@ namespace UnityEngine
         {
             DeleteKeyQuiet(key);
             Data.Ints[key] = value;
-            Save();
-        }
-
-        public static void SetFloat(string key, float value)
-        {
-            DeleteKeyQuiet(key);
-            Data.Floats[key] = value;
             Save();
         }
 

@@ -61,17 +61,10 @@ namespace UnityEngine
     /// </summary>
     public class Renderer : Component
     {
-        private bool mEnabled = true;
         private int mSortingOrder;
         private string mSortingLayerName = "Default";
         private Material mMaterial;
         [NonSerialized] private bool mOwnsMaterial;
-
-        public bool enabled
-        {
-            get { return mEnabled; }
-            set { mEnabled = value; }
-        }
 
         public int sortingOrder
         {

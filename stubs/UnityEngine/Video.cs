@@ -7,10 +7,8 @@ namespace UnityEngine.Video
 {
     public enum VideoAudioOutputMode
     {
-        None = 0,
         AudioSource = 1,
-        Direct = 2,
-        APIOnly = 3
+        Direct = 2
     }
 
     /// <summary>
@@ -72,32 +70,14 @@ namespace UnityEngine.Video
 
         public bool isPlaying { get { return mPlaying; } }
 
-        public double time
-        {
-            get { return mTime; }
-            set { mTime = value; }
-        }
-
         public void EnableAudioTrack(ushort trackIndex, bool enabled)
         {
             mAudioTracks[trackIndex] = enabled;
         }
 
-        public bool IsAudioTrackEnabled(ushort trackIndex)
-        {
-            bool enabled;
-            return !mAudioTracks.TryGetValue(trackIndex, out enabled) || enabled;
-        }
-
         public void SetTargetAudioSource(ushort trackIndex, AudioSource source)
         {
             mTargetSources[trackIndex] = source;
-        }
-
-        public AudioSource GetTargetAudioSource(ushort trackIndex)
-        {
-            AudioSource source;
-            return mTargetSources.TryGetValue(trackIndex, out source) ? source : null;
         }
 
         public void Play()
