@@ -12,9 +12,9 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The bag and the shop, tomes, the end-of-level and settings windows and the preview scenes:
-    /// played through the host, or run in this process on the host's scenes where only a scene
-    /// would start them.
+    /// The bag and the shop, tomes and the preview scenes (map, bag, end-of-level and settings
+    /// windows): played through the host, or run in this process on the host's scenes where only a
+    /// scene would start them.
     /// </summary>
     public class BagJobsTests : EngineTestBase
     {
@@ -326,38 +326,6 @@ namespace Game.Tests
             // Every branch came up.
             Assert.Equal(new[] { "HIGHT_FOLIANT crystals,booster,force", "HIGHT_FOLIANT crystals,crystals,force", "LOW_FOLIANT booster", "LOW_FOLIANT crystals",
                 "MIDDLE_FOLIANT crystals,booster", "MIDDLE_FOLIANT crystals,crystals", "MIDDLE_FOLIANT crystals,force" }, seen.OrderBy(s => s, StringComparer.Ordinal));
-        }
-
-        [Fact]
-        public void EndWindowsShowTheGoalsAndTheirButtonsRestartExitAndGoOnAndSettingsShowTheLevel()
-        {
-            using (var run = new HostRun())
-            {
-                const string win = "key Ctrl+W;drag \"Tile [2:2]\" \"Tile [3:2]\";wait 12;";
-                SetProfile(run, 0);
-                string[] screens = Screens(run.Play("wait 1;click StartButton;wait 4;click PlayButton;wait 8;" + win + "print;"
-                    + "click WinRestartButton;wait 6;print;click BoardSettingsButton;wait 0.5;print;click SettingsCloseButton;" + win
-                    + "click WinNextButton;wait 4;print"));
-
-                // Level 1 has one goal, in the centre.
-                Assert.Matches(@"WinTitle: Level complete\nCenterDoneMark: done\nCenterCount: \d+/10\n\[WinNextButton\]\n\[WinRestartButton\]\n\[WinExitButton\]", screens[1]);
-                Assert.DoesNotContain("LeftCount", screens[1]);
-                Assert.DoesNotContain("RightCount", screens[1]);
-                Assert.DoesNotContain("WinTitle", screens[2]);
-                Assert.Contains("TurnsText: 15\n", screens[2]);
-                Assert.Contains("GoalMain1Count: 0/10\n", screens[2]);
-                Assert.Contains("SettingsLevelText: Level 1\n", screens[3]);
-                Assert.Contains("LevelTitle: Level 2\n", screens[4]);
-                Assert.DoesNotContain("Board ", screens[4]);
-
-                screens = Screens(run.Play("wait 1;click StartButton;wait 4;click PlayButton;wait 8;key Ctrl+Q;drag \"Tile [0:5]\" \"Tile [0:4]\";wait 12;print;"
-                    + "click LoseExitButton;wait 4;print"));
-                Assert.Matches(@"LoseTitle: Level failed\nLeftNotDoneMark: not done\nLeftCount: \d+/80\nCenterNotDoneMark: not done\nCenterCount: \d+/12\n\[LoseRestartButton\]", screens[1]);
-                Assert.DoesNotContain("LoseTitle", screens[2]);
-                Assert.Contains("[PlayButton]", screens[2]);
-                Assert.DoesNotContain("Board ", screens[2]);
-                Assert.Equal(string.Empty, run.Errors);
-            }
         }
 
         [Fact]

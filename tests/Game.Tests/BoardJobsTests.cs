@@ -66,16 +66,20 @@ namespace Game.Tests
             using (var run = new HostRun())
             {
                 // A swap that makes nothing goes back; the matching swap sent while it moves is
-                // refused; then the matching swap clears, refills and costs one turn.
+                // refused; then the matching swap clears, refills and costs one turn; the shown dust
+                // counts up in steps to the dust won.
                 string[] prints = Prints(run.Play(SkipTutorial + "drag \"Tile [0:0]\" \"Tile [1:0]\";" + YellowSwap + "wait 2;print;" +
-                    YellowSwap + "wait 6;print", "/Levels/001.json"));
+                    YellowSwap + "wait 0.3;print;wait 6;print", "/Levels/001.json"));
 
                 Assert.Equal(Level001, Rows(Board(prints[0])));
                 Assert.Contains("TurnsText: 15", prints[0]);
 
-                string[,] after = Board(prints[1]);
-                Assert.Contains("TurnsText: 14", prints[1]);
-                Assert.Matches(@"GoalMain1Count: [3-9]/10", prints[1]);
+                Match counting = Regex.Match(prints[1], @"DustText: (\d+)\n.*DUST: (\d+)/");
+                Assert.InRange(int.Parse(counting.Groups[1].Value), 1, int.Parse(counting.Groups[2].Value) - 1);
+                Assert.Matches(@"DustText: (\d+)\n.*DUST: \1/", prints[2]);
+                string[,] after = Board(prints[2]);
+                Assert.Contains("TurnsText: 14", prints[2]);
+                Assert.Matches(@"GoalMain1Count: [3-9]/10", prints[2]);
                 Assert.NotEqual(Level001, Rows(after));
                 Assert.DoesNotContain(Cells(after), c => c[0] == '.');
                 Assert.False(HasLine(after));
@@ -305,29 +309,44 @@ namespace Game.Tests
             const string lose = "key Ctrl+Q;" + YellowSwap + "wait 8;print;";
             using (var run = new HostRun())
             {
-                // From the map: a win shows the popup, is recorded and opens level 2; Restart
-                // plays the level again, Next goes back to the map.
+                // From the map: a win shows the popup (level 1's one goal in the centre), is
+                // recorded and opens level 2; Restart plays the level again, Next goes back to the
+                // map.
                 string[] prints = Prints(run.Play("wait 1;click StartButton;wait 2.5;mousedown;wait 2;mouseup;wait 1.5;print;click PlayButton;" + SkipTutorial +
                     win + "click WinRestartButton;wait 4;print;click TutorialSkipButton;wait 1;" + win + "click WinNextButton;wait 4;print"));
                 Assert.Contains("Level 2 locked", prints[0]);
-                Assert.Contains("WinTitle: Level complete", prints[1]);
-                Assert.Contains("CenterDoneMark: done", prints[1]);
+                Assert.Matches(@"WinTitle: Level complete\nCenterDoneMark: done\nCenterCount: \d+/10\n\[WinNextButton\]\n\[WinRestartButton\]\n\[WinExitButton\]", prints[1]);
                 Assert.Contains("TurnsText: 15", prints[2]);
+                Assert.Contains("GoalMain1Count: 0/10", prints[2]);
+                Assert.DoesNotContain("WinTitle", prints[2]);
                 Assert.Contains("WinTitle: Level complete", prints[3]);
                 Assert.Contains("[PlayButton]", prints[4]);
+                Assert.Contains("LevelTitle: Level 2", prints[4]);
                 Assert.DoesNotContain("Level 2 locked", prints[4]);
+                Assert.DoesNotContain("Board ", prints[4]);
                 Assert.Matches("\"crystalsValue\":2,.*\"levelsProgress\":\\[1,3\\]", run.SavedPrefs());
+                Assert.Equal(string.Empty, run.Errors);
             }
             using (var run = new HostRun())
             {
-                // Settings: sound and music off, restart; turns run out: the fail popup, restart;
-                // a win, exit; then from the map the settings' exit and the fail popup's exit.
-                string[] prints = Prints(run.Play(SkipTutorial + "click BoardSettingsButton;click SoundToggle;click MusicToggle;print;click SettingsRestartButton;" +
-                    "wait 4;print;" + SkipTutorial + lose + "click LoseRestartButton;wait 4;print;" + SkipTutorial + win + "click WinExitButton;wait 3;print;" +
+                // Level 2 lost: its two goals show left and centre.
+                run.SetConfig("\"TutorialEnabled\": false");
+                string lost = run.Play("wait 8;key Ctrl+Q;drag \"Tile [2:5]\" \"Tile [3:5]\";wait 8;print", "/Levels/002.json").Replace("\r", string.Empty);
+                Assert.Matches(@"LoseTitle: Level failed\nLeftNotDoneMark: not done\nLeftCount: \d+/80\nCenterNotDoneMark: not done\nCenterCount: \d+/12\n\[LoseRestartButton\]", lost);
+            }
+            using (var run = new HostRun())
+            {
+                // Settings: the level, sound off, music off and on again, restart; turns run out:
+                // the fail popup, restart; a win, exit; then from the map the settings' exit and
+                // the fail popup's exit.
+                string[] prints = Prints(run.Play(SkipTutorial + "click BoardSettingsButton;click SoundToggle;click MusicToggle;click MusicToggle;print;" +
+                    "click SettingsRestartButton;wait 4;print;" + SkipTutorial + lose + "click LoseRestartButton;wait 4;print;" + SkipTutorial + win +
+                    "click WinExitButton;wait 3;print;" +
                     "click PlayButton;" + SkipTutorial + "click BoardSettingsButton;click SettingsExitButton;wait 3;print;click PlayButton;" + SkipTutorial + lose +
                     "click LoseExitButton;wait 3;print", "/Levels/001.json"));
+                Assert.Contains("SettingsLevelText: Level 1", prints[0]);
                 Assert.Contains("SoundState: SoundOff", prints[0]);
-                Assert.Contains("MusicState: MusicOff", prints[0]);
+                Assert.Contains("MusicState: MusicOn", prints[0]);
                 Assert.Contains("TurnsText: 15", prints[1]);
                 Assert.DoesNotContain("SettingsTitle", prints[1]);
                 Assert.Contains("LoseTitle: Level failed", prints[2]);
@@ -336,6 +355,7 @@ namespace Game.Tests
                 Assert.Contains("TurnsText: 15", prints[3]);
                 Assert.Contains("WinTitle: Level complete", prints[4]);
                 Assert.Contains("LoseTitle: Level failed", prints[7]);
+                Assert.DoesNotContain("LoseTitle", prints[8]);
                 foreach (int map in new[] { 5, 6, 8 })
                 {
                     Assert.Contains("[PlayButton]", prints[map]);

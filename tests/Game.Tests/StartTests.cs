@@ -77,6 +77,8 @@ namespace Game.Tests
             {
                 string first = run.Play("wait 1;click StartButton;wait 14;print;key Ctrl+T;print;click CheatAddDust;key Ctrl+T;print");
                 string[] prints = first.Split("=== Main");
+                // The intro clip played to its end by itself: the map goes on.
+                Assert.Contains("LevelTitle: Level 1", prints[1]);
                 Assert.DoesNotContain("[CheatAddDust]", prints[1]);
                 Assert.Contains("[CheatAddDust]", prints[2]);
                 Assert.DoesNotContain("[CheatAddDust]", prints[3]);
