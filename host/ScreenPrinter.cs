@@ -11,8 +11,8 @@ namespace Host
 {
     /// <summary>
     /// The renderer's stand-in: writes what a player would see as plain text — the visible texts
-    /// and buttons (and objects that take the mouse) of the active objects (screens, popups, floating texts) and, while a level is
-    /// on, the board as a grid.
+    /// and buttons (and objects that take the mouse) of the active objects (screens, popups,
+    /// floating texts) and, while a level is on, the board as a grid.
     /// </summary>
     public static class ScreenPrinter
     {
