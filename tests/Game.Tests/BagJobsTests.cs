@@ -11,9 +11,9 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The bag and the shop, tomes, the end-of-level and settings windows and the preview scenes:
-    /// played through the host, or run in this process on the host's scenes where only a scene
-    /// would start them.
+    /// The bag and the shop, tomes and the preview scenes (map, bag, end-of-level and settings
+    /// windows): played through the host, or run in this process on the host's scenes where only a
+    /// scene would start them.
     /// </summary>
     public class BagJobsTests : EngineTestBase
     {
@@ -189,18 +189,21 @@ namespace Game.Tests
                 SetProfile(run, 0, "0,3,111", "3,3,0", "2,6", "5,4");
                 string[] screens = Screens(run.Play(OpenMapBag + "click BoostersSlot1;click BoostersSlot1;print;"
                     + "click BoostersSlot1;click BoostersSlot1;print;drag EquipBooster1 EquipBooster3;drag BoostersSlot1 EquipBooster2;"
-                    + "drag EquipBooster1 BoostersSlot2;drag BoostersSlot1 BoostersSlot2;print;click BagCloseButton"));
+                    + "drag EquipBooster1 BoostersSlot2;drag BoostersSlot1 BoostersSlot2;drag BoostersSlot1 EquipRune1;drag BoostersSlot2 EquipItem;print;"
+                    + "click BagCloseButton"));
 
                 // The double tap equips into the free slot, then shifts the full row.
                 Assert.Contains(Slot("BoostersSlot1", "VERTICAL_LIGHTNING", 4) + "[BoostersSlot2]\n", screens[1]);
                 Assert.Contains(Slot("EquipBooster1", "CLAW", 3) + Slot("EquipBooster2", "TORNADO", 3) + Slot("EquipBooster3", "GOLD_CLAW", 5), screens[1]);
                 Assert.Contains(Slot("BoostersSlot1", "GOLD_CLAW", 5) + "[BoostersSlot2]\n", screens[2]);
                 Assert.Contains(Slot("EquipBooster1", "VERTICAL_LIGHTNING", 4) + Slot("EquipBooster2", "CLAW", 3) + Slot("EquipBooster3", "TORNADO", 3), screens[2]);
-                // Drags: equip with equip, storage with equip, equip into an empty storage slot, storage with storage.
+                // Drags: equip with equip, storage with equip, equip into an empty storage slot, storage with storage;
+                // the rune and item equip rows show on their own tabs only, out of a booster's reach.
                 string moved = Slot("BoostersSlot1", "TORNADO", 3) + Slot("BoostersSlot2", "CLAW", 3) + "[BoostersSlot3]\n";
                 string equipped = "[EquipBooster1]\n" + Slot("EquipBooster2", "GOLD_CLAW", 5) + Slot("EquipBooster3", "VERTICAL_LIGHTNING", 4);
                 Assert.Contains(moved, screens[3]);
                 Assert.Contains(equipped, screens[3]);
+                Assert.DoesNotContain("[EquipRune1]", screens[3]);
                 Assert.Equal("111,2,6", Saved(run, "activeSlotsItems"));
                 Assert.Equal("0,5,4", Saved(run, "activeSlotsCounts"));
                 Assert.Equal("3,0", Saved(run, "saveSlotsItems"));
@@ -327,38 +330,6 @@ namespace Game.Tests
             // Every branch came up.
             Assert.Equal(new[] { "HIGHT_FOLIANT crystals,booster,force", "HIGHT_FOLIANT crystals,crystals,force", "LOW_FOLIANT booster", "LOW_FOLIANT crystals",
                 "MIDDLE_FOLIANT crystals,booster", "MIDDLE_FOLIANT crystals,crystals", "MIDDLE_FOLIANT crystals,force" }, seen.OrderBy(s => s, StringComparer.Ordinal));
-        }
-
-        [Fact]
-        public void EndWindowsShowTheGoalsAndTheirButtonsRestartExitAndGoOnAndSettingsShowTheLevel()
-        {
-            using (var run = new HostRun())
-            {
-                const string win = "key Ctrl+W;drag \"Tile [2:2]\" \"Tile [3:2]\";wait 12;";
-                SetProfile(run, 0);
-                string[] screens = Screens(run.Play("wait 1;click StartButton;wait 4;click PlayButton;wait 8;" + win + "print;"
-                    + "click WinRestartButton;wait 6;print;click BoardSettingsButton;wait 0.5;print;click SettingsCloseButton;" + win
-                    + "click WinNextButton;wait 4;print"));
-
-                // Level 1 has one goal, in the centre.
-                Assert.Matches(@"WinTitle: Level complete\nCenterDoneMark: done\nCenterCount: \d+/10\n\[WinNextButton\]\n\[WinRestartButton\]\n\[WinExitButton\]", screens[1]);
-                Assert.DoesNotContain("LeftCount", screens[1]);
-                Assert.DoesNotContain("RightCount", screens[1]);
-                Assert.DoesNotContain("WinTitle", screens[2]);
-                Assert.Contains("TurnsText: 15\n", screens[2]);
-                Assert.Contains("GoalMain1Count: 0/10\n", screens[2]);
-                Assert.Contains("SettingsLevelText: Level 1\n", screens[3]);
-                Assert.Contains("LevelTitle: Level 2\n", screens[4]);
-                Assert.DoesNotContain("Board ", screens[4]);
-
-                screens = Screens(run.Play("wait 1;click StartButton;wait 4;click PlayButton;wait 8;key Ctrl+Q;drag \"Tile [0:5]\" \"Tile [0:4]\";wait 12;print;"
-                    + "click LoseExitButton;wait 4;print"));
-                Assert.Matches(@"LoseTitle: Level failed\nLeftNotDoneMark: not done\nLeftCount: \d+/80\nCenterNotDoneMark: not done\nCenterCount: \d+/12\n\[LoseRestartButton\]", screens[1]);
-                Assert.DoesNotContain("LoseTitle", screens[2]);
-                Assert.Contains("[PlayButton]", screens[2]);
-                Assert.DoesNotContain("Board ", screens[2]);
-                Assert.Equal(string.Empty, run.Errors);
-            }
         }
 
         [Fact]

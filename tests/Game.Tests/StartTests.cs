@@ -17,6 +17,7 @@ namespace Game.Tests
                 string screen = run.Play("wait 1;print;click StartButton;wait 0.6;print;wait 0.03;print;wait 0.03;print;wait 0.03;print;wait 0.03;print;wait 1");
 
                 Assert.Contains("=== TitleScreen", screen);
+                Assert.Contains("[StartButton]", screen);
                 Assert.Contains("BuildInfoText: 0048", screen);
                 // Russian loading phrase climbing to 100%, then the main scene.
                 Assert.Matches(@"LoadingText: (Зажигаем фонари|Будим светлячков|Открываем старую книгу)\.\.\. 33%", screen);
@@ -61,6 +62,11 @@ namespace Game.Tests
                 string log = File.ReadAllText(Path.Combine(run.PersistentDir, "output.log"));
                 Assert.Contains("COMMAND LINE ARG: /Levels/missing.json", log);
                 Assert.Contains("ArgumentNullException", log);
+
+                // A malformed map.json: the host starts, the game's own parse shows the error.
+                string map = Path.Combine(run.DataDir, "map.json");
+                File.WriteAllText(map, File.ReadAllText(map).Replace("\"fileName\": \"001\"", "\"fileName\": 2"));
+                Assert.Contains("ErrorText: InvalidCastException", run.Play("wait 1;click StartButton;wait 4;print"));
             }
         }
 
@@ -71,6 +77,8 @@ namespace Game.Tests
             {
                 string first = run.Play("wait 1;click StartButton;wait 14;print;key Ctrl+T;print;click CheatAddDust;key Ctrl+T;print");
                 string[] prints = first.Split("=== Main");
+                // The intro clip played to its end by itself: the map goes on.
+                Assert.Contains("LevelTitle: Level 1", prints[1]);
                 Assert.DoesNotContain("[CheatAddDust]", prints[1]);
                 Assert.Contains("[CheatAddDust]", prints[2]);
                 Assert.DoesNotContain("[CheatAddDust]", prints[3]);
