@@ -61,12 +61,13 @@ namespace Host
         }
 
         /// <summary>
-        /// An enabled collider whose behaviours answer OnMouse… messages.
+        /// An enabled collider whose behaviours answer OnMouse… messages; board tiles show in the
+        /// board's grid instead.
         /// </summary>
         private static bool TakesMouse(GameObject go)
         {
             Collider2D collider = go.GetComponent<Collider2D>();
-            if (collider == null || !collider.enabled)
+            if (collider == null || !collider.enabled || go.GetComponent<BoardTile>() != null)
                 return false;
             foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
             {
