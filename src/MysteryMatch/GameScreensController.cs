@@ -471,10 +471,11 @@ namespace MysteryMatch
 
         private void OnApplicationQuit()
         {
-            // The bag's slots go into the profile too, as when the bag closes; that also saves it.
+            // The bag's slots go into the profile too, as when the bag closes; that saves it.
             if (GameBoardScreen != null && CurrentProfile != null)
             {
                 GameBoardScreen.RefreshBoosterSlots();
+                return;
             }
             SavePlayerProfile();
         }
