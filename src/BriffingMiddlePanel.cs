@@ -137,6 +137,12 @@ public class BriffingMiddlePanel : MonoBehaviour
 			Stars[1].MyRectT.localPosition = new Vector3(Stars[2].MyRectT.localPosition.x, STAR_PANEL_THREE_POS_Y, Stars[2].MyRectT.localPosition.z);
 			Stars[2].MyRectT.localPosition = oldPos;
 		}
+		else
+		{
+			// Panels swapped for an earlier level go back to their places.
+			Stars[1].MyRectT.localPosition = new Vector3(Stars[1].MyRectT.localPosition.x, STAR_PANEL_TWO_POS_Y, Stars[1].MyRectT.localPosition.z);
+			Stars[2].MyRectT.localPosition = new Vector3(Stars[2].MyRectT.localPosition.x, STAR_PANEL_THREE_POS_Y, Stars[2].MyRectT.localPosition.z);
+		}
 	}
 
 	public void DiactivateStar(int numberStar)

@@ -89,9 +89,9 @@ public class GirlMovement : MonoBehaviour
 		switch (moveType) 
 		{
 		case GirlMoveType.MOVE_BY_TIME:
-			// Time mode spreads Duration per waypoint, e.g. 4 points with Duration 5 give 20
-			// seconds in t.
-			t = (Time.time - startTime) / (Duration * waypoints.Length);
+			// Time mode gives each stretch to the next waypoint Duration seconds: t is this frame's
+			// share of the stretch's length.
+			t = Time.deltaTime * Vector3.Distance(start, end) / Duration;
 			MoveLogic ();
 			break;
 		case GirlMoveType.MOVE_BY_SPEED:
@@ -131,8 +131,8 @@ public class GirlMovement : MonoBehaviour
 
 	private void MoveLogic()
 	{
-		//Girl is on waypoints
-		if (Vector3.Distance (girlTrans.position, end) < MIN_DISTANCE) 
+		//Girl is on waypoints (a new path has no target yet)
+		if (isNewVector && Vector3.Distance (girlTrans.position, end) < MIN_DISTANCE) 
 		{
 			// move to next
 			currentMasNumb ++;
@@ -159,8 +159,8 @@ public class GirlMovement : MonoBehaviour
 				return;
 			}
 		}
-		//if we start with ZERO number and ZERO this Vector
-		if(currentMasNumb == ZERO && ZeroNumbDistanceIsZero())
+		//if we start with ZERO number and ZERO this Vector, and it is not the only one
+		if(currentMasNumb == ZERO && waypoints.Length > 1 && ZeroNumbDistanceIsZero())
 		{
 			currentMasNumb ++;
 		}

@@ -22,8 +22,8 @@ public class LevelUI : MonoBehaviour
     public Color OnTargetTextLevelColor;
     public Color LockTextLevelColor;
     private MysteryMapPanel mysteryMap;
-    private float unhideBlockHeight;
-    private float unhideBlockY;
+    private float[] unhideBlockHeight = new float[4];
+    private float[] unhideBlockY = new float[4];
     [Space(10)]
     [Header("Настройки")]
     public float PanelHideDuration = 1.5f;
@@ -37,7 +37,7 @@ public class LevelUI : MonoBehaviour
     private bool isLevelPanelHide = true;
     /// <summary>
     /// One flag per block, so HideUnhideBlock will throw for a block index of 4 or more, even when
-    /// Blocks is longer.
+    /// Blocks is longer. The unfolded sizes are kept per block the same way.
     /// </summary>
     private bool[] isHideInProcess = new bool[4];
     /// <summary>
@@ -62,9 +62,10 @@ public class LevelUI : MonoBehaviour
 
     public void HideUnhideLevelPanel()
     {
-        // The flag flips first, so the branch below checks the new state. Repeated presses start a
-        // new tween from wherever the panel currently is.
+        // The flag flips first, so the branch below checks the new state. Repeated presses stop the
+        // running tween and start a new one from wherever the panel currently is.
         isLevelPanelHide = !isLevelPanelHide;
+        MainPanel.DOKill();
         Tween tween;
         if (!isLevelPanelHide)
         {
@@ -83,6 +84,7 @@ public class LevelUI : MonoBehaviour
     public void HideLevelPanel()
     {
         isLevelPanelHide = false;
+        MainPanel.DOKill();
         Tween tween;
         tween = MainPanel.DOAnchorPosX(BUTTON_HIDE_OFFSET, PanelHideDuration);
         tween.SetEase(BehaviourUI);
@@ -92,6 +94,7 @@ public class LevelUI : MonoBehaviour
     public void UnhideLevelPanel()
     {
         isLevelPanelHide = true;
+        MainPanel.DOKill();
         Tween tween;
         tween = MainPanel.DOAnchorPosX(BUTTON_HIDE_OFFSET_NEGATIVE, PanelUnhideDuration);
         tween.SetEase(BehaviourUI);
@@ -125,11 +128,10 @@ public class LevelUI : MonoBehaviour
             isHideInProcess[blockNo] = true;
             Blocks[blockNo].Block.BlockAnim.SetTrigger("IsDownActive");
             Blocks[blockNo].IsHide = false;
-            // This restores the size that ActivateLevelBInBlock last measured. The value is shared
-            // by all blocks, so it belongs to whichever block was filled last.
-            Tween tween = blockRect.DOSizeDelta(new Vector2(blockRect.sizeDelta.x, unhideBlockHeight), BlockHideDuration);
+            // This restores the size that ActivateLevelBInBlock last measured for this block.
+            Tween tween = blockRect.DOSizeDelta(new Vector2(blockRect.sizeDelta.x, unhideBlockHeight[blockNo]), BlockHideDuration);
             tween.OnComplete(() => { OnBlockUnhide(blockNo); });
-            blockRect.DOAnchorPosY(unhideBlockY, BlockHideDuration);
+            blockRect.DOAnchorPosY(unhideBlockY[blockNo], BlockHideDuration);
         }
     }
 
@@ -209,8 +211,8 @@ public class LevelUI : MonoBehaviour
         Blocks[blockNo].Resize.ResizeVertical();
 
         //Узнаем высоту блока
-        unhideBlockHeight = GetBlockHeightY(blockNo);
-        unhideBlockY = - GetBlockHeightY(blockNo);
+        unhideBlockHeight[blockNo] = GetBlockHeightY(blockNo);
+        unhideBlockY[blockNo] = - GetBlockHeightY(blockNo) / 2;
     }
 
     public void DiactivateAllBlocks() //Выключить все блоки
@@ -257,8 +259,7 @@ public class LevelUI : MonoBehaviour
 
     public void SetNeedStarsToBlock(int AvatarStars, int NeedToBlockStars, int blockNo)
     {
-        // The "###" format prints nothing for 0, so zero stars show as "/12" rather than "0/12".
-        Blocks[blockNo].Block.NeedStarsT.text = AvatarStars.ToString("###") + "/" + NeedToBlockStars.ToString("###");
+        Blocks[blockNo].Block.NeedStarsT.text = AvatarStars.ToString() + "/" + NeedToBlockStars.ToString();
     }
 
     public void SetDescImageToBlock(Sprite DescImage, int blockNo)
@@ -345,9 +346,8 @@ public class LevelUI : MonoBehaviour
                         }
                     }
                 }
-                // This is set after the first non-null location, so only blocks reached while
-                // scanning that location get their stars refreshed.
-                IsStarsSet = true;
+                // Set once the current location has been scanned, so its blocks get their stars.
+                IsStarsSet |= mysteryMap.CurrentLocationId == locationNumb;
             }
         }
     }
@@ -401,19 +401,21 @@ public class LevelUI : MonoBehaviour
     }
 
     /// <summary>
-    /// Adds padding.top and spacing for every active child, not just once each, and ignores
-    /// padding.bottom. The result is the value the block tween aims for.
+    /// The padding once and the spacing between the active children, as the layout group lays them
+    /// out. The result is the value the block tween aims for.
     /// </summary>
     private float GetBlockHeightY(int blockNo)
     {
-        float height = 0;
         VerticalLayoutGroup layoutGroup = Blocks[blockNo].MyGO.GetComponent<VerticalLayoutGroup>();
+        float height = layoutGroup.padding.top + layoutGroup.padding.bottom;
+        bool isFirstShown = true;
         for(int i = 0; i < Blocks[blockNo].MyGO.transform.childCount; i++)
         {
             if (Blocks[blockNo].MyGO.transform.GetChild(i).gameObject.activeSelf)
             {
-                height += layoutGroup.padding.top;
-                height += layoutGroup.spacing;
+                if (!isFirstShown)
+                    height += layoutGroup.spacing;
+                isFirstShown = false;
                 height += Blocks[blockNo].MyGO.transform.GetChild(i).GetComponent<RectTransform>().rect.height;
             }
         }

@@ -201,7 +201,7 @@ public class MapLocationInfo : MonoBehaviour
             case LocationMode.NOT_SELECTED:
                 // NOT_SELECTED visuals are only faded when the location returns to NOT_SELECTED
                 // afterwards, because the call further down fades them straight back in.
-                if (!isAllDiactive)
+                if (!isAllDiactive && !IsNotSelectedStayActive)
                 {
                     DiactivateImageInNotSelected(State_1_Images_NotSelected, State_2_Images_NotSelected, State_3_Images_NotSelected, State_4_Images_NotSelected);
                     DiactivateAnimsInState(State_1_Anim_NotSelected, State_2_Anim_NotSelected, State_3_Anim_NotSelected, State_4_Anim_NotSelected);

@@ -366,7 +366,7 @@ public class MysteryMapPanel : MonoBehaviour {
 		MapScroll.verticalScrollbar.value = (Single)Math.Round(MapScroll.verticalScrollbar.value, 2);
 
 		if (!Mathf.Approximately(MapScroll.horizontalScrollbar.value, MapLocations[newLocationIndex].HorScrollBarValue)
-		    && !Mathf.Approximately(MapScroll.verticalScrollbar.value, MapLocations[newLocationIndex].VerScrollBarValue)) {
+		    || !Mathf.Approximately(MapScroll.verticalScrollbar.value, MapLocations[newLocationIndex].VerScrollBarValue)) {
 			lastSelectedLocId = newLocationIndex;
 			MapLocations[newLocationIndex].IsLocationSelected = true;
 			mapScrollTweenHor = MapScroll.DOHorizontalNormalizedPos(MapLocations[newLocationIndex].HorScrollBarValue, ScrollAnimTime);
@@ -393,8 +393,8 @@ public class MysteryMapPanel : MonoBehaviour {
 		MapScroll.enabled = false;
 		Int32 diff = 0;
 
-		// Re-selecting the current location while idle treats LastGoingPoint as the start.
-		if (locationId == CurrentLocationId && isMoveNotComplete == false) {
+		// Re-selecting the current location while idle treats LastGoingPoint, once set, as the start.
+		if (locationId == CurrentLocationId && isMoveNotComplete == false && LastGoingPoint != 0) {
 			CurrentLocationId = LastGoingPoint;
 		}
 
@@ -422,7 +422,7 @@ public class MysteryMapPanel : MonoBehaviour {
 		Int32 currInd = locationId - 1;
 		Int32 myInd = CurrentLocationId - 1;
 
-		// A zero difference builds no path.
+		// A zero difference builds no path: the move ends where it is.
 		if (diff > 0 || diff < 0) {
 			if (diff > 0) {
 				// Forward: every child of each location from the current one up to, not including,
@@ -472,7 +472,9 @@ public class MysteryMapPanel : MonoBehaviour {
 			// The target becomes current when the walk starts.
 			CurrentLocationId = locationId;
 			StartCoroutine(LoadLevelStatusCoroutine());
-        }
+        } else {
+			MoveComplete();
+		}
 	}
 
 	private IEnumerator LoadLevelStatusCoroutine() {

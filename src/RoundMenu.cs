@@ -113,6 +113,7 @@ public class RoundMenu : MonoBehaviour
             else
             {
                 RoundGO.SetActive(true);
+                BlockMap();
                 StartAnimToOpenRoundMenu();
             }
         }
@@ -207,6 +208,7 @@ public class RoundMenu : MonoBehaviour
                                 }
                                 break;
                             case LevelStateType.NEW:                                
+                                SetElementActive(levelCounter, true);
 								if (Elements[levelCounter].ElementB != null)
                                 {
 									Elements[levelCounter].ElementB.onClick.RemoveAllListeners();
@@ -367,6 +369,15 @@ public class RoundMenu : MonoBehaviour
         float time = 0.3f;
 		InFightW.OnWindowClose();
         KillAllTweens();
+        // An open still under way stops, so it adds no elements after the fade.
+        if (elementsCoroutine != null)
+        {
+            StopCoroutine(elementsCoroutine);
+        }
+        if (backgroundsCoroutine != null)
+        {
+            StopCoroutine(backgroundsCoroutine);
+        }
         roundSTween = RoundS.DOColor(unvisibleColor, time);
         roundSTween.SetEase(DG.Tweening.Ease.Linear);
         for (int i = 0; i < BackGroundsS.Length; i++)
@@ -592,6 +603,7 @@ public class RoundMenu : MonoBehaviour
 		}
 		else
 		{
+			SetCacheElement(numberInMass);
 			SetElementEffect(numberInMass);
 		}
 		// Shrinks the previously selected element and hides its overlay, then records this one as

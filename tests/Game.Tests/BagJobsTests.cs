@@ -363,7 +363,8 @@ namespace Game.Tests
                     Assert.Contains(Lot(item, string.Empty, 1, 10), bag[1]);
                 Assert.Contains(Slot("EquipBooster1", "CLAW", 1), bag[2]);
 
-                string[] maps = Screens(Preview("OuterScript", "wait 1;print;click Location3;wait 6;print"));
+                // The avatar's own location first: no walk, and the map still takes the next one.
+                string[] maps = Screens(Preview("OuterScript", "wait 1;print;click Location1;wait 1;click Location3;wait 6;print"));
                 string map = maps[1];
                 for (int id = 1; id <= 10; id++)
                     Assert.Contains("Location" + id + "Label: Location " + id + " STATE_01\n", map);

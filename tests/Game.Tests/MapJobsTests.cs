@@ -152,7 +152,7 @@ namespace Game.Tests
         {
             using (HostRun run = Seeded("1,3,2,3,3,3,4,3,5,3,6,3"))
             {
-                string screen = run.Play(Start + "click Location5;click Location4;wait 0.3;print;click Location3;wait 0.6;print;wait 1.6;print;wait 3;print");
+                string screen = run.Play(Start + "click Location5;click Location4;wait 0.3;print;click Location3;wait 0.85;print;wait 1.6;print;wait 3;print");
                 string[] prints = screen.Split("=== Main");
 
                 Assert.Contains("FloatingText(Clone): This place is not open yet: 21 Stars needed", prints[1]);
@@ -172,7 +172,13 @@ namespace Game.Tests
 
                 // Up from location 5 to 6 the avatar walks away from the viewer.
                 using (HostRun up = Seeded("1,2,2,2,3,2,4,2,5,2,6,2,7,2,8,2,9,2,10,2,11,2,12,2,13,2", 5))
-                    Assert.Contains("AvatarLabel: girl Back_walk", up.Play(Start + "click Location6;wait 0.6;print"));
+                {
+                    string[] upPrints = up.Play(Start + "click Location6;wait 0.6;print;wait 1.5;click Location5;wait 1;print").Split("=== Main");
+                    Assert.Contains("AvatarLabel: girl Back_walk", upPrints[1]);
+                    // Back while the ring still opens: the opening stops, no popup shows on the way.
+                    Assert.Contains("AvatarLabel: girl Front_walk on the way", upPrints[2]);
+                    Assert.DoesNotContain("LevelTitle", upPrints[2]);
+                }
             }
         }
 
@@ -238,21 +244,25 @@ namespace Game.Tests
             {
                 run.SetConfig();
                 EasyLevel(run, "005");
-                string[] prints = run.Play(Start + "print;click LevelListButton;wait 1.5;click Block1Header;wait 0.5;print;wait 1;print;"
+                // Level 6 lies in the second block, which is filled last.
+                string map = Path.Combine(run.DataDir, "map.json");
+                File.WriteAllText(map, File.ReadAllText(map).Replace("{\"levelId\": 6, \"fileName\": \"006\", \"blockNo\": 0}", "{\"levelId\": 6, \"fileName\": \"006\", \"blockNo\": 1}"));
+                string[] prints = run.Play(Start + "click RoundMenuButton;wait 2;print;click LevelListButton;wait 1.5;click Block1Header;wait 0.5;print;wait 1;print;"
                     + "click Block1Header;wait 1.5;print;click Block1Level2;wait 0.5;print;click BriffingCloseButton;click Block1Level1;wait 0.5;print;"
                     + "click BriffingCloseButton;click Block1Level2;click BriffingPlayButton;wait 3;click TutorialSkipButton;wait 1;" + WinEasyLevel
-                    + "print").Split("=== Main");
+                    + "print;click RoundMenuButton;wait 2;print").Split("=== Main");
 
                 Assert.DoesNotContain("[Block1Header]", prints[1]);
                 Assert.Contains("Block1Label: Block 1: folding", prints[2]);
                 Assert.Contains("Block1Label: Block 1: folded", prints[3]);
                 Assert.DoesNotContain("[Block1Level1]", prints[3]);
                 // The map panel filled the list with the location's levels when the avatar arrived.
+                // The first block unfolds to its own height, not to the second block's.
                 Assert.Contains("Block1Label: Block 1: open", prints[4]);
                 Assert.Contains("Block1Level1Number: 4", prints[4]);
                 Assert.Contains("Block1Level1Label: open ★★☆", prints[4]);
                 Assert.Contains("Block1Level2Label: new ☆☆☆", prints[4]);
-                Assert.Contains("Block1Level3Label: locked ☆☆☆", prints[4]);
+                Assert.Contains("Block2Level3Label: locked ☆☆☆", prints[4]);
                 // Level 5 has only a score limit: no goal panel shows.
                 Assert.Contains("BriffingLevelTitle: Level 5", prints[5]);
                 Assert.DoesNotContain("BriffingGoal", prints[5]);
@@ -263,7 +273,9 @@ namespace Game.Tests
                 Assert.Contains("BriffingDiary: Fireflies sit on the runes", prints[6]);
                 // The won level shows in the list without sliding the panel again.
                 Assert.Contains("Block1Level2Label: open ★★★", prints[7]);
-                Assert.Contains("Block1Level3Label: new ☆☆☆", prints[7]);
+                Assert.Contains("Block2Level3Label: new ☆☆☆", prints[7]);
+                // The ring was closed when level 6 became new: it shows unlocked when opened again.
+                Assert.Contains("RoundElement3Label: Level 6 highlighted ☆☆☆", prints[8]);
             }
         }
     }
