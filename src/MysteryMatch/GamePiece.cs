@@ -423,6 +423,7 @@ namespace MysteryMatch
             mMatchValue = newType;
 
             CommonUtils.ReleaseAllChildren(SpriteParent);
+            mSelectedStateInstance = null;
 
             // PieceTypePrefabs is indexed by the enum value, so it needs an entry for every value
             // used, up to 14.
@@ -1053,6 +1054,11 @@ namespace MysteryMatch
         {
             if (!IsBonusPiece())
                 return;
+
+            // The activation effect is taken off SpriteParent first, so it is not released with
+            // the other children.
+            if (mBonusActivatedInstance != null)
+                mBonusActivatedInstance.transform.SetParent(null);
 
             CommonUtils.ReleaseAllChildren(SpriteParent);
 
