@@ -1650,13 +1650,13 @@ namespace MysteryMatch
                 yield break;
             }
 
-            DisablePlayerInput();
             GamePiece clickedPiece = clickedTile.CurPiece;
             GamePiece targetPiece = targetTile.CurPiece;
             if (targetPiece == null || clickedPiece == null)
             {
                 yield break;
             }
+            DisablePlayerInput();
 
             clickedPiece.Move(targetTile, SwapTime, true);
             targetPiece.Move(clickedTile, SwapTime, true);
@@ -2073,7 +2073,7 @@ namespace MysteryMatch
             for (int index = 0; index < missingCount; index++)
             {
                 GamePiece piece = GetRandomGamePiece(excludeBonusPieces, excludeMarkedPieces, excludeBlockedTiles);
-                if (result.Contains(piece))
+                if (piece == null || result.Contains(piece))
                 {
                     continue;
                 }
