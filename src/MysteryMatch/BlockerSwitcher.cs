@@ -71,9 +71,8 @@ namespace MysteryMatch {
                 }
             }
             else if (blockerType == BlockerTileType.BlockerTwo) {
-                // Going to two layers always plays the appear effect of the two-layer visual. Any
-                // idle visual already present stays in place, because only mIdleStateObj is
-                // overwritten when the routine ends.
+                // Going to two layers always plays the appear effect of the two-layer visual. An
+                // idle visual already present is released when the routine ends.
                 mGP.StartCoroutine(AppearingRoutine(mSpriteParent, mBlockerTwoDesc));
             }
 
@@ -101,7 +100,7 @@ namespace MysteryMatch {
 
         /// <summary>
         /// The idle visual is created only after the appear animation has finished and its object
-        /// has been returned to the pool.
+        /// has been returned to the pool; it replaces the idle visual shown until then.
         /// </summary>
         protected IEnumerator AppearingRoutine(GameObject spriteParent, BlockerDesc blockerDesc) {
             GameObject appearObj = CommonUtils.CreateAndAddChildObject(spriteParent, blockerDesc.AppearPrefab);
@@ -109,6 +108,7 @@ namespace MysteryMatch {
             yield return new WaitForSeconds(appearAnimTime);
             ResourceManager.Instance.ReleaseObject(appearObj);
 
+            ResourceManager.Instance.ReleaseObject(mIdleStateObj);
             mIdleStateObj = CommonUtils.CreateAndAddChildObject(spriteParent, blockerDesc.IdleStatePrefab);
         }
 
@@ -118,8 +118,11 @@ namespace MysteryMatch {
         /// ends with no resting blocker visual.
         /// </summary>
         protected IEnumerator DisappearingRoutine(GameObject spriteParent, BlockerDesc blockerDesc) {
-            if (mIdleStateObj != null) {
-                    mIdleStateObj.SetActive(false);
+            // The routine takes the idle visual over, so a later change cannot reach it again.
+            GameObject idleObj = mIdleStateObj;
+            mIdleStateObj = null;
+            if (idleObj != null) {
+                    idleObj.SetActive(false);
             }
 
             GameObject gemDisappearObj = null;
@@ -140,8 +143,8 @@ namespace MysteryMatch {
                 yield return new WaitForSeconds(disappearAnimTime);
             }
 
-            if (mIdleStateObj != null) {
-                ResourceManager.Instance.ReleaseObject(mIdleStateObj);
+            if (idleObj != null) {
+                ResourceManager.Instance.ReleaseObject(idleObj);
             }
 
             if (disappearObj != null) {
@@ -160,8 +163,10 @@ namespace MysteryMatch {
         /// the wait, so the tile shows no resting layer while the animation plays.
         /// </summary>
         protected IEnumerator SecondToFirstRoutine(GameObject spriteParent, BlockerDesc firstDesc, BlockerDesc secondDesc) {
-            if (mIdleStateObj != null) {
-                    mIdleStateObj.SetActive(false);
+            GameObject idleObj = mIdleStateObj;
+            mIdleStateObj = null;
+            if (idleObj != null) {
+                    idleObj.SetActive(false);
             }
 
             GameObject gemDisappearObj = null;
@@ -180,8 +185,8 @@ namespace MysteryMatch {
                 yield return new WaitForSeconds(disappearAnimTime);
             }
 
-            if (mIdleStateObj != null) {
-                ResourceManager.Instance.ReleaseObject(mIdleStateObj);
+            if (idleObj != null) {
+                ResourceManager.Instance.ReleaseObject(idleObj);
             }
 
             if (disappearObj != null) {
@@ -196,11 +201,12 @@ namespace MysteryMatch {
         }
 
         /// <summary>
-        /// Resets the logical state only. The idle visual and any routines that are running are
-        /// left as they are.
+        /// Resets the state when the piece has released its children: the idle visual is dropped
+        /// (it went back to the pool with them). Routines that are running are left as they are.
         /// </summary>
         public void ResetState() {
             mBlockerType = BlockerTileType.BlockerNone;
+            mIdleStateObj = null;
         }
     }
 } //end of namespace
