@@ -34,9 +34,8 @@ public class MysteryLoseWindow : WinLoseWindow {
         ChangeRune(_descSpriteRune);
         _descSpriteRune.transform.position = Panels[panelType].RuneI.transform.position;
 
-        // The rune is full colour only when the count equals the need exactly; above the need it
-        // keeps the transparent colour.
-        if(Panels[panelType].CurrentCount == Panels[panelType].NeedCount) {
+        // The rune is full colour once the goal is met or exceeded.
+        if(Panels[panelType].CurrentCount >= Panels[panelType].NeedCount) {
             ChangeColorInRunes(panelType, NormalColorToSpr);
         }
         else {

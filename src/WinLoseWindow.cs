@@ -136,8 +136,8 @@ public class WinLoseWindow : MonoBehaviour {
         // Native size divided by 2.9, e.g. 290x145 becomes 100x50.
         Panels[panelType].RuneI.rectTransform.sizeDelta = new Vector2(Panels[panelType].RuneI.rectTransform.sizeDelta.x / 2.9f, Panels[panelType].RuneI.rectTransform.sizeDelta.y / 2.9f);
 
-        // Full colour only on an exact match; counts above the need keep the transparent colour.
-        if (Panels[panelType].CurrentCount == Panels[panelType].NeedCount) {
+        // Full colour once the goal is met or exceeded.
+        if (Panels[panelType].CurrentCount >= Panels[panelType].NeedCount) {
             ChangeColorInRunes(panelType, NormalColorToSpr);
         }
         else {
