@@ -139,10 +139,10 @@ namespace MysteryMatch
 
 		public void PunchMedallion(float punchStrength)
 		{
-			// The running punch is paused before starting another, so punches do not stack
+			// The running punch is finished before starting another, so punches do not stack
 			// offsets.
 			if(mCurrentTween != null)
-				mCurrentTween.Pause ();
+				mCurrentTween.Kill (true);
 
 			mCurrentTween = gameObject.transform.DOPunchPosition(new Vector3(punchStrength, punchStrength, punchStrength), 0.5f);
 		}
