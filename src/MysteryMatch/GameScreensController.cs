@@ -366,7 +366,7 @@ namespace MysteryMatch
                 OnDebugButtonClick();
             }
 
-            if (Input.GetKeyDown(KeyCode.M) && ctrlIsDown)
+            if (Input.GetKeyDown(KeyCode.M) && ctrlIsDown && MapScreenRef != null)
             {
                 MapScreenRef.OnCheatChargeMedallion();
             }

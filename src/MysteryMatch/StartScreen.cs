@@ -45,7 +45,7 @@ public class StartScreen : BasicGameScreen
 			go.transform.localScale = new Vector3(52, 52, 52) ;
 
 		// NOTE: 17.10.2018 -- игровой контент на 16:10 (1.6f) можно сделать крупнее
-		if(Mathf.Abs(aspectRatio - 1.6f) < 0.01)
+		else if(Mathf.Abs(aspectRatio - 1.6f) < 0.01)
 			go.transform.localScale = new Vector3(57, 57, 57) ;
 
 		// NOTE: 17.10.2018 -- игровой контент на 4:3 (1.33f) может быть средним

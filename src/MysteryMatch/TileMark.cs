@@ -184,11 +184,10 @@ namespace MysteryMatch
             }
             else
             {
-                // Returns the Idle2 arrays. The Idle1 arrays are never read here.
                 int gemIndex = GetGemIndex();
                 GameObject prefab = (MarkType == TileMarkType.MARK_FIREFLY) ?
-                    FirefliesIdle2Prefabs[gemIndex] :
-                    LizardsIdle2Prefabs[gemIndex];
+                    FirefliesIdle1Prefabs[gemIndex] :
+                    LizardsIdle1Prefabs[gemIndex];
                 return prefab;
             }
         }

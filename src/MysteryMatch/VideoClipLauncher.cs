@@ -122,12 +122,14 @@ namespace MysteryMatch
 		// INTERFACE
 		public void OnSkipClick()
 		{
-			// A skip goes through the same end path as a natural finish.
+			// A skip goes through the same end path as a natural finish, which may start the next
+			// clip, so the skipped clip's name is read first.
+			string skippedClipName = mVideoPlayer.clip.name;
 			mVideoPlayer.Stop();
 			EndReached(mVideoPlayer);
 
 			if(MysteryAnalytics.Instance != null)
-				MysteryAnalytics.Instance.DTDSkipClipEvent(mVideoPlayer.clip.name);
+				MysteryAnalytics.Instance.DTDSkipClipEvent(skippedClipName);
 		}
 
 	}
