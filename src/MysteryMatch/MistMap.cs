@@ -210,6 +210,9 @@ public class MistMap : MonoBehaviour
 		}
 		// ***
 
+		// A start outside the grid leaves the avatar with no tile to walk from.
+		if (mTargetTile == null)
+			return;
 
 		mPathTargetTile = tile;
 

@@ -96,12 +96,12 @@ namespace MysteryMatch {
             mProfileData.inventoryEnabled = data.Keys.Contains("inventoryEnabled") ? (bool)data["inventoryEnabled"] : false;
 
             mLevelsProgress.Clear();
+            maxSavedLevelId = -1;
+            maxSavedCompletedLocId = -1;
             // Reads key/value pairs; an odd-length array would read past the end.
             for (int i = 0; i < mProfileData.levelsProgress.Length; i += 2) {
                 int locId = mProfileData.levelsProgress[i];
                 mLevelsProgress[locId] = mProfileData.levelsProgress[i + 1];
-                // maxSavedLevelId is not reset here, so it keeps the highest value across repeated
-                // loads.
                 maxSavedLevelId = Math.Max(maxSavedLevelId, locId);
             }
 

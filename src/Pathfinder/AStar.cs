@@ -164,13 +164,11 @@ namespace Pathfinder {
                     }
                 }
 
-                // The search stops as soon as the target enters the open list, not when it is
-                // expanded, so the path may not be the cheapest possible.
-                if (openList.Contains(targetNode)) {
+                // The search stops when the target is expanded, not when it is first reached.
+                if (closedList.Contains(targetNode)) {
                     targetFound = true;
                 }
-
-                if (openList.Count == 0) {
+                else if (openList.Count == 0) {
                     pathNotFound = true;
                 }
             }
