@@ -148,8 +148,8 @@ public partial class MysteryTutorial : MonoBehaviour
     {
         CurrentTutorialId = -1;
         // The folder pass has two tiers. The first matches entries tied to a specific shop action
-        // when one was reported. The second then matches any entry with a trigger type by level,
-        // block or movie, whatever its ShopActionType.
+        // when one was reported. The second then matches an entry with no ShopActionType by level,
+        // block or movie.
         for (int i = 0; i < TutorialsJsonFromFolder.Count; i++)
         {
             if (TutorialsJsonFromFolder[i].TypeTutorial == CurrentTutorialType)
@@ -182,7 +182,8 @@ public partial class MysteryTutorial : MonoBehaviour
                     }
                 }
 
-                if (TutorialsJsonFromFolder[i].MapShopType != TutorialMapShopType.NONE) //by medallion and booster
+                if (TutorialsJsonFromFolder[i].ShopActionType == ItemType.NONE
+                    && TutorialsJsonFromFolder[i].MapShopType != TutorialMapShopType.NONE) //by medallion and booster
                 {
                     if (TutorialsJsonFromFolder[i].MapShopType == TutorialMapShopType.AFTER_LEVEL_COMPLETE && TutorialsJsonFromFolder[i].NumberCompleteLevel == currentNumberCompleteLevel)
                     {

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text.Json;
 using System.Text.RegularExpressions;
 using Xunit;
 using static Game.Tests.HostRun;
@@ -157,6 +158,23 @@ namespace Game.Tests
                     + "\"MapShopType\":\"AFTER_MOVIE_COMPLETE\",\"NameCompleteMovie\":\"b01\",\"Filling\":[{\"TurnNumber\":1,\"Dialogs\":"
                     + "[{\"PriorityId\":1,\"DescText\":[\"Girl\",\"Doll\"],\"MessageText\":\"8\"}]}]}");
                 Assert.Contains("DialogFullMain: The path goes on", run.Play("wait 1;click StartButton;wait 2.5;mousedown;wait 2;mouseup;wait 3;print"));
+            }
+            using (var run = new HostRun())
+            {
+                // A map tutorial tied to buying a lightning after level 2 waits for the purchase.
+                run.SetConfig();
+                File.WriteAllText(Path.Combine(run.DataDir, "Tutorial", "map010.json"), "{\"TutorialID\":210,\"TypeTutorial\":\"TUTORIAL_IN_MAP\","
+                    + "\"MapShopType\":\"AFTER_LEVEL_COMPLETE\",\"NumberCompleteLevel\":2,\"ShopActionType\":\"LIGHTNING\",\"Filling\":[{\"TurnNumber\":1,"
+                    + "\"Tooltips\":[{\"PriorityId\":1,\"TypePosition\":\"CENTER\",\"MessageText\":\"8\"}]}]}");
+                string profile = "{\"dustValue\":500,\"crystalsValue\":7,\"activeSlotsItems\":[111,111,111],\"activeSlotsCounts\":[0,0,0],\"saveSlotsItems\":[],"
+                    + "\"saveSlotsCounts\":[],\"levelsProgress\":[1,3,2,3],\"tutorialCompleted\":[10001,1,1,1,20201,1,20202,1],\"mapLocationId\":1,\"inventoryEnabled\":true}";
+                Directory.CreateDirectory(run.PersistentDir);
+                File.WriteAllText(Path.Combine(run.PersistentDir, "PlayerPrefs.json"),
+                    JsonSerializer.Serialize(new { Ints = new { }, Floats = new { }, Strings = new { PlayerProfile = profile } }));
+                string[] prints = Prints(run.Play("wait 1;click StartButton;wait 4;print;click InventoryButton;wait 1;"
+                    + "click Buy_LIGHTNING;click BuyConfirmButton;click BagCloseButton;wait 3;print"));
+                Assert.DoesNotContain("Tooltip", prints[0]);
+                Assert.Contains("TooltipMain: The path goes on", prints[1]);
             }
         }
     }
