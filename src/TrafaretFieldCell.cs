@@ -65,6 +65,11 @@ public class TrafaretFieldCell : MonoBehaviour
 
     public void AnimateLight()
     {
+        // A pulse already running is stopped, so only one chain of tweens loops.
+        if (IsLightOn)
+        {
+            OffAnimLight();
+        }
         IsLightOn = true;
         ChangeFrameColorToVisible();
     }

@@ -85,6 +85,8 @@ public class TrafaretUI : MonoBehaviour
     {
         if (LightImgs.Length > 0)
         {
+            // A pulse already running is stopped, so only one chain of tweens loops.
+            OffLightAnim();
             ChangeLightColorToVisible();
         }
     }

@@ -105,6 +105,25 @@ namespace Game.Tests
             }
             using (var run = new HostRun())
             {
+                // A tip raises the next dialog's pulsing booster stencil, which the dialog shows
+                // again; once the booster is chosen the pulse is over, and turn 2 shows the same
+                // stencil unlit.
+                run.SetConfig();
+                File.WriteAllText(Path.Combine(run.DataDir, "Tutorial", "level002.json"), "{\"LevelId\":2,\"Filling\":[{\"TurnNumber\":1,"
+                    + "\"Tooltips\":[{\"PriorityId\":1,\"TypePosition\":\"CENTER\",\"MessageText\":\"6\",\"ShowTrafaret\":true}],"
+                    + "\"Dialogs\":[{\"PriorityId\":2,\"DescText\":[\"Girl\",\"Doll\"],\"MessageText\":\"5\",\"ShowTrafaret\":true,\"ShowAnimInTrafaret\":true,"
+                    + "\"TrafaretType\":\"BUSTER_MIDDLE\",\"TrafaretActionType\":\"BOOSTER_SELECT_LIGHTNING\"}]},{\"TurnNumber\":2,\"Dialogs\":"
+                    + "[{\"PriorityId\":1,\"DescText\":[\"Girl\",\"Doll\"],\"MessageText\":\"6\",\"ShowTrafaret\":true,\"TrafaretType\":\"BUSTER_MIDDLE\"}]}]}");
+                string[] prints = Prints(run.Play("wait 7;click TooltipContinueButton;wait 4;print;click Booster2;wait 2;"
+                    + "click \"Tile [2:2]\";wait 3;drag \"Tile [1:0]\" \"Tile [2:0]\";wait 4;print;wait 0.5;print", "/Levels/002.json"));
+                Assert.Contains("TrafaretLabel: BUSTER_MIDDLE light", prints[0]);
+                Assert.Contains("DialogFullMain: Tap the glowing booster", prints[0]);
+                Assert.Contains("DialogFullMain: Your bag travels with you.", prints[1]);
+                Assert.Contains("TrafaretLabel: BUSTER_MIDDLE\n", prints[1]);
+                Assert.Contains("TrafaretLabel: BUSTER_MIDDLE\n", prints[2]);
+            }
+            using (var run = new HostRun())
+            {
                 // The medallion is covered until its text is read, then tapping it closes the hint.
                 string output = run.Play("wait 6;click Medallion;wait 0.5;click TooltipContinueButton;wait 2;click Medallion;wait 0.5;print;wait 2;print", "/Levels/005.json");
                 Assert.Contains("! Medallion is covered by BlockerMedallion", output);
