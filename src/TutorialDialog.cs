@@ -207,7 +207,10 @@ public class TutorialDialog : TutorialHelpText {
 			}
 			DialogW[currentDialog].DollT.SetParent(DialogW[currentDialog].transform);
 			DialogW[currentDialog].DollT.SetSiblingIndex(5);
-			// Time 0 snaps the girl to the speaking size before the window fades in.
+			// Each dialog starts with the girl: time 0 snaps her to the speaking size before the
+			// window fades in.
+			isDialogChange = false;
+			isDialogFirstInit = false;
 			ChangeDollAndGirlSize(true, 0f);
 
 			/// If it's not a dialog, but trafaret-having tutorial,
@@ -670,8 +673,8 @@ public class TutorialDialog : TutorialHelpText {
 	{
 		RectTransform myGirlT = DialogW[currentDialog].GirlT.GetComponent<RectTransform>();
 		RectTransform myDollT = DialogW[currentDialog].DollT.GetComponent<RectTransform>();
-		// The resize runs only once per flag reset. ChangeDialogPartner clears isDialogFirstInit
-		// before each call, so a second call without a reset leaves the sizes alone.
+		// The resize runs only once per flag reset. OnNewTurn and ChangeDialogPartner clear
+		// isDialogFirstInit before each call, so a second call without a reset leaves the sizes alone.
 		if(isDialogFirstInit == false){
 			Tween girlTween, dollTween, dollYTween;
 			if(isGirl){

@@ -83,6 +83,20 @@ namespace Game.Tests
                 Assert.Contains("[TooltipContinueButton] (off)", shown[1]);
                 Assert.Contains("[TooltipContinueButton]\n", shown[2]);
             }
+            using (var run = new HostRun())
+            {
+                // Two dialogs of two pages: each starts with the girl and hands over to the doll.
+                run.SetConfig();
+                File.WriteAllText(Path.Combine(run.DataDir, "Tutorial", "level001.json"), "{\"LevelId\":1,\"Filling\":[{\"TurnNumber\":1,\"Dialogs\":["
+                    + "{\"PriorityId\":1,\"DescText\":[\"Girl\",\"Doll\"],\"IsNotDescription\":true,\"MessageText\":\"4\"},"
+                    + "{\"PriorityId\":2,\"DescText\":[\"Girl2\",\"Doll2\"],\"IsNotDescription\":true,\"MessageText\":\"7\"}]}]}");
+                string[] prints = Prints(run.Play("wait 4;click DialogContinueButton;wait 2;click DialogContinueButton;wait 4;print;"
+                    + "click DialogContinueButton;wait 2;print", "/Levels/001.json"));
+                Assert.Contains("DialogTitle: Girl2\nDialogMain: The medallion is full of red light.", prints[0]);
+                Assert.Contains("DialogAvatarsLabel: doll, girl", prints[0]);
+                Assert.Contains("DialogTitle: Doll2\nDialogMain: Tap it to set its power free.", prints[1]);
+                Assert.Contains("DialogAvatarsLabel: girl, doll", prints[1]);
+            }
         }
 
         [Fact]
