@@ -368,12 +368,18 @@ public class TutorialTrafaret : MonoBehaviour {
     }
 
     /// <summary>
-    /// Chooses border, corner or open shadow pieces for each opening from the four side flags. Each
-    /// branch matches one flag combination, and the flags are reset after every opening.
+    /// Chooses border, corner or open shadow pieces for each opening from the four side flags: a
+    /// side is open where the neighbouring cell is an opening too. Each branch matches one flag
+    /// combination, and the flags are reset after every opening.
     /// </summary>
     private void ActivateCellShadows() {
         for(int i = 0; i < currentCells.Count; i++) {
             if(currentCells[i].IsHide) {
+                // Cells are listed by x, then y (see CreateCells); up is y + 1.
+                left = currentCells[i].X > 0 && currentCells[i - cellMatrixSize].IsHide;
+                right = currentCells[i].X < cellMatrixSize - 1 && currentCells[i + cellMatrixSize].IsHide;
+                down = currentCells[i].Y > 0 && currentCells[i - 1].IsHide;
+                up = currentCells[i].Y < cellMatrixSize - 1 && currentCells[i + 1].IsHide;
                 if(left && right && up && down && free) {
                     //none shadows
                 }
