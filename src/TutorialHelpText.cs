@@ -384,7 +384,7 @@ public class TutorialHelpText : MonoBehaviour
 				normalPosArrows[i] = arrowTrans[i].anchoredPosition;
 			}
 			
-			movementTweens[i] = arrowTrans[i].DOAnchorPosY(DISTANCE_TO_MOVE_ARROWS, TIME_ARROW_MAIN_ANIM);
+			movementTweens[i] = arrowTrans[i].DOAnchorPosY(DISTANCE_TO_MOVE_ARROWS_TOOLTIP, TIME_ARROW_MAIN_ANIM);
 			movementTweens[i].SetEase(Ease.InCubic);
 			movementTweens[i].SetLoops(-1, LoopType.Yoyo);
 		}
