@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text.Json;
 using System.Text.RegularExpressions;
 using Xunit;
 using static Game.Tests.HostRun;
@@ -82,6 +83,20 @@ namespace Game.Tests
                 Assert.Contains("[TooltipContinueButton] (off)", shown[1]);
                 Assert.Contains("[TooltipContinueButton]\n", shown[2]);
             }
+            using (var run = new HostRun())
+            {
+                // Two dialogs of two pages: each starts with the girl and hands over to the doll.
+                run.SetConfig();
+                File.WriteAllText(Path.Combine(run.DataDir, "Tutorial", "level001.json"), "{\"LevelId\":1,\"Filling\":[{\"TurnNumber\":1,\"Dialogs\":["
+                    + "{\"PriorityId\":1,\"DescText\":[\"Girl\",\"Doll\"],\"IsNotDescription\":true,\"MessageText\":\"4\"},"
+                    + "{\"PriorityId\":2,\"DescText\":[\"Girl2\",\"Doll2\"],\"IsNotDescription\":true,\"MessageText\":\"7\"}]}]}");
+                string[] prints = Prints(run.Play("wait 4;click DialogContinueButton;wait 2;click DialogContinueButton;wait 4;print;"
+                    + "click DialogContinueButton;wait 2;print", "/Levels/001.json"));
+                Assert.Contains("DialogTitle: Girl2\nDialogMain: The medallion is full of red light.", prints[0]);
+                Assert.Contains("DialogAvatarsLabel: doll, girl", prints[0]);
+                Assert.Contains("DialogTitle: Doll2\nDialogMain: Tap it to set its power free.", prints[1]);
+                Assert.Contains("DialogAvatarsLabel: girl, doll", prints[1]);
+            }
         }
 
         [Fact]
@@ -101,6 +116,25 @@ namespace Game.Tests
                 Assert.Contains("TooltipTitle: The bag", prints[5]);
                 Assert.Contains("BagDust:", prints[6]);
                 Assert.DoesNotContain("TooltipTitle", prints[6]);
+            }
+            using (var run = new HostRun())
+            {
+                // A tip raises the next dialog's pulsing booster stencil, which the dialog shows
+                // again; once the booster is chosen the pulse is over, and turn 2 shows the same
+                // stencil unlit.
+                run.SetConfig();
+                File.WriteAllText(Path.Combine(run.DataDir, "Tutorial", "level002.json"), "{\"LevelId\":2,\"Filling\":[{\"TurnNumber\":1,"
+                    + "\"Tooltips\":[{\"PriorityId\":1,\"TypePosition\":\"CENTER\",\"MessageText\":\"6\",\"ShowTrafaret\":true}],"
+                    + "\"Dialogs\":[{\"PriorityId\":2,\"DescText\":[\"Girl\",\"Doll\"],\"MessageText\":\"5\",\"ShowTrafaret\":true,\"ShowAnimInTrafaret\":true,"
+                    + "\"TrafaretType\":\"BUSTER_MIDDLE\",\"TrafaretActionType\":\"BOOSTER_SELECT_LIGHTNING\"}]},{\"TurnNumber\":2,\"Dialogs\":"
+                    + "[{\"PriorityId\":1,\"DescText\":[\"Girl\",\"Doll\"],\"MessageText\":\"6\",\"ShowTrafaret\":true,\"TrafaretType\":\"BUSTER_MIDDLE\"}]}]}");
+                string[] prints = Prints(run.Play("wait 7;click TooltipContinueButton;wait 4;print;click Booster2;wait 2;"
+                    + "click \"Tile [2:2]\";wait 3;drag \"Tile [1:0]\" \"Tile [2:0]\";wait 4;print;wait 0.5;print", "/Levels/002.json"));
+                Assert.Contains("TrafaretLabel: BUSTER_MIDDLE light", prints[0]);
+                Assert.Contains("DialogFullMain: Tap the glowing booster", prints[0]);
+                Assert.Contains("DialogFullMain: Your bag travels with you.", prints[1]);
+                Assert.Contains("TrafaretLabel: BUSTER_MIDDLE\n", prints[1]);
+                Assert.Contains("TrafaretLabel: BUSTER_MIDDLE\n", prints[2]);
             }
             using (var run = new HostRun())
             {
@@ -157,6 +191,23 @@ namespace Game.Tests
                     + "\"MapShopType\":\"AFTER_MOVIE_COMPLETE\",\"NameCompleteMovie\":\"b01\",\"Filling\":[{\"TurnNumber\":1,\"Dialogs\":"
                     + "[{\"PriorityId\":1,\"DescText\":[\"Girl\",\"Doll\"],\"MessageText\":\"8\"}]}]}");
                 Assert.Contains("DialogFullMain: The path goes on", run.Play("wait 1;click StartButton;wait 2.5;mousedown;wait 2;mouseup;wait 3;print"));
+            }
+            using (var run = new HostRun())
+            {
+                // A map tutorial tied to buying a lightning after level 2 waits for the purchase.
+                run.SetConfig();
+                File.WriteAllText(Path.Combine(run.DataDir, "Tutorial", "map010.json"), "{\"TutorialID\":210,\"TypeTutorial\":\"TUTORIAL_IN_MAP\","
+                    + "\"MapShopType\":\"AFTER_LEVEL_COMPLETE\",\"NumberCompleteLevel\":2,\"ShopActionType\":\"LIGHTNING\",\"Filling\":[{\"TurnNumber\":1,"
+                    + "\"Tooltips\":[{\"PriorityId\":1,\"TypePosition\":\"CENTER\",\"MessageText\":\"8\"}]}]}");
+                string profile = "{\"dustValue\":500,\"crystalsValue\":7,\"activeSlotsItems\":[111,111,111],\"activeSlotsCounts\":[0,0,0],\"saveSlotsItems\":[],"
+                    + "\"saveSlotsCounts\":[],\"levelsProgress\":[1,3,2,3],\"tutorialCompleted\":[10001,1,1,1,20201,1,20202,1],\"mapLocationId\":1,\"inventoryEnabled\":true}";
+                Directory.CreateDirectory(run.PersistentDir);
+                File.WriteAllText(Path.Combine(run.PersistentDir, "PlayerPrefs.json"),
+                    JsonSerializer.Serialize(new { Ints = new { }, Floats = new { }, Strings = new { PlayerProfile = profile } }));
+                string[] prints = Prints(run.Play("wait 1;click StartButton;wait 4;print;click InventoryButton;wait 1;"
+                    + "click Buy_LIGHTNING;click BuyConfirmButton;click BagCloseButton;wait 3;print"));
+                Assert.DoesNotContain("Tooltip", prints[0]);
+                Assert.Contains("TooltipMain: The path goes on", prints[1]);
             }
         }
     }
