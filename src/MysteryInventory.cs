@@ -1592,13 +1592,12 @@ public class MysteryInventory : MonoBehaviour
                         ActiveBoostersSlots[i].MainImg.sprite = GetSpriteFromType(itemSlotsBoosters[j].Type);
                         ActiveBoostersSlots[i].CountT.text = ActiveBoostersSlots[i].Count.ToString();
                         
-                        // Clears the visual slot at the same index j as the occupied list. This
-                        // relies on both lists being in the same order.
-                        itemSlotsEmptyBoosters[j].IsSlotActive = false;
-                        itemSlotsEmptyBoosters[j].Type = ItemType.NONE;
-                        itemSlotsEmptyBoosters[j].Count = 0;
-                        itemSlotsEmptyBoosters[j].DescImg.SetActive(false);
-                        itemSlotsEmptyBoosters[j].CountGO.SetActive(false);
+                        // Clears the storage slot the stack came from.
+                        itemSlotsBoosters[j].IsSlotActive = false;
+                        itemSlotsBoosters[j].Type = ItemType.NONE;
+                        itemSlotsBoosters[j].Count = 0;
+                        itemSlotsBoosters[j].DescImg.SetActive(false);
+                        itemSlotsBoosters[j].CountGO.SetActive(false);
                         itemSlotsBoosters.Remove(itemSlotsBoosters[j]);
                         break;
                     }
@@ -1635,11 +1634,11 @@ public class MysteryInventory : MonoBehaviour
                         ActiveRunesSlots[i].MainImg.sprite = GetSpriteFromType(itemSlotsBonusRunes[j].Type);
                         ActiveRunesSlots[i].CountT.text = ActiveRunesSlots[i].Count.ToString();
 
-                        itemSlotsEmptyBonusRunes[j].IsSlotActive = false;
-                        itemSlotsEmptyBonusRunes[j].Type = ItemType.NONE;
-                        itemSlotsEmptyBonusRunes[j].Count = 0;
-                        itemSlotsEmptyBonusRunes[j].DescImg.SetActive(false);
-                        itemSlotsEmptyBonusRunes[j].CountGO.SetActive(false);
+                        itemSlotsBonusRunes[j].IsSlotActive = false;
+                        itemSlotsBonusRunes[j].Type = ItemType.NONE;
+                        itemSlotsBonusRunes[j].Count = 0;
+                        itemSlotsBonusRunes[j].DescImg.SetActive(false);
+                        itemSlotsBonusRunes[j].CountGO.SetActive(false);
                         itemSlotsBonusRunes.Remove(itemSlotsBonusRunes[j]);
                         break;
                     }
@@ -1677,11 +1676,11 @@ public class MysteryInventory : MonoBehaviour
                     ActiveItemSlot.MainImg.sprite = GetSpriteFromType(itemSlotsItems[j].Type);
                     ActiveItemSlot.CountT.text = ActiveItemSlot.Count.ToString();
 
-                    itemSlotsEmptyItems[j].IsSlotActive = false;
-                    itemSlotsEmptyItems[j].Type = ItemType.NONE;
-                    itemSlotsEmptyItems[j].Count = 0;
-                    itemSlotsEmptyItems[j].DescImg.SetActive(false);
-                    itemSlotsEmptyItems[j].CountGO.SetActive(false);
+                    itemSlotsItems[j].IsSlotActive = false;
+                    itemSlotsItems[j].Type = ItemType.NONE;
+                    itemSlotsItems[j].Count = 0;
+                    itemSlotsItems[j].DescImg.SetActive(false);
+                    itemSlotsItems[j].CountGO.SetActive(false);
                     itemSlotsItems.Remove(itemSlotsItems[j]);
                     
                     break;
@@ -1905,11 +1904,10 @@ public class MysteryInventory : MonoBehaviour
                             itemSlotsBoosters.Add(slots[i]);
                         }
 
-                        // Emptying a storage slot removes it by index i. This assumes the occupied
-                        // list matches the storage row index for index.
+                        // Emptying a storage slot removes it from the occupied list.
                         if (active.Type == ItemType.NONE && passive.Type != ItemType.NONE)
                         {
-                            itemSlotsBoosters.RemoveAt(i);
+                            itemSlotsBoosters.Remove(slots[i]);
                         }
 
                         break;
@@ -1947,7 +1945,7 @@ public class MysteryInventory : MonoBehaviour
 
                         if (active.Type == ItemType.NONE && passive.Type != ItemType.NONE)
                         {
-                            itemSlotsBonusRunes.RemoveAt(i);
+                            itemSlotsBonusRunes.Remove(slots[i]);
                         }
                         break;
                     }
@@ -2289,7 +2287,8 @@ public class MysteryInventory : MonoBehaviour
     }
     
     /// <summary>
-    /// Only the first stack holding at least count is reduced.
+    /// Only the first stack holding at least count is reduced. A stack that runs out leaves the
+    /// row, which is packed again.
     /// </summary>
     private void ReduceItemByTab(ItemType type, int count, List<InventorySlot> slots)
     {
@@ -2302,6 +2301,7 @@ public class MysteryInventory : MonoBehaviour
                 if (slots[i].Count < 1)
                 {
                     SetEmptySlot(slots[i], i);
+                    AutoMoveItemsSlots();
                 }
                 break;
             }

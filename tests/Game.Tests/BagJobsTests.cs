@@ -20,14 +20,16 @@ namespace Game.Tests
         private const string OpenMapBag = "wait 1;click StartButton;wait 4;click InventoryButton;wait 0.5;";
 
         /// <summary>
-        /// A profile that has seen the intro, level 1's tutorial and the map and shop tips.
+        /// A profile that has seen the intro, level 1's tutorial, level 2's unless level2Hints, and the
+        /// map and shop tips.
         /// </summary>
         private static void SetProfile(HostRun run, int dust, string active = "111,111,111", string counts = "0,0,0",
-            string stored = "", string storedCounts = "", bool bag = true)
+            string stored = "", string storedCounts = "", bool bag = true, bool level2Hints = false)
         {
             string profile = "{\"dustValue\":" + dust + ",\"crystalsValue\":7,\"activeSlotsItems\":[" + active
                 + "],\"activeSlotsCounts\":[" + counts + "],\"saveSlotsItems\":[" + stored + "],\"saveSlotsCounts\":[" + storedCounts
-                + "],\"tutorialCompleted\":[10001,1,1,1,2,1,20201,1,20202,1],\"inventoryEnabled\":" + (bag ? "true" : "false") + "}";
+                + "],\"tutorialCompleted\":[10001,1,1,1," + (level2Hints ? string.Empty : "2,1,") + "20201,1,20202,1],\"inventoryEnabled\":"
+                + (bag ? "true" : "false") + "}";
             Directory.CreateDirectory(run.PersistentDir);
             File.WriteAllText(Path.Combine(run.PersistentDir, "PlayerPrefs.json"),
                 JsonSerializer.Serialize(new { Ints = new { }, Floats = new { }, Strings = new { PlayerProfile = profile } }));
@@ -177,6 +179,18 @@ namespace Game.Tests
                 // Quitting with the bag open saves its slots.
                 run.Play(OpenMapBag + "click BagTabItems;" + buys);
                 Assert.Equal("10,11,12,13,14,15,7,8,9", Saved(run, "itemsTabItemTypes"));
+
+                // Level 2's hint moves the stored lightning into the middle slot: the gold claws close
+                // up the row, and a booster bought then goes to the free slot and leaves them be.
+                SetProfile(run, 1000, "0,3,111", "3,3,0", "4,2", "3,5", level2Hints: true);
+                screens = Screens(run.Play("wait 6;click Booster2;wait 2;click \"Tile [2:2]\";wait 3;drag \"Tile [1:0]\" \"Tile [2:0]\";wait 4;"
+                    + "click BagButton;wait 2;print;click Buy_VERTICAL_LIGHTNING;click BuyConfirmButton;click BagTabItems;click BagTabBoosters;print;"
+                    + "click BagCloseButton", "/Levels/002.json"));
+                Assert.Contains(Slot("BoostersSlot1", "GOLD_CLAW", 5) + "[BoostersSlot2]\n", screens[1]);
+                Assert.Contains(Slot("EquipBooster2", "LIGHTNING", 2) + "[EquipBooster3]\n", screens[1]);
+                Assert.Contains(Slot("BoostersSlot1", "GOLD_CLAW", 5) + "[BoostersSlot2]\n", screens[2]);
+                Assert.Contains(Slot("EquipBooster3", "VERTICAL_LIGHTNING", 3), screens[2]);
+                Assert.Equal("2", Saved(run, "saveSlotsItems"));
                 Assert.Equal(string.Empty, run.Errors);
             }
         }
