@@ -1159,8 +1159,8 @@ public class MysteryInventory : MonoBehaviour
 
     /// <summary>
     /// Makes a new storage slot beyond the initial ones. Its number is one past the last free slot.
-    /// For example, with slots numbered 0..4 it gets 5. The new slot is not added to the
-    /// itemSlotsEmpty list.
+    /// For example, with slots numbered 0..4 it gets 5. The new slot joins the end of the
+    /// itemSlotsEmpty list, so the row keeps it on a tab switch.
     /// </summary>
     private InventorySlot CreateNewSlot(int choosenTab)
     {
@@ -1172,31 +1172,37 @@ public class MysteryInventory : MonoBehaviour
             case ShopTabType.SHARE:
             {
                 go.GetComponent<InventorySlot>().SlotNo = itemSlotsEmptyShare[itemSlotsEmptyShare.Count - 1].SlotNo + 1;
+                itemSlotsEmptyShare.Add(go.GetComponent<InventorySlot>());
                 break;
             }
             case ShopTabType.BOOSTERS:
             {
                 go.GetComponent<InventorySlot>().SlotNo = itemSlotsEmptyBoosters[itemSlotsEmptyBoosters.Count - 1].SlotNo + 1;
+                itemSlotsEmptyBoosters.Add(go.GetComponent<InventorySlot>());
                 break;
             }
             case ShopTabType.CRYSTALS:
             {
                 go.GetComponent<InventorySlot>().SlotNo = itemSlotsEmptyCrystals[itemSlotsEmptyCrystals.Count - 1].SlotNo + 1;
+                itemSlotsEmptyCrystals.Add(go.GetComponent<InventorySlot>());
                 break;
             }
             case ShopTabType.FOLIANT:
             {
                 go.GetComponent<InventorySlot>().SlotNo = itemSlotsEmptyFoliant[itemSlotsEmptyFoliant.Count - 1].SlotNo + 1;
+                itemSlotsEmptyFoliant.Add(go.GetComponent<InventorySlot>());
                 break;
             }
             case ShopTabType.ITEMS:
             {
                 go.GetComponent<InventorySlot>().SlotNo = itemSlotsEmptyItems[itemSlotsEmptyItems.Count - 1].SlotNo + 1;
+                itemSlotsEmptyItems.Add(go.GetComponent<InventorySlot>());
                 break;
             }
             case ShopTabType.BONUS_RUNES:
             {
                 go.GetComponent<InventorySlot>().SlotNo = itemSlotsEmptyBonusRunes[itemSlotsEmptyBonusRunes.Count - 1].SlotNo + 1;
+                itemSlotsEmptyBonusRunes.Add(go.GetComponent<InventorySlot>());
                 break;
             }
         }
@@ -2361,6 +2367,8 @@ public class MysteryInventory : MonoBehaviour
             else
             {
                 CreateEmptyItems(1, tab);
+                // Numbered after the row's last slot.
+                slots[i].SlotNo = i;
 
                 slots[i].IsSlotActive = currentSlots[i].IsSlotActive;
                 slots[i].Count = currentSlots[i].Count;

@@ -176,9 +176,14 @@ namespace Game.Tests
                 SetProfile(run, 10000);
                 string buys = string.Concat(new[] { 10, 11, 12, 13, 14, 15, 7, 8, 9 }.Select(
                     id => "click Buy_" + (ItemType)id + ";click BuyConfirmButton;"));
-                // Quitting with the bag open saves its slots.
-                run.Play(OpenMapBag + "click BagTabItems;" + buys);
-                Assert.Equal("10,11,12,13,14,15,7,8,9", Saved(run, "itemsTabItemTypes"));
+                // Quitting with the bag open saves its slots. Back on the tab, the row shows that slot
+                // once, and a drag swaps only the two slots it joins.
+                screens = Screens(run.Play(OpenMapBag + "click BagTabItems;" + buys + "click BagTabBoosters;click BagTabItems;print;"
+                    + "drag ItemsSlot2 ItemsSlot1;print"));
+                Assert.Contains(Slot("ItemsSlot8", "HIGHT_FOLIANT", 1) + Slot("EquipItem", "MEDALLION_FIREFLY", 1), screens[1]);
+                Assert.Contains(Slot("ItemsSlot1", "MEDALLION_BUTTON", 1) + Slot("ItemsSlot2", "MEDALLION_LIZARD", 1), screens[2]);
+                Assert.Contains(Slot("ItemsSlot8", "HIGHT_FOLIANT", 1) + Slot("EquipItem", "MEDALLION_FIREFLY", 1), screens[2]);
+                Assert.Equal("10,12,11,13,14,15,7,8,9", Saved(run, "itemsTabItemTypes"));
 
                 // Level 2's hint moves the stored lightning into the middle slot: the gold claws close
                 // up the row, and a booster bought then goes to the free slot and leaves them be.
