@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.GameObject: components, tags, active state and the Awake/OnEnable/
-// OnDisable order Unity keeps when objects are created, activated, reparented or deactivated.
+// OnDisable order Unity keeps when objects are created, activated, reparented or deactivated, and
+// OnDestroy when they are destroyed.
 using System;
 using System.Collections.Generic;
 
@@ -277,6 +278,8 @@ namespace UnityEngine
                 child.gameObject.DestroyTree();
             foreach (Component c in mComponents)
             {
+                if (c is MonoBehaviour && ((MonoBehaviour)c).mAwoken)
+                    FrameLoop.SendMessage(c, "OnDestroy");
                 c.mDestroyed = true;
                 if (c is MonoBehaviour)
                     ((MonoBehaviour)c).StopAllCoroutines();

@@ -45,6 +45,12 @@ namespace Game.Tests
             Assert.Equal("NULL_LITERAL", LocaleManager.Instance.Resolve("$Unknown"));
             LocaleManager.Instance.SetLocale(MuiLanguage.ML_ENGLISH);
             Assert.Equal("Dust", label.text);
+
+            // A destroyed label is left out of the next switch.
+            Object.Destroy(label.gameObject);
+            FrameLoop.Step(FrameTime);
+            LocaleManager.Instance.SetLocale(MuiLanguage.ML_RUSSIAN);
+            Assert.Equal("Dust", label.text);
         }
 
         [Fact]

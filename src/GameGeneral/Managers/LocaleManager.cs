@@ -38,6 +38,11 @@ namespace GameGeneral.Managers
             LocaleManager.Instance.RegisterItem(this);
             Localize();
         }
+
+        private void OnDestroy()
+        {
+            LocaleManager.Instance.UnregisterItem(this);
+        }
         #endregion
 
         #region public
@@ -151,6 +156,11 @@ namespace GameGeneral.Managers
                 return;
 
             mLocaleItems.AddLast(item);
+        }
+
+        public void UnregisterItem(LocaleItem item)
+        {
+            mLocaleItems.Remove(item);
         }
 
         public static bool IsLiteral(string s)
