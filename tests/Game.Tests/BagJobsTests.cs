@@ -30,9 +30,7 @@ namespace Game.Tests
                 + "],\"activeSlotsCounts\":[" + counts + "],\"saveSlotsItems\":[" + stored + "],\"saveSlotsCounts\":[" + storedCounts
                 + "],\"tutorialCompleted\":[10001,1,1,1," + (level2Hints ? string.Empty : "2,1,") + "20201,1,20202,1],\"inventoryEnabled\":"
                 + (bag ? "true" : "false") + "}";
-            Directory.CreateDirectory(run.PersistentDir);
-            File.WriteAllText(Path.Combine(run.PersistentDir, "PlayerPrefs.json"),
-                JsonSerializer.Serialize(new { Ints = new { }, Floats = new { }, Strings = new { PlayerProfile = profile } }));
+            run.SaveProfile(profile);
         }
 
         /// <summary>

@@ -470,10 +470,7 @@ namespace Game.Tests
         /// </summary>
         private static void WriteProfile(HostRun run, string items, string counts)
         {
-            Directory.CreateDirectory(run.PersistentDir);
-            string profile = "{\"dustValue\":0,\"crystalsValue\":0,\"activeSlotsItems\":" + items + ",\"activeSlotsCounts\":" + counts + ",\"saveSlotsItems\":[],\"saveSlotsCounts\":[]}";
-            File.WriteAllText(Path.Combine(run.PersistentDir, "PlayerPrefs.json"),
-                "{\"Ints\":{},\"Floats\":{},\"Strings\":{\"PlayerProfile\":\"" + profile.Replace("\"", "\\\"") + "\"}}");
+            run.SaveProfile("{\"dustValue\":0,\"crystalsValue\":0,\"activeSlotsItems\":" + items + ",\"activeSlotsCounts\":" + counts + ",\"saveSlotsItems\":[],\"saveSlotsCounts\":[]}");
         }
 
 

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text.Json;
 using System.Text.RegularExpressions;
 
 namespace Game.Tests
@@ -90,6 +91,16 @@ namespace Game.Tests
         public static string[] Prints(string output)
         {
             return output.Replace("\r", string.Empty).Split("=== Main at ").Skip(1).ToArray();
+        }
+
+        /// <summary>
+        /// Starts the run from a saved profile (its JSON text), as the game stores it in the prefs.
+        /// </summary>
+        public void SaveProfile(string profile)
+        {
+            Directory.CreateDirectory(PersistentDir);
+            File.WriteAllText(Path.Combine(PersistentDir, "PlayerPrefs.json"),
+                JsonSerializer.Serialize(new { Ints = new { }, Floats = new { }, Strings = new { PlayerProfile = profile } }));
         }
 
         /// <summary>

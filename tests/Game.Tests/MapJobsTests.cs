@@ -26,8 +26,7 @@ namespace Game.Tests
             string profile = "{\"dustValue\":500,\"crystalsValue\":7,\"activeSlotsItems\":[0,4,3],\"activeSlotsCounts\":[1,1,1],"
                 + "\"saveSlotsItems\":[],\"saveSlotsCounts\":[],\"levelsProgress\":[" + stars + "],\"tutorialCompleted\":[10001,1],"
                 + "\"mapLocationId\":" + location + ",\"inventoryEnabled\":false}";
-            Directory.CreateDirectory(run.PersistentDir);
-            File.WriteAllText(Prefs(run), JsonSerializer.Serialize(new { Ints = new { }, Floats = new { }, Strings = new { PlayerProfile = profile } }));
+            run.SaveProfile(profile);
             return run;
         }
 

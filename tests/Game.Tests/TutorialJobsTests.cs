@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Text.Json;
 using System.Text.RegularExpressions;
 using Xunit;
 using static Game.Tests.HostRun;
@@ -201,9 +200,7 @@ namespace Game.Tests
                     + "\"Tooltips\":[{\"PriorityId\":1,\"TypePosition\":\"CENTER\",\"MessageText\":\"8\"}]}]}");
                 string profile = "{\"dustValue\":500,\"crystalsValue\":7,\"activeSlotsItems\":[111,111,111],\"activeSlotsCounts\":[0,0,0],\"saveSlotsItems\":[],"
                     + "\"saveSlotsCounts\":[],\"levelsProgress\":[1,3,2,3],\"tutorialCompleted\":[10001,1,1,1,20201,1,20202,1],\"mapLocationId\":1,\"inventoryEnabled\":true}";
-                Directory.CreateDirectory(run.PersistentDir);
-                File.WriteAllText(Path.Combine(run.PersistentDir, "PlayerPrefs.json"),
-                    JsonSerializer.Serialize(new { Ints = new { }, Floats = new { }, Strings = new { PlayerProfile = profile } }));
+                run.SaveProfile(profile);
                 string[] prints = Prints(run.Play("wait 1;click StartButton;wait 4;print;click InventoryButton;wait 1;"
                     + "click Buy_LIGHTNING;click BuyConfirmButton;click BagCloseButton;wait 3;print"));
                 Assert.DoesNotContain("Tooltip", prints[0]);
