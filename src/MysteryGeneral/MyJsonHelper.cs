@@ -136,8 +136,6 @@ namespace MysteryGeneral
             }
             levelData.tiles = tileData.ToArray();
 
-            int i_PIECE_COUNT = LevelData.PIECE_COUNT;
-
             JsonData possibilitiesData = data["possibilities"];
             List<int> possibilitiesDataList = new List<int>();
             for (int i = 0; i < possibilitiesData.Count; i++)
@@ -146,7 +144,7 @@ namespace MysteryGeneral
             }
 
             //fill possibilities with default values (incase array has < required length)
-            while (possibilitiesDataList.Count < i_PIECE_COUNT)
+            while (possibilitiesDataList.Count < LevelData.PIECE_COUNT)
             {
                 possibilitiesDataList.Add(100);
             }
