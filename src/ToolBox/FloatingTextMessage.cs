@@ -59,8 +59,7 @@ namespace ToolBox
             if (mChannel != null) { mChannel.OnTextDisplayFinished(); }
 
             yield return moveTween.WaitForCompletion();
-            var fadeTween = TextObject.DOFade(0.0f, 0.2f);
-            yield return fadeTween.WaitForCompletion();
+            yield return TextObject.DOFade(0.0f, 0.2f).WaitForCompletion();
 
             ResourceManager.Instance.ReleaseObject(gameObject);
         }
