@@ -263,8 +263,8 @@ namespace MysteryMatch
             if (RoundMenuRef != null)
             {
                 // Config values are in milliseconds; 250 becomes 0.25 seconds.
-                RoundMenuRef.ElementDuration = (float)GameConfigData.RoundMenuElementDurationMillis / 1000.0f;
-                RoundMenuRef.BackDuration = (float)GameConfigData.RoundMenuBackDurationMillis / 1000.0f;
+                RoundMenuRef.ElementDuration = GameConfigData.RoundMenuElementDurationMillis / 1000.0f;
+                RoundMenuRef.BackDuration = GameConfigData.RoundMenuBackDurationMillis / 1000.0f;
             }
         }
 
@@ -583,9 +583,7 @@ namespace MysteryMatch
             var levelText = FileRoutines.LoadTextFromExistentSource(
                 fileNameToLoad);
 
-            var data = MyJsonHelper.ParseLevelData(levelText);
-
-            return data;
+            return MyJsonHelper.ParseLevelData(levelText);
         }
 
         public void LoadLevelFromFile(string fileNameToLoad, bool switchToBoardScreen = true)
@@ -614,9 +612,7 @@ namespace MysteryMatch
             var filePath = "/Mists/" + mistyFileName + ".json";
             var mistyText = FileRoutines.LoadTextFromExistentSource(filePath);
 
-            var mistyData = MyJsonHelper.ParseMistFromJSon(mistyText);
-
-            return mistyData;
+            return MyJsonHelper.ParseMistFromJSon(mistyText);
         }
 
         public bool IsMainGameScene
