@@ -133,7 +133,7 @@ namespace MysteryMatch
 
             // Assumes exactly three booster buttons in the inspector; fewer throws, and extra
             // buttons get no id or click handler.
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < PlayerProfile.MAX_ACTIVE_SLOTS; i++)
             {
                 BoosterButtons[i].BoosterId = i;
                 BoosterButtons[i].OnClick = OnBoosterClick;
@@ -586,7 +586,7 @@ namespace MysteryMatch
             AudioManager.Instance().PlaySoundOnce(SfxClipType.SFX_CLICK);
 
             // сбросить выделение кнопок бустеров
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < PlayerProfile.MAX_ACTIVE_SLOTS; i++)
             {
                 // Hidden buttons are skipped, as they stand for empty slots.
                 if (!BoosterButtons[i].gameObject.activeSelf)
@@ -675,7 +675,7 @@ namespace MysteryMatch
             // Tab must be switched before reading, since the inventory slot getters read the
             // current tab.
             InventoryWrapper.SwitchTab(MysteryInventory.ShopTabType.BOOSTERS);
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < PlayerProfile.MAX_ACTIVE_SLOTS; i++)
             {
                 BoosterButtons[i].gameObject.SetActive(true);
 
@@ -763,7 +763,7 @@ namespace MysteryMatch
 
             // The tab is switched before the range check, so even an invalid id leaves the
             // boosters tab selected.
-            if (activeSlotId < 0 || activeSlotId >= 3)
+            if (activeSlotId < 0 || activeSlotId >= PlayerProfile.MAX_ACTIVE_SLOTS)
             {
                 return;
             }
@@ -810,7 +810,7 @@ namespace MysteryMatch
                 string movieClipName = GameMapScreen.GetMapStructure().GetClipNameByLocId(info.LocationId);
                 // Each level gets its own tutorial id offset by 10000, so the location video plays
                 // once per level on the first win of the last level of a location.
-                int movieTutorialId = 10000 + CurrentLevelId;
+                int movieTutorialId = GameScreensController.TUTORIAL_ID_VIDEOCLIP_OFFSET + CurrentLevelId;
                 if (movieClipName != null && !mGameController.CurrentProfile.IsTutorialCompleted(movieTutorialId))
                 {
                     GameController.GetVideoLauncher().AddClipToQueue(movieClipName);
