@@ -100,9 +100,9 @@ namespace MysteryMatch {
             maxSavedCompletedLocId = -1;
             // Reads key/value pairs; an odd-length array would read past the end.
             for (int i = 0; i < mProfileData.levelsProgress.Length; i += 2) {
-                int locId = mProfileData.levelsProgress[i];
-                mLevelsProgress[locId] = mProfileData.levelsProgress[i + 1];
-                maxSavedLevelId = Math.Max(maxSavedLevelId, locId);
+                int levelId = mProfileData.levelsProgress[i];
+                mLevelsProgress[levelId] = mProfileData.levelsProgress[i + 1];
+                maxSavedLevelId = Math.Max(maxSavedLevelId, levelId);
             }
 
             mLevelsTutorial.Clear();
@@ -177,7 +177,7 @@ namespace MysteryMatch {
             }
 
             StringBuilder sb = new StringBuilder();
-            JsonData jsonData = (JsonData)JsonMapper.ToJson(mProfileData);
+            JsonData jsonData = JsonMapper.ToJson(mProfileData);
             sb.Append(jsonData);
 
             return sb.ToString();
