@@ -131,8 +131,7 @@ public class PopUpInFight : MonoBehaviour {
 	/// </summary>
 	void ActivateShadow() {
 		rMenu.ChangeButtonElements(false);
-		Tween myTween = BlackOutS.DOColor(new Color(0, 0, 0, 0.03921569f), 0.15f);
-		myTween.SetEase(Ease.Linear);
+		BlackOutS.DOColor(new Color(0, 0, 0, 0.03921569f), 0.15f).SetEase(Ease.Linear);
 	}
 
 	void OnPlayAnimComplete(Int32 typeB) {

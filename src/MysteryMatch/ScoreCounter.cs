@@ -102,8 +102,7 @@ namespace MysteryMatch
             gameObject.SetActive(WinDesc.WinType != MysteryGeneral.WinConditionType.DISABLED);
 
             CommonUtils.DeleteAllChildren(ScoreImageParent);
-            GameObject prefab = ConditionTypePrefabs[(int)WinDesc.WinType];
-            GameObject scoreObj = (GameObject)Instantiate(prefab);
+            GameObject scoreObj = Instantiate(ConditionTypePrefabs[(int)WinDesc.WinType]);
             scoreObj.transform.SetParent(ScoreImageParent.transform);
             scoreObj.transform.localPosition = Vector3.zero;
             scoreObj.transform.localScale = Vector3.one;
