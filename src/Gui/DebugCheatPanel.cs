@@ -24,9 +24,9 @@ namespace Gui
         public void OnSelectPieceClick(int valueType)
         {
             // The button value is cast unchecked, so it must match a MatchValueType value.
-            GamePiece.MatchValueType gmt = (GamePiece.MatchValueType)valueType;
-            mSelectedType = gmt;
-            SelectedPieceText.text = gmt.ToString();
+            GamePiece.MatchValueType pieceType = (GamePiece.MatchValueType)valueType;
+            mSelectedType = pieceType;
+            SelectedPieceText.text = pieceType.ToString();
         }
 
         public void SetControlsVisibility(bool enabled)
