@@ -59,7 +59,7 @@ public class RoundMenu : MonoBehaviour
     /// <summary>
     /// Holds the highest valid index into Elements, not a count. With 9 elements it is 8.
     /// </summary>
-    private int realElementsCount = 0;
+    private int lastElementIndex = 0;
     /// <summary>
     /// Set while an open or close animation runs. OpenClosedRoundMenu ignores toggles until
     /// OnRoundAnimComplete clears it.
@@ -154,12 +154,12 @@ public class RoundMenu : MonoBehaviour
     }
 
     /// <summary>
-    /// numberInMass is the slot in Elements, not the level id.
+    /// elementN is the slot in Elements, not the level id.
     /// </summary>
-    public void SetLevelId(int numberInMass, int levelId, int[] allowedMedallions)
+    public void SetLevelId(int elementN, int levelId, int[] allowedMedallions)
     {
-        Elements[numberInMass].AllowedMedallions = allowedMedallions;
-        Elements[numberInMass].LevelId = levelId;
+        Elements[elementN].AllowedMedallions = allowedMedallions;
+        Elements[elementN].LevelId = levelId;
     }
 
     /// <summary>
@@ -332,7 +332,7 @@ public class RoundMenu : MonoBehaviour
     private void Init()
     {        
         mysteryMap = GameObject.FindWithTag("Map").GetComponent<MysteryMapPanel>();
-        realElementsCount = Elements.Length - 1;
+        lastElementIndex = Elements.Length - 1;
         backGroundsSTweens = new DG.Tweening.Tween[BackGroundsS.Length];
         elementsScale = new DG.Tweening.Tween[Elements.Length];
         elementsColor = new DG.Tweening.Tween[Elements.Length];
@@ -355,7 +355,7 @@ public class RoundMenu : MonoBehaviour
         KillAllTweens();
         // The fade length is a product of settings rather than a sum. With the defaults and 9
         // elements it is 0.3 * (0.1 * (8 - 2)) = 0.18 seconds.
-        roundSTween = RoundS.DOColor(unvisibleColor, CloseBackDuration * (CloseElementDuration * (realElementsCount - 2)));
+        roundSTween = RoundS.DOColor(unvisibleColor, CloseBackDuration * (CloseElementDuration * (lastElementIndex - 2)));
         roundSTween.SetEase(DG.Tweening.Ease.Linear);
         DiactivateRoundAndBackGround(isNeedCloseStars);
     }
@@ -397,7 +397,7 @@ public class RoundMenu : MonoBehaviour
                 Elements[i].ElementB.interactable = false;
             }
 		}
-		for (int i = realElementsCount; i >= 0; i--)
+		for (int i = lastElementIndex; i >= 0; i--)
         {
             // Element 8's overlay is left untouched.
             if (i != 8)
@@ -450,7 +450,7 @@ public class RoundMenu : MonoBehaviour
             }
             // Uses the same product duration as the ring fade, so the backgrounds and the ring
             // finish together.
-            backGroundsSTweens[i] = BackGroundsS[i].DOColor(unvisibleBackGroundColor, CloseBackDuration * (CloseElementDuration * (realElementsCount - 2)));
+            backGroundsSTweens[i] = BackGroundsS[i].DOColor(unvisibleBackGroundColor, CloseBackDuration * (CloseElementDuration * (lastElementIndex - 2)));
             backGroundsSTweens[i].SetEase(DG.Tweening.Ease.Linear);
         }
 
@@ -478,8 +478,7 @@ public class RoundMenu : MonoBehaviour
     {
         if (i < Elements.Length)
         {
-            DG.Tweening.Tween tween = Elements[i].MySR.material.DOColor(normalColor, time / 2f);
-            tween.SetEase(DG.Tweening.Ease.Linear);
+            Elements[i].MySR.material.DOColor(normalColor, time / 2f).SetEase(DG.Tweening.Ease.Linear);
         }
     }
 
@@ -543,17 +542,17 @@ public class RoundMenu : MonoBehaviour
     /// <summary>
     /// Only OPEN and NEW levels respond. NEW levels settle at the larger scale after the press dip.
     /// </summary>
-    private void OnEnterLevel(int numberInMass, int levelNo, int starsCount, bool isClick)
+    private void OnEnterLevel(int elementN, int levelNo, int starsCount, bool isClick)
     {
 		
-        switch (Elements[numberInMass].LevelType)
+        switch (Elements[elementN].LevelType)
         {
             case LevelStateType.OPEN:
-				OnClickAnim(numberInMass, 0.9f, ELEMENT_NORMAL_SCALE, isClick);
+				OnClickAnim(elementN, 0.9f, ELEMENT_NORMAL_SCALE, isClick);
 				InFightW.OnWindowOpen(levelNo, starsCount);
 				break;
 			case LevelStateType.NEW:
-				OnClickAnim(numberInMass, 1.2f, ELEMENT_BIG_SCALE, isClick);
+				OnClickAnim(elementN, 1.2f, ELEMENT_BIG_SCALE, isClick);
 				InFightW.OnWindowOpen(levelNo, starsCount);
 				break;
             case LevelStateType.LOCK:                
@@ -566,9 +565,9 @@ public class RoundMenu : MonoBehaviour
     /// <summary>
     /// Opens the popup only if the slot is currently NEW.
     /// </summary>
-    private void OpenLastNotCompleteLevel(int numberInMass, int levelNo, int starsCount)
+    private void OpenLastNotCompleteLevel(int elementN, int levelNo, int starsCount)
     {
-        if (Elements[numberInMass].LevelType == LevelStateType.NEW)
+        if (Elements[elementN].LevelType == LevelStateType.NEW)
         {
             InFightW.OnWindowOpen(levelNo, starsCount);
         }
@@ -578,37 +577,37 @@ public class RoundMenu : MonoBehaviour
 	/// <summary>
 	/// When isClick is false, the press dip is skipped and the selection effect is applied at once.
 	/// </summary>
-	private void OnClickAnim(int numberInMass, float smallSize, float normalSize, bool isClick)
+	private void OnClickAnim(int elementN, float smallSize, float normalSize, bool isClick)
 	{
 		if (isClick)
 		{
-			var tween = Elements[numberInMass].MyRectTr.DOScale(smallSize, 0.1f);
+			var tween = Elements[elementN].MyRectTr.DOScale(smallSize, 0.1f);
 			tween.SetEase(DG.Tweening.Ease.Linear);
-			tween.OnComplete(() => OnClickCompleteAnim(numberInMass, normalSize, isClick));
+			tween.OnComplete(() => OnClickCompleteAnim(elementN, normalSize, isClick));
 		}
 		else
 		{
-			OnClickCompleteAnim(numberInMass, normalSize, isClick);
+			OnClickCompleteAnim(elementN, normalSize, isClick);
 		}
 
 	}
 
-	private void OnClickCompleteAnim(int numberInMass, float normalSize, bool isClick)
+	private void OnClickCompleteAnim(int elementN, float normalSize, bool isClick)
 	{
 		if (isClick)
 		{
-			var tween = Elements[numberInMass].MyRectTr.DOScale(normalSize, 0.1f);
+			var tween = Elements[elementN].MyRectTr.DOScale(normalSize, 0.1f);
 			tween.SetEase(DG.Tweening.Ease.Linear);
-            tween.OnComplete(() => SetElementEffect(numberInMass));
+            tween.OnComplete(() => SetElementEffect(elementN));
 		}
 		else
 		{
-			SetCacheElement(numberInMass);
-			SetElementEffect(numberInMass);
+			SetCacheElement(elementN);
+			SetElementEffect(elementN);
 		}
 		// Shrinks the previously selected element and hides its overlay, then records this one as
 		// selected.
-		if (numberInMass != cacheLastEffectElem)
+		if (elementN != cacheLastEffectElem)
 		{
 			if (elementsScale != null)
 			{
@@ -616,7 +615,7 @@ public class RoundMenu : MonoBehaviour
 				   elementsScale[cacheLastEffectElem].SetEase(DG.Tweening.Ease.OutQuad);
 			}
 			Elements[cacheLastEffectElem].OverlaySR.DOColor(unvisibleColor, SelectElemDuration);
-			cacheLastEffectElem = numberInMass;
+			cacheLastEffectElem = elementN;
 		}
 	}
 
@@ -889,7 +888,7 @@ public class RoundMenu : MonoBehaviour
     {
         // Closes in reverse order, from the last element down to 0, so element 0 finishing marks
         // the end.
-        for (int i = realElementsCount; i >= 0; i--)
+        for (int i = lastElementIndex; i >= 0; i--)
         {
             if (i != 8)
             {
