@@ -327,8 +327,7 @@ public class MysteryMapPanel : MonoBehaviour {
 			Single mag = dirI.magnitude;
 
 			if (mag != 0) {
-				Vector3 dir = dirI / mag;
-				return dir;
+				return dirI / mag;
 			} else {
 				return Vector3.zero;
 			}
@@ -342,12 +341,12 @@ public class MysteryMapPanel : MonoBehaviour {
 	/// E.g. nearest at index 3 removes the first three.
 	/// </summary>
 	private void FindNearestPointToAvatar() {
-		Single maxDist = Single.PositiveInfinity;
+		Single minDist = Single.PositiveInfinity;
 		Int32 index = 0;
 		for (Int32 i = 0; i < waypoints.Count; i++) {
 			Single tempDist = Vector3.Distance(waypoints[i], AvatarTransform.position);
-			if (tempDist < maxDist) {
-				maxDist = tempDist;
+			if (tempDist < minDist) {
+				minDist = tempDist;
 				index = i;
 			}
 		}
@@ -419,7 +418,7 @@ public class MysteryMapPanel : MonoBehaviour {
 
 		// Index of the location before the current one, the first one visited when walking back.
 		Int32 lastInd = CurrentLocationId - 2;
-		Int32 currInd = locationId - 1;
+		Int32 targetInd = locationId - 1;
 		Int32 myInd = CurrentLocationId - 1;
 
 		// A zero difference builds no path: the move ends where it is.
@@ -427,19 +426,19 @@ public class MysteryMapPanel : MonoBehaviour {
 			if (diff > 0) {
 				// Forward: every child of each location from the current one up to, not including,
 				// the target, then the target's first child as the end.
-				for (Int32 i = myInd; i < currInd; i++) {
+				for (Int32 i = myInd; i < targetInd; i++) {
 					for (Int32 j = 0; j < MapLocations[i].transform.childCount; j++) {
 						waypoints.Add(MapLocations[i].transform.GetChild(j).transform.position);
 					}
 				}
-				waypoints.Add(MapLocations[currInd].transform.GetChild(0).transform.position);
+				waypoints.Add(MapLocations[targetInd].transform.GetChild(0).transform.position);
 				if (isMoveNotComplete) {
 					FindNearestPointToAvatar();
 				}
 
-				MapLocations[currInd].DiactivateNotSelectedToMap();
-				MapLocations[currInd].ActivateStateMode(MapLocationInfo.LocationMode.SELECTED, false, false);
-				MapLocations[currInd].IsEndLocation = true;
+				MapLocations[targetInd].DiactivateNotSelectedToMap();
+				MapLocations[targetInd].ActivateStateMode(MapLocationInfo.LocationMode.SELECTED, false, false);
+				MapLocations[targetInd].IsEndLocation = true;
 				StartMove(waypoints.ToArray(), Color.green);
 			} else if (diff < 0) {
 
@@ -456,7 +455,7 @@ public class MysteryMapPanel : MonoBehaviour {
 				// Backward: the current location's first child, then earlier locations' children
 				// in reverse, ending with the target's child 0.
 				waypoints.Add(MapLocations[myInd].transform.GetChild(0).transform.position);
-				for (Int32 i = lastInd; i >= currInd; i--) {
+				for (Int32 i = lastInd; i >= targetInd; i--) {
 					for (Int32 j = MapLocations[i].transform.childCount; j > 0; j--) {
 						waypoints.Add(MapLocations[i].transform.GetChild(j - 1).transform.position);
 					}
@@ -464,9 +463,9 @@ public class MysteryMapPanel : MonoBehaviour {
 				if (isMoveNotComplete) {
 					FindNearestPointToAvatar();
 				}
-				MapLocations[currInd].DiactivateNotSelectedToMap();
-				MapLocations[currInd].ActivateStateMode(MapLocationInfo.LocationMode.SELECTED, false, false);
-				MapLocations[currInd].IsEndLocation = true;
+				MapLocations[targetInd].DiactivateNotSelectedToMap();
+				MapLocations[targetInd].ActivateStateMode(MapLocationInfo.LocationMode.SELECTED, false, false);
+				MapLocations[targetInd].IsEndLocation = true;
 				StartMove(waypoints.ToArray(), Color.red);
 			}
 			// The target becomes current when the walk starts.
