@@ -28,7 +28,7 @@ public class GirlMovement : MonoBehaviour
 	/// <summary>
 	/// номер Waypoint
 	/// </summary>
-	private int currentMasNumb;
+	private int currentWaypointNo;
 	private bool isTimeGet;
 	private bool isNewVector;
 	private Vector3 end;
@@ -66,7 +66,7 @@ public class GirlMovement : MonoBehaviour
 	{
 		isStartMove = false;
 		isTimeGet = false;
-		currentMasNumb = 0;
+		currentWaypointNo = 0;
 		t = 0f;
 		isNewVector = false;
 		waypoints = _waypoints;
@@ -95,7 +95,7 @@ public class GirlMovement : MonoBehaviour
 			MoveLogic ();
 			break;
 		case GirlMoveType.MOVE_BY_SPEED:
-			if(currentMasNumb >= ZERO && timeCurSpeed < 1f)
+			if(currentWaypointNo >= ZERO && timeCurSpeed < 1f)
 			{
 				timeCurSpeed += Time.deltaTime * TIME_UP_SPEED;
 				if(timeCurSpeed >= 1f)
@@ -104,7 +104,7 @@ public class GirlMovement : MonoBehaviour
 				}
 				curSpeed = Mathf.Lerp(ZERO, Speed, timeCurSpeed);
 			}
-			if(currentMasNumb >= waypoints.Length - 1 && timeCurSpeed < 1f)
+			if(currentWaypointNo >= waypoints.Length - 1 && timeCurSpeed < 1f)
 			{
 				timeCurSpeed += Time.deltaTime * TIME_DOWN_SPEED;
 				if (timeCurSpeed >= 1f)
@@ -135,21 +135,21 @@ public class GirlMovement : MonoBehaviour
 		if (isNewVector && Vector3.Distance (girlTrans.position, end) < MIN_DISTANCE) 
 		{
 			// move to next
-			currentMasNumb ++;
+			currentWaypointNo ++;
 			if (OnWaypointChange != null) 
 			{
-				OnWaypointChange (currentMasNumb);
+				OnWaypointChange (currentWaypointNo);
 			}
 			//new point
 			t = 0f;
 			isNewVector = false;
 
 			// After the last waypoint state resets to zero and OnMoveComplete fires once.
-			if (currentMasNumb >= waypoints.Length) 
+			if (currentWaypointNo >= waypoints.Length) 
 			{
 				isStartMove = false;
 				isTimeGet = false;
-				currentMasNumb = 0;
+				currentWaypointNo = 0;
 				curSpeed = 0f;
 
 				if (OnMoveComplete != null) 
@@ -160,13 +160,13 @@ public class GirlMovement : MonoBehaviour
 			}
 		}
 		//if we start with ZERO number and ZERO this Vector, and it is not the only one
-		if(currentMasNumb == ZERO && waypoints.Length > 1 && ZeroNumbDistanceIsZero())
+		if(currentWaypointNo == ZERO && waypoints.Length > 1 && ZeroNumbDistanceIsZero())
 		{
-			currentMasNumb ++;
+			currentWaypointNo ++;
 		}
 		if (!isNewVector) {
 			isNewVector = true;
-			if (currentMasNumb == 0) 
+			if (currentWaypointNo == 0) 
 			{
 				start = new Vector3 (girlTrans.position.x,
 					girlTrans.position.y,
@@ -174,13 +174,13 @@ public class GirlMovement : MonoBehaviour
 			}
 			else
 			{
-				start = new Vector3 (waypoints [currentMasNumb - 1].x, 
-					waypoints [currentMasNumb - 1].y, 
-					waypoints [currentMasNumb - 1].z);
+				start = new Vector3 (waypoints [currentWaypointNo - 1].x, 
+					waypoints [currentWaypointNo - 1].y, 
+					waypoints [currentWaypointNo - 1].z);
 			}
-			end = new Vector3(waypoints[currentMasNumb].x, 
-				waypoints[currentMasNumb].y, 
-				waypoints[currentMasNumb].z);
+			end = new Vector3(waypoints[currentWaypointNo].x, 
+				waypoints[currentWaypointNo].y, 
+				waypoints[currentWaypointNo].z);
 			heading = end - start;
 			distance = heading.magnitude;
 			direction = heading / distance;
@@ -210,7 +210,7 @@ public class GirlMovement : MonoBehaviour
 	{
 		bool isZero = false;
 		start = new Vector3 (girlTrans.position.x, girlTrans.position.y, girlTrans.position.z);
-		end = new Vector3(waypoints[currentMasNumb].x, waypoints[currentMasNumb].y, waypoints[currentMasNumb].z);
+		end = new Vector3(waypoints[currentWaypointNo].x, waypoints[currentWaypointNo].y, waypoints[currentWaypointNo].z);
 		heading = end - start;
 		distance = heading.magnitude;
 		if(distance < 0.01f)
