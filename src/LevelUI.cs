@@ -66,17 +66,14 @@ public class LevelUI : MonoBehaviour
         // running tween and start a new one from wherever the panel currently is.
         isLevelPanelHide = !isLevelPanelHide;
         MainPanel.DOKill();
-        Tween tween;
         if (!isLevelPanelHide)
         {
-            tween = MainPanel.DOAnchorPosX(BUTTON_HIDE_OFFSET, PanelHideDuration);
-            tween.SetEase(BehaviourUI);
+            MainPanel.DOAnchorPosX(BUTTON_HIDE_OFFSET, PanelHideDuration).SetEase(BehaviourUI);
             HideUnhideB.transform.GetChild(0).GetComponent<Text>().text = BUTTON_HIDE_TEXT;
         }
         else
         {
-            tween = MainPanel.DOAnchorPosX(BUTTON_HIDE_OFFSET_NEGATIVE, PanelUnhideDuration);
-            tween.SetEase(BehaviourUI);
+            MainPanel.DOAnchorPosX(BUTTON_HIDE_OFFSET_NEGATIVE, PanelUnhideDuration).SetEase(BehaviourUI);
             HideUnhideB.transform.GetChild(0).GetComponent<Text>().text = BUTTON_UNHIDE_TEXT;
         }
     }
@@ -85,9 +82,7 @@ public class LevelUI : MonoBehaviour
     {
         isLevelPanelHide = false;
         MainPanel.DOKill();
-        Tween tween;
-        tween = MainPanel.DOAnchorPosX(BUTTON_HIDE_OFFSET, PanelHideDuration);
-        tween.SetEase(BehaviourUI);
+        MainPanel.DOAnchorPosX(BUTTON_HIDE_OFFSET, PanelHideDuration).SetEase(BehaviourUI);
         HideUnhideB.transform.GetChild(0).GetComponent<Text>().text = BUTTON_HIDE_TEXT;
     }
 
@@ -95,9 +90,7 @@ public class LevelUI : MonoBehaviour
     {
         isLevelPanelHide = true;
         MainPanel.DOKill();
-        Tween tween;
-        tween = MainPanel.DOAnchorPosX(BUTTON_HIDE_OFFSET_NEGATIVE, PanelUnhideDuration);
-        tween.SetEase(BehaviourUI);
+        MainPanel.DOAnchorPosX(BUTTON_HIDE_OFFSET_NEGATIVE, PanelUnhideDuration).SetEase(BehaviourUI);
         HideUnhideB.transform.GetChild(0).GetComponent<Text>().text = BUTTON_UNHIDE_TEXT;
     }
 
@@ -117,8 +110,7 @@ public class LevelUI : MonoBehaviour
             Blocks[blockNo].IsHide = true;
             // The block shrinks to an 80-high header. Anchor Y of -40 is half of that, which keeps
             // the header centred on its pivot.
-            Tween tween = blockRect.DOSizeDelta(new Vector2(blockRect.sizeDelta.x, HIDE_BLOCK_HEIGHT), BlockHideDuration);
-            tween.OnComplete(() => { OnBlockHide(blockNo); });
+            blockRect.DOSizeDelta(new Vector2(blockRect.sizeDelta.x, HIDE_BLOCK_HEIGHT), BlockHideDuration).OnComplete(() => { OnBlockHide(blockNo); });
             blockRect.DOAnchorPosY(HIDE_BLOCK_Y, BlockHideDuration);
             OnBlockClick(blockNo);
         }
@@ -129,8 +121,7 @@ public class LevelUI : MonoBehaviour
             Blocks[blockNo].Block.BlockAnim.SetTrigger("IsDownActive");
             Blocks[blockNo].IsHide = false;
             // This restores the size that ActivateLevelBInBlock last measured for this block.
-            Tween tween = blockRect.DOSizeDelta(new Vector2(blockRect.sizeDelta.x, unhideBlockHeight[blockNo]), BlockHideDuration);
-            tween.OnComplete(() => { OnBlockUnhide(blockNo); });
+            blockRect.DOSizeDelta(new Vector2(blockRect.sizeDelta.x, unhideBlockHeight[blockNo]), BlockHideDuration).OnComplete(() => { OnBlockUnhide(blockNo); });
             blockRect.DOAnchorPosY(unhideBlockY[blockNo], BlockHideDuration);
         }
     }
@@ -159,18 +150,18 @@ public class LevelUI : MonoBehaviour
     }
 
     //Действия при входе на уровень
-    private void OnEnterLevel(int blockNo, int numberInMass, int levelNo)
+    private void OnEnterLevel(int blockNo, int slotNo, int levelNo)
     {
         // Only OPEN and NEW open the briefing. LOCK and COMPLETE ignore the click, even though a
         // listener may still be attached.
-        switch (Blocks[blockNo].Levels[numberInMass].LevelType)
+        switch (Blocks[blockNo].Levels[slotNo].LevelType)
         {
             case LevelStateType.OPEN:
-                Blocks[blockNo].Levels[numberInMass].LevelAnim.SetTrigger("IsBPress");
+                Blocks[blockNo].Levels[slotNo].LevelAnim.SetTrigger("IsBPress");
                 Briffing.OnWindowOpen(levelNo);
                 break;
             case LevelStateType.NEW:
-                Blocks[blockNo].Levels[numberInMass].LevelAnim.SetTrigger("IsBPress");
+                Blocks[blockNo].Levels[slotNo].LevelAnim.SetTrigger("IsBPress");
                 Briffing.OnWindowOpen(levelNo);
                 break;
             case LevelStateType.LOCK:
@@ -188,7 +179,7 @@ public class LevelUI : MonoBehaviour
             Blocks[blockNo].SeparatorGO.SetActive(false);
     }
 
-    public void ActivateLevelBInBlock(int blockNo, int numberInMass, int levelNo) //Включает кнопку уровня
+    public void ActivateLevelBInBlock(int blockNo, int slotNo, int levelNo) //Включает кнопку уровня
     {
         //Включаем сепаратор
         if (!Blocks[blockNo].SeparatorGO.activeSelf)
@@ -201,11 +192,11 @@ public class LevelUI : MonoBehaviour
             Blocks[blockNo].Block.BlockAnim.SetBool("IsDown", false);
 
         //Активируем кнопку
-        Blocks[blockNo].Levels[numberInMass].LevelB.onClick.RemoveAllListeners();
-        Blocks[blockNo].Levels[numberInMass].LevelB.gameObject.SetActive(true);
-        Blocks[blockNo].Levels[numberInMass].LevelId = levelNo;
-        Blocks[blockNo].Levels[numberInMass].LevelB.transform.GetChild(0).GetComponent<Text>().text = levelNo.ToString();
-        Blocks[blockNo].Levels[numberInMass].LevelB.onClick.AddListener(() => { OnEnterLevel(blockNo, numberInMass, levelNo); });
+        Blocks[blockNo].Levels[slotNo].LevelB.onClick.RemoveAllListeners();
+        Blocks[blockNo].Levels[slotNo].LevelB.gameObject.SetActive(true);
+        Blocks[blockNo].Levels[slotNo].LevelId = levelNo;
+        Blocks[blockNo].Levels[slotNo].LevelB.transform.GetChild(0).GetComponent<Text>().text = levelNo.ToString();
+        Blocks[blockNo].Levels[slotNo].LevelB.onClick.AddListener(() => { OnEnterLevel(blockNo, slotNo, levelNo); });
 
         //Перерасчитываем размеры блока
         Blocks[blockNo].Resize.ResizeVertical();
@@ -252,9 +243,9 @@ public class LevelUI : MonoBehaviour
     }
     
 
-    public void SetLevelId(int blockNo, int numberInMass, int levelId) //Устанавливает ID уровню
+    public void SetLevelId(int blockNo, int slotNo, int levelId) //Устанавливает ID уровню
     {
-        Blocks[blockNo].Levels[numberInMass].LevelId = levelId;
+        Blocks[blockNo].Levels[slotNo].LevelId = levelId;
     }
 
     public void SetNeedStarsToBlock(int AvatarStars, int NeedToBlockStars, int blockNo)
