@@ -184,15 +184,15 @@ public class BriffingWindow : MonoBehaviour
 				// Score-limit and missing conditions get no rune; their star panel is hidden instead.
 				if (conditions[i].WinType != WinConditionType.SCORE_LIMIT && conditions[i].WinType != WinConditionType.DISABLED)
 				{
-					bool IsSCFilled = GetIsStarComplete(conditions[i].ConditionCount, conditions[i].CurrentCount);
-					ChangeStarPanel(i, GetRuneByType(conditions[i].WinType), conditions[i].ConditionCount.ToString(), IsSCFilled);
+					bool isStarFilled = GetIsStarComplete(conditions[i].ConditionCount, conditions[i].CurrentCount);
+					ChangeStarPanel(i, GetRuneByType(conditions[i].WinType), conditions[i].ConditionCount.ToString(), isStarFilled);
 					if(i == 1)
 					{
-						isSecondStarFilled = IsSCFilled;
+						isSecondStarFilled = isStarFilled;
 					}
 					if(i == 2)
 					{
-						isThirdStarFilled = IsSCFilled;
+						isThirdStarFilled = isStarFilled;
 					}					
 				}
 				else
@@ -212,8 +212,7 @@ public class BriffingWindow : MonoBehaviour
 	private GameObject GetRuneByType(WinConditionType type)
 	{		
 		// The prefab array is indexed by the WinConditionType integer value.
-		GameObject go = Instantiate(ScoreCounterGO.ConditionTypePrefabs[(int)type]);
-		return go;
+		return Instantiate(ScoreCounterGO.ConditionTypePrefabs[(int)type]);
 	}
 
 	/// <summary>
