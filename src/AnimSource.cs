@@ -45,8 +45,8 @@ public class AnimSource : MonoBehaviour
 		// take all AnimTargets
 		int targetIdsCount = mTargetIds.Count;
 		// Includes this object and active children only, as Unity's default.
-		AnimTarget[] tPackages = gameObject.GetComponentsInChildren<AnimTarget>();
-		foreach(AnimTarget target in tPackages)
+		AnimTarget[] targets = gameObject.GetComponentsInChildren<AnimTarget>();
+		foreach(AnimTarget target in targets)
 		{
 			// With no ids, every AnimTarget is driven; otherwise only those whose TargetId is
 			// listed.
