@@ -30,16 +30,16 @@ namespace MysteryMatch
         /// </summary>
         public static MapStructure ParseMapStructureData(string rawText)
         {
-            JsonData levelsData = JsonMapper.ToObject(rawText);            
-            MapStructure lm = new MapStructure();
+            JsonData mapData = JsonMapper.ToObject(rawText);            
+            MapStructure map = new MapStructure();
 
-            JsonData locationsData = levelsData["locations"];
+            JsonData locationsData = mapData["locations"];
             for (int i = 0; i < locationsData.Count; i++)
             {
                 JsonData locationData = locationsData[i];
                 int locationId = (int)locationData["locationId"];
                 Utils.MyLog.AddLog("LOCATION " + locationId);
-                MysLocationInfo locInfo = lm.AddLocation(locationId);
+                MysLocationInfo locInfo = map.AddLocation(locationId);
                 locInfo.MistyWayName = locationData.Keys.Contains("mist") ? (string)locationData["mist"] : null;
                 locInfo.ClipName = locationData.Keys.Contains("finalClip") ? (string)locationData["finalClip"] : null;
                 // A missing threshold means 0, so that location is always unlocked by stars.
@@ -68,11 +68,11 @@ namespace MysteryMatch
 
                     // Levels are keyed by levelId across all locations; a repeated id replaces the
                     // earlier level.
-                    lm.AddLevel(mapLevelInfo);
+                    map.AddLevel(mapLevelInfo);
                 }
             }
 
-            return lm;
+            return map;
         }
     }
 
