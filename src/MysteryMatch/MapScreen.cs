@@ -211,8 +211,7 @@ namespace MysteryMatch
             }
 
             MistyWayPanel.SetActive(true);
-            MysteryGeneral.MistyWayData mistyWayData = GameController.LoadMistyMapFromFile(mistyWayName);
-            MistMapRef.LoadMap(mistyWayData);
+            MistMapRef.LoadMap(GameController.LoadMistyMapFromFile(mistyWayName));
         }
 
         public void OnCloseMistyWayClick()
@@ -222,8 +221,7 @@ namespace MysteryMatch
         //--------------------------------------------------------------------------------------------        
         protected void LoadMapStructure()
         {
-            string contents = FileRoutines.LoadTextFromExistentSource("/map.json");
-            mMap = MapJsonHelper.ParseMapStructureData(contents);
+            mMap = MapJsonHelper.ParseMapStructureData(FileRoutines.LoadTextFromExistentSource("/map.json"));
         }
 
         /// <summary>
@@ -254,8 +252,7 @@ namespace MysteryMatch
 
         protected void LoadItemTypesData()
         {
-            string contents = FileRoutines.LoadTextFromExistentSource("/items.json");
-            mItemTypesData = ItemTypesJsonHelper.ParseItemTypesData(contents);
+            mItemTypesData = ItemTypesJsonHelper.ParseItemTypesData(FileRoutines.LoadTextFromExistentSource("/items.json"));
         }
 
         public ItemTypesData GetItemTypesData()
@@ -270,8 +267,7 @@ namespace MysteryMatch
         {
             if (mItemForcesData == null)
             {
-                string contents = FileRoutines.LoadTextFromExistentSource("/forces.json");
-                mItemForcesData = ItemForcesJsonHelper.ParseItemTypesData(contents);
+                mItemForcesData = ItemForcesJsonHelper.ParseItemTypesData(FileRoutines.LoadTextFromExistentSource("/forces.json"));
                 Utils.MyLog.AddLog("ItemForces loaded: " + mItemForcesData.Forces.Count);
             }
 
@@ -285,8 +281,7 @@ namespace MysteryMatch
         {
             if (mMedDecorsData == null)
             {
-                string contents = FileRoutines.LoadTextFromExistentSource("/forces.json");
-                mMedDecorsData = ItemForcesJsonHelper.ParseMedDecorsData(contents);
+                mMedDecorsData = ItemForcesJsonHelper.ParseMedDecorsData(FileRoutines.LoadTextFromExistentSource("/forces.json"));
                 Utils.MyLog.AddLog("MedDecors loaded: " + mMedDecorsData.Decors.Count);
             }
 
