@@ -217,11 +217,9 @@ public class MistMap : MonoBehaviour
 		mPathTargetTile = tile;
 
 		// mTargetTile is the avatar's current tile, as last set by CenterMapOnTile.
-		AStar astar = new AStar(new Position2D(mTargetTile.X, mTargetTile.Y), 
+		mPath = new AStar(new Position2D(mTargetTile.X, mTargetTile.Y), 
 								new Position2D(tile.X, tile.Y), 
-								mMapDataProvider);
-
-		mPath = astar.buildPath();
+								mMapDataProvider).buildPath();
 
 		// An empty path means no open route.
 		if (mPath.Count == 0)
@@ -252,8 +250,7 @@ public class MistMap : MonoBehaviour
 		Position2D p = mPath.First.Value;
 		mPath.RemoveFirst();
 
-		MistMapTile tile = GetTile(p.x, p.y);
-		CenterMapOnTile(tile, false);
+		CenterMapOnTile(GetTile(p.x, p.y), false);
 	}
 
 
