@@ -271,7 +271,7 @@ namespace MysteryMatch
             if (mItemForcesData == null)
             {
                 string contents = FileRoutines.LoadTextFromExistentSource("/forces.json");
-                mItemForcesData = ItemForcesJsonHelper.ParseItemTypesData(contents);
+                mItemForcesData = ItemForcesJsonHelper.ParseItemForcesData(contents);
                 Utils.MyLog.AddLog("ItemForces loaded: " + mItemForcesData.Forces.Count);
             }
 

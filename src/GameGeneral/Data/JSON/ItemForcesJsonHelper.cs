@@ -16,7 +16,7 @@ namespace GameGeneral.Data.JSON
         /// Reads the top-level "forces" array. Each force has "itemTypeId" and "charges", a list of
         /// {"charge": 1..3, "effects": [effect, ...]}.
         /// </summary>
-        public static ItemForcesData ParseItemTypesData(string rawText)
+        public static ItemForcesData ParseItemForcesData(string rawText)
         {
             JsonData rootNode = JsonMapper.ToObject(rawText);
             ItemForcesData forcesData = new ItemForcesData();
