@@ -120,8 +120,7 @@ public class MysteryFoliant : MonoBehaviour
         else // Добавляется случайный самоцвет
         {
             //Разбираем данные
-            string s = lFoliant.Boosters[currentBlock];
-            string[] boosters = s.Split(';');
+            string[] boosters = lFoliant.Boosters[currentBlock].Split(';');
             List<string> ids = new List<string>();
             List<string> chances = new List<string>();
             int maxAll = 0;
@@ -225,8 +224,7 @@ public class MysteryFoliant : MonoBehaviour
             // Booster
 
             //Разбираем данные
-            string s = mFoliant.Boosters[currentBlock];
-            string[] boosters = s.Split(';');
+            string[] boosters = mFoliant.Boosters[currentBlock].Split(';');
             List<string> ids = new List<string>();
             List<string> chances2 = new List<string>();
             int maxAll = 0;
@@ -278,8 +276,7 @@ public class MysteryFoliant : MonoBehaviour
             // Force
 
             //Разбираем данные
-            string s = mFoliant.Forces[currentBlock];
-            string[] boosters = s.Split(';');
+            string[] boosters = mFoliant.Forces[currentBlock].Split(';');
             List<string> ids = new List<string>();
             List<string> chances2 = new List<string>();
             int maxAll = 0;
@@ -393,8 +390,7 @@ public class MysteryFoliant : MonoBehaviour
             // Mid Booster
 
             //Разбираем данные
-            string s = hFoliant.MidBoosters[currentBlock];
-            string[] boosters = s.Split(';');
+            string[] boosters = hFoliant.MidBoosters[currentBlock].Split(';');
             List<string> ids = new List<string>();
             List<string> chances2 = new List<string>();
             int maxAll = 0;
@@ -446,8 +442,7 @@ public class MysteryFoliant : MonoBehaviour
             //Hight Booster
 
             //Разбираем данные
-            string s = hFoliant.StrongBoosters[currentBlock];
-            string[] boosters = s.Split(';');
+            string[] boosters = hFoliant.StrongBoosters[currentBlock].Split(';');
             List<string> ids = new List<string>();
             List<string> chances2 = new List<string>();
             int maxAll = 0;
@@ -517,8 +512,7 @@ public class MysteryFoliant : MonoBehaviour
             //Force Level 2
 
             //Разбираем данные
-            string s = hFoliant.Forces2[currentBlock];
-            string[] boosters = s.Split(';');
+            string[] boosters = hFoliant.Forces2[currentBlock].Split(';');
             List<string> ids = new List<string>();
             List<string> chances2 = new List<string>();
             int maxAll = 0;
@@ -570,8 +564,7 @@ public class MysteryFoliant : MonoBehaviour
             //Force Level 1
 
             //Разбираем данные
-            string s = hFoliant.Forces1[currentBlock];
-            string[] boosters = s.Split(';');
+            string[] boosters = hFoliant.Forces1[currentBlock].Split(';');
             List<string> ids = new List<string>();
             List<string> chances2 = new List<string>();
             int maxAll = 0;
