@@ -106,7 +106,7 @@ public class MysteryFoliant : MonoBehaviour
             float currentChance = 100 - percentDust;   // Текущий шанс выпадания кристалов после открытия
             
             // Пропорциональный коэффициент выпадания кристалов зубля текущего шанса
-            float step = ((float)lFoliant.CrystalAmountMax - (float)lFoliant.CrystalAmountMin) / 100 * currentChance + (float)lFoliant.CrystalAmountMin;
+            float step = ((float)lFoliant.CrystalAmountMax - lFoliant.CrystalAmountMin) / 100 * currentChance + lFoliant.CrystalAmountMin;
             int currentStep = (int)step;
 
             // Integer Random.Range excludes its upper bound, so with the example above crystals
@@ -198,7 +198,7 @@ public class MysteryFoliant : MonoBehaviour
         float currentChance = 100 - percentDust;   // Текущий шанс выпадания кристалов после открытия
 
         // Пропорциональный коэффициент выпадания кристалов зубля текущего шанса
-        float step = ((float)mFoliant.CrystalAmountMax - (float)mFoliant.CrystalAmountMin) / 100 * currentChance + (float)mFoliant.CrystalAmountMin;
+        float step = ((float)mFoliant.CrystalAmountMax - mFoliant.CrystalAmountMin) / 100 * currentChance + mFoliant.CrystalAmountMin;
         int currentStep = (int)step;
 
         crystalValue = Random.Range(mFoliant.CrystalAmountMin, currentStep);
@@ -328,7 +328,7 @@ public class MysteryFoliant : MonoBehaviour
             float currentChance2 = 100 - percentDust;   // Текущий шанс выпадания кристалов после открытия
 
             // Пропорциональный коэффициент выпадания кристалов зубля текущего шанса
-            float step2 = ((float)mFoliant.Crystal2AddAmountMax - (float)mFoliant.Crystal2AddAmountMin) / 100 * currentChance2 + (float)mFoliant.Crystal2AddAmountMin;
+            float step2 = ((float)mFoliant.Crystal2AddAmountMax - mFoliant.Crystal2AddAmountMin) / 100 * currentChance2 + mFoliant.Crystal2AddAmountMin;
             int currentStep2 = (int)step2;
 
             crystal2Value = Random.Range(mFoliant.Crystal2AddAmountMin, currentStep2);
@@ -365,7 +365,7 @@ public class MysteryFoliant : MonoBehaviour
         float currentChance = 100 - percentDust;   // Текущий шанс выпадания кристалов после открытия
 
         // Пропорциональный коэффициент выпадания кристалов зубля текущего шанса
-        float step = ((float)hFoliant.CrystalAmountMax - (float)hFoliant.CrystalAmountMin) / 100 * currentChance + (float)hFoliant.CrystalAmountMin;
+        float step = ((float)hFoliant.CrystalAmountMax - hFoliant.CrystalAmountMin) / 100 * currentChance + hFoliant.CrystalAmountMin;
         int currentStep = (int)step;
 
         crystalValue = Random.Range(hFoliant.CrystalAmountMin, currentStep);
@@ -494,7 +494,7 @@ public class MysteryFoliant : MonoBehaviour
             float currentChance2 = 100 - percentDust;   // Текущий шанс выпадания кристалов после открытия
 
             // Пропорциональный коэффициент выпадания кристалов зубля текущего шанса
-            float step2 = ((float)hFoliant.Crystal2AddAmountMax - (float)hFoliant.Crystal2AddAmountMin) / 100 * currentChance2 + (float)hFoliant.Crystal2AddAmountMin;
+            float step2 = ((float)hFoliant.Crystal2AddAmountMax - hFoliant.Crystal2AddAmountMin) / 100 * currentChance2 + hFoliant.Crystal2AddAmountMin;
             int currentStep2 = (int)step2;
 
             crystal2Value = Random.Range(hFoliant.Crystal2AddAmountMin, currentStep2);
