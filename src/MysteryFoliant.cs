@@ -276,14 +276,14 @@ public class MysteryFoliant : MonoBehaviour
             // Force
 
             //Разбираем данные
-            string[] boosters = mFoliant.Forces[currentBlock].Split(';');
+            string[] forces = mFoliant.Forces[currentBlock].Split(';');
             List<string> ids = new List<string>();
             List<string> chances2 = new List<string>();
             int maxAll = 0;
             List<int> allChances = new List<int>();
-            for (int i = 0; i < boosters.Length; i++)
+            for (int i = 0; i < forces.Length; i++)
             {
-                string[] info = boosters[i].Split('-');
+                string[] info = forces[i].Split('-');
                 ids.Add(info[0]);
                 chances2.Add(info[1]);
                 maxAll += int.Parse(chances2[i]);
@@ -512,14 +512,14 @@ public class MysteryFoliant : MonoBehaviour
             //Force Level 2
 
             //Разбираем данные
-            string[] boosters = hFoliant.Forces2[currentBlock].Split(';');
+            string[] forces = hFoliant.Forces2[currentBlock].Split(';');
             List<string> ids = new List<string>();
             List<string> chances2 = new List<string>();
             int maxAll = 0;
             List<int> allChances = new List<int>();
-            for (int i = 0; i < boosters.Length; i++)
+            for (int i = 0; i < forces.Length; i++)
             {
-                string[] info = boosters[i].Split('-');
+                string[] info = forces[i].Split('-');
                 ids.Add(info[0]);
                 chances2.Add(info[1]);
                 maxAll += int.Parse(chances2[i]);
@@ -564,14 +564,14 @@ public class MysteryFoliant : MonoBehaviour
             //Force Level 1
 
             //Разбираем данные
-            string[] boosters = hFoliant.Forces1[currentBlock].Split(';');
+            string[] forces = hFoliant.Forces1[currentBlock].Split(';');
             List<string> ids = new List<string>();
             List<string> chances2 = new List<string>();
             int maxAll = 0;
             List<int> allChances = new List<int>();
-            for (int i = 0; i < boosters.Length; i++)
+            for (int i = 0; i < forces.Length; i++)
             {
-                string[] info = boosters[i].Split('-');
+                string[] info = forces[i].Split('-');
                 ids.Add(info[0]);
                 chances2.Add(info[1]);
                 maxAll += int.Parse(chances2[i]);
