@@ -2125,14 +2125,14 @@ public class MysteryInventory : MonoBehaviour
             }
             
             //Сдвигаем активные лоты вправо на 1, записываем данные последнего слота с 0 слота
-            bool b = false;
+            bool lastActiveStored = false;
             int lastActive = activeSlots.Length - 1;
             // The last active slot's contents are written to storage slot 0 once, before the shift
             // overwrites it. With actives [A, B, C], C goes to storage and the row becomes
             // [current, A, B].
             for (int i = lastActive; i > 0; i--)
             {
-                if (!b)
+                if (!lastActiveStored)
                 {
                     emptySlots[0].IsSlotActive = activeSlots[i].IsSlotActive;
                     emptySlots[0].Count = activeSlots[i].Count;
@@ -2142,7 +2142,7 @@ public class MysteryInventory : MonoBehaviour
                     emptySlots[0].CountGO.SetActive(true);
                     emptySlots[0].MainImg.sprite = activeSlots[i].MainImg.sprite;
                     emptySlots[0].CountT.text = activeSlots[i].Count.ToString();
-                    b = true;
+                    lastActiveStored = true;
                 }
                 
                 activeSlots[i].IsSlotActive = activeSlots[i-1].IsSlotActive;
