@@ -148,13 +148,13 @@ public class InventorySlot : MonoBehaviour, IDragHandler, IPointerDownHandler, I
     /// </summary>
     public void OnDrop(PointerEventData eventData)
     {
-        InventorySlot createSlot = CreateNewSlot(this);
-        InventorySlot createSlot2 = CreateNewSlot(Inventory.DraggedItem.LinkToCurrentSlot);
-        if (createSlot2 == null || Inventory.DraggedItem.LinkToCurrentSlot == null) { return; }
+        InventorySlot dropSlot = CreateNewSlot(this);
+        InventorySlot dragSlot = CreateNewSlot(Inventory.DraggedItem.LinkToCurrentSlot);
+        if (dragSlot == null || Inventory.DraggedItem.LinkToCurrentSlot == null) { return; }
         
         if(IsSlotActive && Inventory.DraggedItem.LinkToCurrentSlot.IsSlotActive)
         {
-            Inventory.ChangeItemInListItems(createSlot, createSlot2);
+            Inventory.ChangeItemInListItems(dropSlot, dragSlot);
             Inventory.DraggedItem.LinkToCurrentSlot.MainImg.sprite = MainImg.sprite;
             Inventory.DraggedItem.LinkToCurrentSlot.CountT.text = Inventory.DraggedItem.LinkToCurrentSlot.Count.ToString();
 
@@ -170,7 +170,7 @@ public class InventorySlot : MonoBehaviour, IDragHandler, IPointerDownHandler, I
         // becomes active.
         if(Inventory.DraggedItem.LinkToCurrentSlot.IsSlotActive && !IsSlotActive)
         {
-            Inventory.ChangeItemInListItems(createSlot, createSlot2);
+            Inventory.ChangeItemInListItems(dropSlot, dragSlot);
             Inventory.DraggedItem.LinkToCurrentSlot.DescImg.SetActive(false);
             Inventory.DraggedItem.LinkToCurrentSlot.CountGO.SetActive(false);
 
