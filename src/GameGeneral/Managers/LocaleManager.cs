@@ -126,9 +126,9 @@ namespace GameGeneral.Managers
         {
             mCurLang = lang;
 
-            foreach (LocaleItem col in mLocaleItems)
+            foreach (LocaleItem item in mLocaleItems)
             {
-                col.Localize();
+                item.Localize();
             }
         }
         /// <summary>
