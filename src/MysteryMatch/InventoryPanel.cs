@@ -78,7 +78,7 @@ namespace MysteryMatch
             for (var i = 0; i < 3; i++)
             {
                 var savedItem = CurrentPlayerProfile.ProfileData.activeSlotsItems[i];
-                if (savedItem == 111)
+                if (savedItem == (int) ItemType.NONE)
                 {
                     continue;
                 }
@@ -96,7 +96,7 @@ namespace MysteryMatch
             {
                 var savedItem = CurrentPlayerProfile.ProfileData.saveSlotsItems[i];
                 
-                if (savedItem == 111)
+                if (savedItem == (int) ItemType.NONE)
                 {
                     continue;
                 }
@@ -121,7 +121,7 @@ namespace MysteryMatch
             for (var i = 0; i < CurrentPlayerProfile.ProfileData.itemsTabItemTypes.Length; i++)
             {
                 var savedItem = CurrentPlayerProfile.ProfileData.itemsTabItemTypes[i];
-                if (savedItem == 111)
+                if (savedItem == (int) ItemType.NONE)
                 {
                     continue;
                 }
