@@ -14,7 +14,7 @@ public class ForceElement : MonoBehaviour {
 	/// </summary>
 	public void SetMedallionType() {
 		rMenu.InFightW.ForceI.sprite = MyIcon.sprite;
-		rMenu.InFightW.ForceI.color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
+		rMenu.InFightW.ForceI.color = Color.white;
 		rMenu.selectedMedalionId = MyMedallionType;
 	}
 }
