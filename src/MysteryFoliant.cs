@@ -106,7 +106,7 @@ public class MysteryFoliant : MonoBehaviour
             float currentChance = 100 - percentDust;   // Текущий шанс выпадания кристалов после открытия
             
             // Пропорциональный коэффициент выпадания кристалов зубля текущего шанса
-            float step = ((float)lFoliant.CrystalAmountMax - (float)lFoliant.CrystalAmountMin) / 100 * currentChance + (float)lFoliant.CrystalAmountMin;
+            float step = ((float)lFoliant.CrystalAmountMax - lFoliant.CrystalAmountMin) / 100 * currentChance + lFoliant.CrystalAmountMin;
             int currentStep = (int)step;
 
             // Integer Random.Range excludes its upper bound, so with the example above crystals
@@ -120,8 +120,7 @@ public class MysteryFoliant : MonoBehaviour
         else // Добавляется случайный самоцвет
         {
             //Разбираем данные
-            string s = lFoliant.Boosters[currentBlock];
-            string[] boosters = s.Split(';');
+            string[] boosters = lFoliant.Boosters[currentBlock].Split(';');
             List<string> ids = new List<string>();
             List<string> chances = new List<string>();
             int maxAll = 0;
@@ -199,7 +198,7 @@ public class MysteryFoliant : MonoBehaviour
         float currentChance = 100 - percentDust;   // Текущий шанс выпадания кристалов после открытия
 
         // Пропорциональный коэффициент выпадания кристалов зубля текущего шанса
-        float step = ((float)mFoliant.CrystalAmountMax - (float)mFoliant.CrystalAmountMin) / 100 * currentChance + (float)mFoliant.CrystalAmountMin;
+        float step = ((float)mFoliant.CrystalAmountMax - mFoliant.CrystalAmountMin) / 100 * currentChance + mFoliant.CrystalAmountMin;
         int currentStep = (int)step;
 
         crystalValue = Random.Range(mFoliant.CrystalAmountMin, currentStep);
@@ -225,8 +224,7 @@ public class MysteryFoliant : MonoBehaviour
             // Booster
 
             //Разбираем данные
-            string s = mFoliant.Boosters[currentBlock];
-            string[] boosters = s.Split(';');
+            string[] boosters = mFoliant.Boosters[currentBlock].Split(';');
             List<string> ids = new List<string>();
             List<string> chances2 = new List<string>();
             int maxAll = 0;
@@ -278,15 +276,14 @@ public class MysteryFoliant : MonoBehaviour
             // Force
 
             //Разбираем данные
-            string s = mFoliant.Forces[currentBlock];
-            string[] boosters = s.Split(';');
+            string[] forces = mFoliant.Forces[currentBlock].Split(';');
             List<string> ids = new List<string>();
             List<string> chances2 = new List<string>();
             int maxAll = 0;
             List<int> allChances = new List<int>();
-            for (int i = 0; i < boosters.Length; i++)
+            for (int i = 0; i < forces.Length; i++)
             {
-                string[] info = boosters[i].Split('-');
+                string[] info = forces[i].Split('-');
                 ids.Add(info[0]);
                 chances2.Add(info[1]);
                 maxAll += int.Parse(chances2[i]);
@@ -331,7 +328,7 @@ public class MysteryFoliant : MonoBehaviour
             float currentChance2 = 100 - percentDust;   // Текущий шанс выпадания кристалов после открытия
 
             // Пропорциональный коэффициент выпадания кристалов зубля текущего шанса
-            float step2 = ((float)mFoliant.Crystal2AddAmountMax - (float)mFoliant.Crystal2AddAmountMin) / 100 * currentChance2 + (float)mFoliant.Crystal2AddAmountMin;
+            float step2 = ((float)mFoliant.Crystal2AddAmountMax - mFoliant.Crystal2AddAmountMin) / 100 * currentChance2 + mFoliant.Crystal2AddAmountMin;
             int currentStep2 = (int)step2;
 
             crystal2Value = Random.Range(mFoliant.Crystal2AddAmountMin, currentStep2);
@@ -368,7 +365,7 @@ public class MysteryFoliant : MonoBehaviour
         float currentChance = 100 - percentDust;   // Текущий шанс выпадания кристалов после открытия
 
         // Пропорциональный коэффициент выпадания кристалов зубля текущего шанса
-        float step = ((float)hFoliant.CrystalAmountMax - (float)hFoliant.CrystalAmountMin) / 100 * currentChance + (float)hFoliant.CrystalAmountMin;
+        float step = ((float)hFoliant.CrystalAmountMax - hFoliant.CrystalAmountMin) / 100 * currentChance + hFoliant.CrystalAmountMin;
         int currentStep = (int)step;
 
         crystalValue = Random.Range(hFoliant.CrystalAmountMin, currentStep);
@@ -393,8 +390,7 @@ public class MysteryFoliant : MonoBehaviour
             // Mid Booster
 
             //Разбираем данные
-            string s = hFoliant.MidBoosters[currentBlock];
-            string[] boosters = s.Split(';');
+            string[] boosters = hFoliant.MidBoosters[currentBlock].Split(';');
             List<string> ids = new List<string>();
             List<string> chances2 = new List<string>();
             int maxAll = 0;
@@ -446,8 +442,7 @@ public class MysteryFoliant : MonoBehaviour
             //Hight Booster
 
             //Разбираем данные
-            string s = hFoliant.StrongBoosters[currentBlock];
-            string[] boosters = s.Split(';');
+            string[] boosters = hFoliant.StrongBoosters[currentBlock].Split(';');
             List<string> ids = new List<string>();
             List<string> chances2 = new List<string>();
             int maxAll = 0;
@@ -499,7 +494,7 @@ public class MysteryFoliant : MonoBehaviour
             float currentChance2 = 100 - percentDust;   // Текущий шанс выпадания кристалов после открытия
 
             // Пропорциональный коэффициент выпадания кристалов зубля текущего шанса
-            float step2 = ((float)hFoliant.Crystal2AddAmountMax - (float)hFoliant.Crystal2AddAmountMin) / 100 * currentChance2 + (float)hFoliant.Crystal2AddAmountMin;
+            float step2 = ((float)hFoliant.Crystal2AddAmountMax - hFoliant.Crystal2AddAmountMin) / 100 * currentChance2 + hFoliant.Crystal2AddAmountMin;
             int currentStep2 = (int)step2;
 
             crystal2Value = Random.Range(hFoliant.Crystal2AddAmountMin, currentStep2);
@@ -517,15 +512,14 @@ public class MysteryFoliant : MonoBehaviour
             //Force Level 2
 
             //Разбираем данные
-            string s = hFoliant.Forces2[currentBlock];
-            string[] boosters = s.Split(';');
+            string[] forces = hFoliant.Forces2[currentBlock].Split(';');
             List<string> ids = new List<string>();
             List<string> chances2 = new List<string>();
             int maxAll = 0;
             List<int> allChances = new List<int>();
-            for (int i = 0; i < boosters.Length; i++)
+            for (int i = 0; i < forces.Length; i++)
             {
-                string[] info = boosters[i].Split('-');
+                string[] info = forces[i].Split('-');
                 ids.Add(info[0]);
                 chances2.Add(info[1]);
                 maxAll += int.Parse(chances2[i]);
@@ -570,15 +564,14 @@ public class MysteryFoliant : MonoBehaviour
             //Force Level 1
 
             //Разбираем данные
-            string s = hFoliant.Forces1[currentBlock];
-            string[] boosters = s.Split(';');
+            string[] forces = hFoliant.Forces1[currentBlock].Split(';');
             List<string> ids = new List<string>();
             List<string> chances2 = new List<string>();
             int maxAll = 0;
             List<int> allChances = new List<int>();
-            for (int i = 0; i < boosters.Length; i++)
+            for (int i = 0; i < forces.Length; i++)
             {
-                string[] info = boosters[i].Split('-');
+                string[] info = forces[i].Split('-');
                 ids.Add(info[0]);
                 chances2.Add(info[1]);
                 maxAll += int.Parse(chances2[i]);

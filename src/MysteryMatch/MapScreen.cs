@@ -267,7 +267,7 @@ namespace MysteryMatch
         {
             if (mItemForcesData == null)
             {
-                mItemForcesData = ItemForcesJsonHelper.ParseItemTypesData(FileRoutines.LoadTextFromExistentSource("/forces.json"));
+                mItemForcesData = ItemForcesJsonHelper.ParseItemForcesData(FileRoutines.LoadTextFromExistentSource("/forces.json"));
                 Utils.MyLog.AddLog("ItemForces loaded: " + mItemForcesData.Forces.Count);
             }
 
