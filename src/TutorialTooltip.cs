@@ -34,7 +34,7 @@ public class TutorialTooltip : TutorialHelpText
         isNextPriorIsTutor = false;
         // The queue head is the hint being shown; it is peeked, not dequeued, so it stays queued
         // until unshown code removes it.
-        curTutorJ = (TextHelpJson)MainTutorial.TutorialQueue.Peek();
+        curTutorJ = MainTutorial.TutorialQueue.Peek();
         MainTutorial.CurrentPriorityID = curTutorJ.PriorityId;
         TextHelpJson[] array = MainTutorial.TutorialQueue.ToArray();
         // With a second queued entry, its tooltip position and trafaret flag decide whether this
@@ -341,8 +341,7 @@ public class TutorialTooltip : TutorialHelpText
     {
         for (int i = 0; i < TooltipW.TooltipWImgs.Length; i++)
         {
-            Tween tween = TooltipW.TooltipWImgs[i].DOColor(NormalColor, timeToLoadPanel);
-            tween.SetEase(Ease.Linear);
+            TooltipW.TooltipWImgs[i].DOColor(NormalColor, timeToLoadPanel).SetEase(Ease.Linear);
         }
     }
 
@@ -360,20 +359,19 @@ public class TutorialTooltip : TutorialHelpText
     {
         if (TooltipW.TitleGO.activeSelf)
         {
-            Tween tween = TooltipW.TitleT.DOColor(NormalTextColor, timeToLoadText);
-            tween.SetEase(Ease.Linear);
+            TooltipW.TitleT.DOColor(NormalTextColor, timeToLoadText).SetEase(Ease.Linear);
         }
         if (TooltipW.MainGO.activeSelf)
         {
-            Tween tween2 = TooltipW.MainT.DOColor(NormalTextColor, timeToLoadText);
-            tween2.SetEase(Ease.Linear);
-            tween2.OnComplete(OnLoadTextComplete);
+            Tween tween = TooltipW.MainT.DOColor(NormalTextColor, timeToLoadText);
+            tween.SetEase(Ease.Linear);
+            tween.OnComplete(OnLoadTextComplete);
         }
         if (TooltipW.FullMainGO.activeSelf)
         {
-            Tween tween3 = TooltipW.FullMainT.DOColor(NormalTextColor, timeToLoadText);
-            tween3.SetEase(Ease.Linear);
-            tween3.OnComplete(OnLoadTextComplete);
+            Tween tween = TooltipW.FullMainT.DOColor(NormalTextColor, timeToLoadText);
+            tween.SetEase(Ease.Linear);
+            tween.OnComplete(OnLoadTextComplete);
         }
     }
 
@@ -400,26 +398,21 @@ public class TutorialTooltip : TutorialHelpText
 
     private void LoadSkipButton()
     {
-        Tween tween = TooltipW.SkipBImg.DOColor(NormalColor, timeToLoadPanel);
-        tween.SetEase(Ease.Linear);
-        Tween tween2 = TooltipW.SkipBText.DOColor(NormalColor, timeToLoadPanel);
-        tween2.SetEase(Ease.Linear);
+        TooltipW.SkipBImg.DOColor(NormalColor, timeToLoadPanel).SetEase(Ease.Linear);
+        TooltipW.SkipBText.DOColor(NormalColor, timeToLoadPanel).SetEase(Ease.Linear);
     }
 
     private void OffSkipButton()
     {
-        Tween tween = TooltipW.SkipBImg.DOColor(UnvisibleColor, timeToLoadPanel);
-        tween.SetEase(Ease.Linear);
-        Tween tween2 = TooltipW.SkipBText.DOColor(UnvisibleColor, timeToLoadPanel);
-        tween2.SetEase(Ease.Linear);
+        TooltipW.SkipBImg.DOColor(UnvisibleColor, timeToLoadPanel).SetEase(Ease.Linear);
+        TooltipW.SkipBText.DOColor(UnvisibleColor, timeToLoadPanel).SetEase(Ease.Linear);
     }
 
     private void OffArrow()
     {
         if (TooltipW.Arrow.gameObject.activeSelf)
         {
-            Tween tween = TooltipW.Arrow.DOColor(UnvisibleColor, timeToOffPanel);
-            tween.SetEase(Ease.Linear);
+            TooltipW.Arrow.DOColor(UnvisibleColor, timeToOffPanel).SetEase(Ease.Linear);
         }
     }
 
@@ -444,22 +437,21 @@ public class TutorialTooltip : TutorialHelpText
         {
             // Kills any running fade-in first so the two colour tweens do not both drive the text.
             TooltipW.TitleT.DOKill();
-            Tween tween = TooltipW.TitleT.DOColor(UnvisibleColor, timeToOffText);
-            tween.SetEase(Ease.Linear);
+            TooltipW.TitleT.DOColor(UnvisibleColor, timeToOffText).SetEase(Ease.Linear);
         }
         if (TooltipW.MainGO.activeSelf)
         {
             TooltipW.MainT.DOKill();
-            Tween tween2 = TooltipW.MainT.DOColor(UnvisibleColor, timeToOffText);
-            tween2.SetEase(Ease.Linear);
-            tween2.OnComplete(OnOffTextComplete);
+            Tween tween = TooltipW.MainT.DOColor(UnvisibleColor, timeToOffText);
+            tween.SetEase(Ease.Linear);
+            tween.OnComplete(OnOffTextComplete);
         }
         if (TooltipW.FullMainGO.activeSelf)
         {
             TooltipW.FullMainT.DOKill();
-            Tween tween3 = TooltipW.FullMainT.DOColor(UnvisibleColor, timeToOffText);
-            tween3.SetEase(Ease.Linear);
-            tween3.OnComplete(OnOffTextComplete);
+            Tween tween = TooltipW.FullMainT.DOColor(UnvisibleColor, timeToOffText);
+            tween.SetEase(Ease.Linear);
+            tween.OnComplete(OnOffTextComplete);
         }
     }
 
