@@ -638,7 +638,7 @@ public class TutorialTooltip : TutorialHelpText
         TooltipW.ContinueB.interactable = true;
     }
 
-    private IEnumerator ChangeRatioCoroutine(float time, float duration)
+    private IEnumerator ChangeRatioCoroutine(float time, float targetRatio)
     {
         // Runs for about time seconds of frames; each frame lerps from the current ratio rather
         // than a fixed start, so the ease-out reaches the target early. With time 5 and t 2.5,
@@ -647,7 +647,7 @@ public class TutorialTooltip : TutorialHelpText
         {
             // durationRatio is reset to 0 or 1 by LoadDoll and OffDoll before this starts, so the
             // avatar always slides along the path from one end.
-            durationRatio = Mathf.Lerp(durationRatio, duration, t / time);
+            durationRatio = Mathf.Lerp(durationRatio, targetRatio, t / time);
             if (avatarType == TutorialAvatarType.GIRL)
             {
                 girlPath.DistanceRatio = durationRatio;
