@@ -505,8 +505,7 @@ public class TutorialDialog : TutorialHelpText {
 		for(int i=0; i<DialogW[currentDialog].DialogWImgs.Length; i++){
 			// Every panel image fades in, and the panel fade reuses timeToLoadPanel for all of
 			// them.
-			Tween dialogWImgTween = DialogW[currentDialog].DialogWImgs[i].DOColor(NormalColor, timeToLoadPanel);
-			dialogWImgTween.SetEase(Ease.Linear);
+			DialogW[currentDialog].DialogWImgs[i].DOColor(NormalColor, timeToLoadPanel).SetEase(Ease.Linear);
 		}
 	}
 
@@ -524,8 +523,7 @@ public class TutorialDialog : TutorialHelpText {
 	private void LoadText()
 	{
 		if(DialogW[currentDialog].TitleGO.activeSelf == true){
-			Tween t = DialogW[currentDialog].TitleT.DOColor(NormalTextColor, timeToLoadText);
-			t.SetEase(Ease.Linear);
+			DialogW[currentDialog].TitleT.DOColor(NormalTextColor, timeToLoadText).SetEase(Ease.Linear);
 		}
 		if(DialogW[currentDialog].MainGO.activeSelf == true) {
 			Tween t = DialogW[currentDialog].MainT.DOColor(NormalTextColor, timeToLoadText);
@@ -565,26 +563,21 @@ public class TutorialDialog : TutorialHelpText {
 
 	private void LoadSkipButton()
 	{
-		Tween loadSkipBackground = DialogW[currentDialog].SkipBImg.DOColor(NormalColor, timeToLoadPanel);
-		loadSkipBackground.SetEase(Ease.Linear);
-		Tween loadSkipButton = DialogW[currentDialog].SkipBText.DOColor(NormalColor, timeToLoadPanel);
-		loadSkipButton.SetEase(Ease.Linear);
+		DialogW[currentDialog].SkipBImg.DOColor(NormalColor, timeToLoadPanel).SetEase(Ease.Linear);
+		DialogW[currentDialog].SkipBText.DOColor(NormalColor, timeToLoadPanel).SetEase(Ease.Linear);
 	}
 
 	private void OffSkipButton()
 	{
-		Tween offSkipBackground = DialogW[currentDialog].SkipBImg.DOColor(UnvisibleColor, timeToLoadPanel);
-		offSkipBackground.SetEase(Ease.Linear);
-		Tween offSkipButton = DialogW[currentDialog].SkipBText.DOColor(UnvisibleColor, timeToLoadPanel);
-		offSkipButton.SetEase(Ease.Linear);
+		DialogW[currentDialog].SkipBImg.DOColor(UnvisibleColor, timeToLoadPanel).SetEase(Ease.Linear);
+		DialogW[currentDialog].SkipBText.DOColor(UnvisibleColor, timeToLoadPanel).SetEase(Ease.Linear);
 	}
 
 	private void OffArrow()
 	{
 		if(!DialogW[currentDialog].Arrow.gameObject.activeSelf) return;
 
-		Tween t = DialogW[currentDialog].Arrow.DOColor(UnvisibleColor, timeToOffPanel);
-		t.SetEase(Ease.Linear);
+		DialogW[currentDialog].Arrow.DOColor(UnvisibleColor, timeToOffPanel).SetEase(Ease.Linear);
 	}
 
 	private void OffPanel()
@@ -605,8 +598,7 @@ public class TutorialDialog : TutorialHelpText {
 			// Running colour tweens are killed first so that a fade-in still in progress cannot
 			// override the fade-out.
 			DialogW[currentDialog].TitleT.DOKill();
-			Tween t = DialogW[currentDialog].TitleT.DOColor(UnvisibleColor, timeToOffText);
-			t.SetEase(Ease.Linear);
+			DialogW[currentDialog].TitleT.DOColor(UnvisibleColor, timeToOffText).SetEase(Ease.Linear);
 		}
 		if(DialogW[currentDialog].MainGO.activeSelf == true) {
 			DialogW[currentDialog].MainT.DOKill();
@@ -710,8 +702,7 @@ public class TutorialDialog : TutorialHelpText {
 		// window in TakeCurrentDialog and changes this ratio.
 		float newWidth = normalSize.x / DialogToTrafaretPosInBusters * 96f;
 		float newHeight = normalSize.y / DialogToTrafaretPosInBusters * 96f;
-		Vector2 trafaretNewSize = new Vector2(newWidth, newHeight);
-		return trafaretNewSize;
+		return new Vector2(newWidth, newHeight);
 	}
 
 	private void GetNormalSize()
