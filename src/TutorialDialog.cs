@@ -616,10 +616,10 @@ public class TutorialDialog : TutorialHelpText {
 
 	private void OffDollAndGirl()
 	{
-		Tween loadDollTween = DialogW[currentDialog].DollI.GetComponent<RectTransform>().DOAnchorPosX(DollIInactivePos, timeToOffDoll);
-		Tween loadGirlTween = DialogW[currentDialog].GirlI.GetComponent<RectTransform>().DOAnchorPosX(GirlIInactivePos, timeToOffGirl);
-		loadDollTween.SetEase(Ease.InSine);
-		loadGirlTween.SetEase(Ease.InSine);
+		Tween offDollTween = DialogW[currentDialog].DollI.GetComponent<RectTransform>().DOAnchorPosX(DollIInactivePos, timeToOffDoll);
+		Tween offGirlTween = DialogW[currentDialog].GirlI.GetComponent<RectTransform>().DOAnchorPosX(GirlIInactivePos, timeToOffGirl);
+		offDollTween.SetEase(Ease.InSine);
+		offGirlTween.SetEase(Ease.InSine);
 	}
 
 	#region Event handlers
@@ -668,7 +668,7 @@ public class TutorialDialog : TutorialHelpText {
 		// The resize runs only once per flag reset. OnNewTurn and ChangeDialogPartner clear
 		// isDialogFirstInit before each call, so a second call without a reset leaves the sizes alone.
 		if(isDialogFirstInit == false){
-			Tween girlTween, dollTween, dollYTween;
+			Tween girlTween, dollTween, girlYTween;
 			if(isGirl){
 				// The speaker being resized is shrunk to 96 percent of its stored normal size and
 				// the other one goes back to normal. Both rely on GetNormalSize having run first,
@@ -676,8 +676,8 @@ public class TutorialDialog : TutorialHelpText {
 				girlTween = myGirlT.DOSizeDelta(CalculateNewSize(normalGirlSize), time);
 				// Only the girl's transform is moved on Y, to -113 while she is the resized one
 				// and to -102 otherwise. The doll keeps its Y position.
-				dollYTween = myGirlT.DOAnchorPosY(-113f, time);
-				dollYTween.SetEase(Ease.InOutQuad);
+				girlYTween = myGirlT.DOAnchorPosY(-113f, time);
+				girlYTween.SetEase(Ease.InOutQuad);
 				girlTween.SetEase(Ease.InOutQuad);
 
 				dollTween = myDollT.DOSizeDelta(normalDollSize, time);
@@ -688,8 +688,8 @@ public class TutorialDialog : TutorialHelpText {
 
 				girlTween = myGirlT.DOSizeDelta(normalGirlSize, time);
 				girlTween.SetEase(Ease.InOutQuad);
-				dollYTween = myGirlT.DOAnchorPosY(-102f, time);
-				dollYTween.SetEase(Ease.InOutQuad);
+				girlYTween = myGirlT.DOAnchorPosY(-102f, time);
+				girlYTween.SetEase(Ease.InOutQuad);
 			}
 			isDialogFirstInit = true;
 		}
