@@ -203,8 +203,7 @@ public class TutorialHelpText : MonoBehaviour
 
 	protected void LoadBase()
 	{
-		var baseTween = BaseI.DOColor(NormalBaseColor, timeToLoadBase);
-		baseTween.SetEase(Ease.Linear);
+		BaseI.DOColor(NormalBaseColor, timeToLoadBase).SetEase(Ease.Linear);
 	}
 
 	protected void OffBase()
@@ -220,7 +219,7 @@ public class TutorialHelpText : MonoBehaviour
 	/// </summary>
 	protected void ChangeTextTween(float time, Text textComponent, bool IsOn, string text)
 	{
-		float timeHalf = (float)time / 2;
+		float timeHalf = time / 2;
 		Tween alphaTween;
 
 		if (IsOn)
@@ -318,9 +317,7 @@ public class TutorialHelpText : MonoBehaviour
 
 	private void ChangeArrowColorToVisible(Image arrow)
 	{
-		Color alphaArrow = NormalColor;
-
-		arrowTween = arrow.DOColor(alphaArrow, TIME_ARROW_ANIM);
+		arrowTween = arrow.DOColor(NormalColor, TIME_ARROW_ANIM);
 		arrowTween.SetEase(Ease.Linear);
 		// A loop count of -1 repeats forever, so the tween runs until it is killed.
 		arrowTween.SetLoops(-1, LoopType.Yoyo);
@@ -328,11 +325,9 @@ public class TutorialHelpText : MonoBehaviour
 	
 	private void ChangeFrameColorToVisible(Image[] frames)
 	{
-		Color alphaFrame = NormalColor;
-
 		for (int i = 0; i < frameTweens.Length; i++)
 		{
-			frameTweens[i] = frames[i].DOColor(alphaFrame, TIME_FRAME_ANIM);
+			frameTweens[i] = frames[i].DOColor(NormalColor, TIME_FRAME_ANIM);
 			frameTweens[i].SetEase(Ease.Linear);
 			frameTweens[i].SetLoops(-1, LoopType.Yoyo);
 		}
