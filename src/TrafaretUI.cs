@@ -118,13 +118,11 @@ public class TrafaretUI : MonoBehaviour
     {
         if (isHide)
         {
-            Tween tween = img.DOColor(unvisibleColor, tToHide);
-            tween.SetEase(Ease.Linear);
+            img.DOColor(unvisibleColor, tToHide).SetEase(Ease.Linear);
         }
         else
         {
-            Tween tween = img.DOColor(visibleColor, tToShow);
-            tween.SetEase(Ease.Linear);
+            img.DOColor(visibleColor, tToShow).SetEase(Ease.Linear);
         }
     }
 
