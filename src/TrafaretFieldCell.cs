@@ -124,15 +124,15 @@ public class TrafaretFieldCell : MonoBehaviour
 
         for (int i = 0; i < OpensGo.Length; i++)
         {
-            List<SpriteRenderer> temp = new List<SpriteRenderer>();
+            List<SpriteRenderer> openSprites = new List<SpriteRenderer>();
 
             for (int j = 0; j < OpensGo[i].transform.childCount; j++)
             {
-                temp.Add(OpensGo[i].transform.GetChild(j).GetComponent<SpriteRenderer>());
+                openSprites.Add(OpensGo[i].transform.GetChild(j).GetComponent<SpriteRenderer>());
             }
 
             // Keys are the index in OpensGo, so Opens[i] matches OpensGo[i].
-            Opens.Add(i, temp);
+            Opens.Add(i, openSprites);
         }
     }
 
