@@ -248,8 +248,7 @@ public class TutorialTrafaret : MonoBehaviour {
     }
 
     public bool IsTrafaretHasAction() {
-        bool _result = CurrentActionType != TutorialActionType.NONE;
-        return _result;
+        return CurrentActionType != TutorialActionType.NONE;
     }
 
     /// <summary>
