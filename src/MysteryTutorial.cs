@@ -94,8 +94,7 @@ public partial class MysteryTutorial : MonoBehaviour
             // Null entries are skipped, so list positions do not follow file positions.
             if (jsonTutorFiles[i] != null)
             {
-                TutorialJson tutor = ParseTutorialJson(jsonTutorFiles[i]);
-                TutorialsJsonFromFolder.Add(tutor);
+                TutorialsJsonFromFolder.Add(ParseTutorialJson(jsonTutorFiles[i]));
             }
         }
         jsonTutorFiles.Clear();
@@ -105,8 +104,7 @@ public partial class MysteryTutorial : MonoBehaviour
         {
             if (jsonTutorFiles[i] != null)
             {
-                TutorialJson tutor = ParseTutorialJson(jsonTutorFiles[i]);
-                TutorialsJsonFromRes.Add(tutor);
+                TutorialsJsonFromRes.Add(ParseTutorialJson(jsonTutorFiles[i]));
             }
         }
 
@@ -1161,8 +1159,7 @@ public partial class MysteryTutorial : MonoBehaviour
     private float ParseStringToFloat(string s)
     {
         // A value that cannot be parsed falls back to 0f.
-        float result = CommonUtils.ParseFloatSafe(s, 0f);
-        return result;
+        return CommonUtils.ParseFloatSafe(s, 0f);
     }
 
     /// <summary>
