@@ -13,21 +13,21 @@ public class ChangerFieldTrafaret : MonoBehaviour
     /// </summary>
     void Awake()
     {
-        if (Camera.main.aspect >= (float)(2.33))
+        if (Camera.main.aspect >= 2.33f)
             AsppectRatios[7].SetActive(true);
-        else if (Camera.main.aspect >= (float)(1.99))
+        else if (Camera.main.aspect >= 1.99f)
             AsppectRatios[6].SetActive(true);
-        else if (Camera.main.aspect >= (float)(1.7))
+        else if (Camera.main.aspect >= 1.7f)
             AsppectRatios[3].SetActive(true);
-        else if (Camera.main.aspect >= (float)(1.59))
+        else if (Camera.main.aspect >= 1.59f)
             AsppectRatios[4].SetActive(true);
-        else if (Camera.main.aspect >= (float)(1.55))
+        else if (Camera.main.aspect >= 1.55f)
             AsppectRatios[5].SetActive(true);
-        else if (Camera.main.aspect >= (float)(1.49))
+        else if (Camera.main.aspect >= 1.49f)
             AsppectRatios[2].SetActive(true);
-        else if (Camera.main.aspect >= (float)(1.33))
+        else if (Camera.main.aspect >= 1.33f)
             AsppectRatios[1].SetActive(true);
-        else if (Camera.main.aspect >= (float)(1.25))
+        else if (Camera.main.aspect >= 1.25f)
             AsppectRatios[0].SetActive(true);
 
         this.gameObject.SetActive(false);
