@@ -24,13 +24,13 @@ namespace MysteryMatch
 
 			// Sweep all the pieces
 			List<GamePiece> allPieces = new List<GamePiece>();
-			// rowIndex runs over Width and columnIndex over Height. GetPieceAt takes (width index,
+			// columnIndex runs over Width and rowIndex over Height. GetPieceAt takes (width index,
 			// height index).
-			for( int rowIndex = 0; rowIndex < mBoard.Width; rowIndex++ )
+			for( int columnIndex = 0; columnIndex < mBoard.Width; columnIndex++ )
 			{
-				for( int columnIndex = 0; columnIndex < mBoard.Height; columnIndex++ )
+				for( int rowIndex = 0; rowIndex < mBoard.Height; rowIndex++ )
 				{
-					allPieces.Add( mBoard.GetPieceAt( rowIndex, columnIndex ) );
+					allPieces.Add( mBoard.GetPieceAt( columnIndex, rowIndex ) );
 				}
 			}
 
