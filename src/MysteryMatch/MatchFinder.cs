@@ -39,7 +39,7 @@ namespace MysteryMatch
             mColorsBuffer.Clear();
             // One slot per colour value 0 to 6, so colour index i maps to list position i as
             // CountAvailableMoves expects before sorting.
-            for (int i = 0; i < 7; ++i)
+            for (int i = 0; i < BoardStats.BASIC_COLORS_COUNT; ++i)
             {
                 mColorsBuffer.Add(new ColorCountInfo((GamePiece.MatchValueType)i));
             }
@@ -257,8 +257,8 @@ namespace MysteryMatch
             }
 
             bool hasBonus = false;
-            int A = 7;
-            int B = A;
+            int colorA = 7;
+            int colorB = colorA;
 
             for (int x = 0; x < BoardWidth; ++x)
             {
@@ -266,24 +266,24 @@ namespace MysteryMatch
                 {
                     // Only right and up neighbours are tried, so each adjacent pair is tested
                     // once; off-board neighbours come back as null and are rejected.
-                    if (SwapAndCheckImmediate(mBoard.GetPieceAt(x, y), mBoard.GetPieceAt(x + 1, y), out A, out B, out hasBonus))
+                    if (SwapAndCheckImmediate(mBoard.GetPieceAt(x, y), mBoard.GetPieceAt(x + 1, y), out colorA, out colorB, out hasBonus))
                     {
                         ++moves;
-                        if (A >= 0 && A < colorCounts.Count)
-                            ++colorCounts[A].Count;
-                        if (B >= 0 && B < colorCounts.Count)
-                            ++colorCounts[B].Count;
+                        if (colorA >= 0 && colorA < colorCounts.Count)
+                            ++colorCounts[colorA].Count;
+                        if (colorB >= 0 && colorB < colorCounts.Count)
+                            ++colorCounts[colorB].Count;
                         if (hasBonus)
                             ++matchBonusCount;
                     }
 
-                    if (SwapAndCheckImmediate(mBoard.GetPieceAt(x, y), mBoard.GetPieceAt(x, y + 1), out A, out B, out hasBonus))
+                    if (SwapAndCheckImmediate(mBoard.GetPieceAt(x, y), mBoard.GetPieceAt(x, y + 1), out colorA, out colorB, out hasBonus))
                     {
                         ++moves;
-                        if (A >= 0 && A < colorCounts.Count)
-                            ++colorCounts[A].Count;
-                        if (B >= 0 && B < colorCounts.Count)
-                            ++colorCounts[B].Count;
+                        if (colorA >= 0 && colorA < colorCounts.Count)
+                            ++colorCounts[colorA].Count;
+                        if (colorB >= 0 && colorB < colorCounts.Count)
+                            ++colorCounts[colorB].Count;
                         if (hasBonus) 
                             ++matchBonusCount;
                     }
@@ -362,8 +362,7 @@ namespace MysteryMatch
 
                     // Each tile takes a random remaining piece, removed after use, so every piece
                     // is placed exactly once.
-                    int rndIdx = UnityEngine.Random.Range(0, allPieces.Count);
-                    GamePiece gp = allPieces[rndIdx];
+                    GamePiece gp = allPieces[UnityEngine.Random.Range(0, allPieces.Count)];
                     gp.Move(tile, reshuffleMoveTime, true);
                     allPieces.Remove(gp);
                 }
@@ -380,8 +379,7 @@ namespace MysteryMatch
             matches = combos.CountCombosIgnoringColors(ignoringColors);
             bonusCount = combos.CountBonusCombos(ignoringColors);
             // Moves are counted over mColorsBuffer, which is reset and re-sorted on every call.
-            int result = CountAvailableMoves(mColorsBuffer, out matchBonusCount);
-            moves = result;
+            moves = CountAvailableMoves(mColorsBuffer, out matchBonusCount);
         }
 
         /// <summary>
@@ -393,15 +391,15 @@ namespace MysteryMatch
             combos.Clear();
 
             FindAllMatches(combos);
-            LinkedList<GamePiece.MatchValueType> tmp1 = new LinkedList<GamePiece.MatchValueType>();
-            LinkedList<GamePiece.MatchValueType> tmp2 = new LinkedList<GamePiece.MatchValueType>();
+            LinkedList<GamePiece.MatchValueType> neighbourColors = new LinkedList<GamePiece.MatchValueType>();
+            LinkedList<GamePiece.MatchValueType> candidateColors = new LinkedList<GamePiece.MatchValueType>();
 
             //  Go through all possible combinations on the board, and change piece on combo to avoid matching
             //  fillPieces is an important list - do not fix combos which aren't contain it.
             foreach (var comboInfo in combos.Combinations)
             {
-                tmp1.Clear();
-			    tmp2.Clear ();
+                neighbourColors.Clear();
+			    candidateColors.Clear ();
 
                 GamePiece fixedPiece = null;
                 foreach (var piece in comboInfo.Items)
@@ -416,7 +414,7 @@ namespace MysteryMatch
                 if (fixedPiece == null)
                     continue;
 
-                fixedPiece.FillNeighboursColors(tmp1);
+                fixedPiece.FillNeighboursColors(neighbourColors);
 
                 for (int i = 0; i < colorChances.Length; ++i)
                 {
@@ -424,20 +422,19 @@ namespace MysteryMatch
                     if (colorChances[i] < 1)
                         continue;
 
-                    if (tmp1.Contains((GamePiece.MatchValueType)i))
+                    if (neighbourColors.Contains((GamePiece.MatchValueType)i))
                         continue;
 
-                    tmp2.AddLast((GamePiece.MatchValueType)i);
+                    candidateColors.AddLast((GamePiece.MatchValueType)i);
                 }
 
                 // When every allowed colour already touches the piece, the match is left
                 // unchanged.
-                if (tmp2.Count < 1)
+                if (candidateColors.Count < 1)
                     continue;
 
                 //  Get random color
-                int count = tmp2.Count;
-                var color = tmp2.ElementAt(UnityEngine.Random.Range(0, count));
+                var color = candidateColors.ElementAt(UnityEngine.Random.Range(0, candidateColors.Count));
                 fixedPiece.SetPieceTypeLight(color);
                 MyLog.AddLog("ELIMINATION color found for " + fixedPiece.DebugInfo + " -- " + color.ToString());
             }
