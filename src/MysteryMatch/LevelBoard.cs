@@ -168,7 +168,7 @@ namespace MysteryMatch
         protected List<ScoreCounter> mScoreCounters = new List<ScoreCounter>();
 
         // Mark spawn points
-        protected List<BoardTile> mSpawnPointsLightnings = new List<BoardTile>();
+        protected List<BoardTile> mSpawnPointsFireflies = new List<BoardTile>();
         protected List<BoardTile> mSpawnPointsLizards = new List<BoardTile>();
         protected List<BoardTile> mSpawnPointsButtons = new List<BoardTile>();
 
@@ -1791,7 +1791,7 @@ namespace MysteryMatch
             MyLog.AddLog("MEDALLION: " + Medallion.CurMatchValue + " X " + Medallion.ChargeValue);
         }
 
-        protected void CollapseColumnsCoroutine(List<int> columnIndices, float collapseTime)
+        protected void CollapseColumns(List<int> columnIndices, float collapseTime)
         {
             float fallDistance = 0f;
             foreach (int column in columnIndices)
@@ -1918,7 +1918,7 @@ namespace MysteryMatch
             }
 
             MyLog.AddLog("[Anim-DEBUG] Remove anim COMPLETED: " + mRemoveAnimationCount);
-            CollapseColumnsCoroutine(columnIndices, 0.05f);
+            CollapseColumns(columnIndices, 0.05f);
             mLastClickedTile = null;
             mLastTargetTile = null;
             yield return StartCoroutine(FillBoardCoroutine(false, false));
@@ -2334,10 +2334,10 @@ namespace MysteryMatch
         public GamePiece GetRandomMarkSpawnPiece(TileMarkType markType)
         {
             BoardTile spawnTile = null;
-            if (markType == TileMarkType.MARK_FIREFLY && mSpawnPointsLightnings.Count > 0)
+            if (markType == TileMarkType.MARK_FIREFLY && mSpawnPointsFireflies.Count > 0)
             {
-                spawnTile = mSpawnPointsLightnings[0];
-                mSpawnPointsLightnings.RemoveAt(0);
+                spawnTile = mSpawnPointsFireflies[0];
+                mSpawnPointsFireflies.RemoveAt(0);
             }
             if (markType == TileMarkType.MARK_LIZARD && mSpawnPointsLizards.Count > 0)
             {
@@ -2877,7 +2877,7 @@ namespace MysteryMatch
 
         protected void InitMarkSpawnTiles()
         {
-            mSpawnPointsLightnings.Clear();
+            mSpawnPointsFireflies.Clear();
             mSpawnPointsLizards.Clear();
             mSpawnPointsButtons.Clear();
 
@@ -2893,7 +2893,7 @@ namespace MysteryMatch
                 BoardTile tile = GetTileAt(tileData.x, tileData.y);
                 if (spawnInfo[0])
                 {
-                    mSpawnPointsLightnings.Add(tile);
+                    mSpawnPointsFireflies.Add(tile);
                 }
                 if (spawnInfo[1])
                 {
