@@ -73,7 +73,7 @@ namespace MysteryMatch
         public bool InventoryAvailable
         { get { return mLevelData != null ? mLevelData.inventoryAvailable : true; } }
         public int MedallionStartColor
-        { get { return mLevelData != null ? mLevelData.medallionStartColor : 7; } }
+        { get { return mLevelData != null ? mLevelData.medallionStartColor : (int)GamePiece.MatchValueType.Unknown; } }
         public MatchFinder MatchFinder
         { get { return mMatchFinder; } }
 
@@ -148,7 +148,7 @@ namespace MysteryMatch
         protected Queue<MedallionEffect> mMedallionEffectsQueue = new Queue<MedallionEffect>();
 
         // Refill buffers
-        protected float[] mDevCoefArr = new float[7];
+        protected float[] mDevCoefArr = new float[BoardStats.BASIC_COLORS_COUNT];
         protected List<GamePiece> mFillPieces = new List<GamePiece>();
         protected int[] mTempTargetChances = new int[] { 10, 10, 10, 10 };
         protected List<GamePiece.MatchValueType> mImportantColorsOnly = new List<GamePiece.MatchValueType>();
@@ -268,7 +268,7 @@ namespace MysteryMatch
         //
         protected void IncrementScoreValue(int incValue, GamePiece.MatchValueType valueType, TileMark tileMark, ComboInfo combo)
         {
-            if ((int)valueType < 7)
+            if ((int)valueType < (int)GamePiece.MatchValueType.Unknown)
             {
                 // score counters
                 int index = (int)valueType;
@@ -636,7 +636,7 @@ namespace MysteryMatch
 
             mRefillCheatValues = new int[1];
             mRefillCheatIndex = 0;
-            mColorScoreCounts = new int[7];
+            mColorScoreCounts = new int[BoardStats.BASIC_COLORS_COUNT];
             mWinConditionsComplete = false;
             mMainWinConditionsComplete = false;
 
@@ -701,7 +701,7 @@ namespace MysteryMatch
 
             IncCurrentTurnNumber();
 
-            mImportantColors = new ImportantColorInfo[7];
+            mImportantColors = new ImportantColorInfo[BoardStats.BASIC_COLORS_COUNT];
             for (int index = 0; index < mImportantColors.Length; index++)
             {
                 mImportantColors[index] = new ImportantColorInfo();
@@ -750,7 +750,7 @@ namespace MysteryMatch
         {
             List<int> possibleList = new List<int>();
             float totalPossibility = 0f;
-            for (int colorIndex = 0; colorIndex < 7; colorIndex++)
+            for (int colorIndex = 0; colorIndex < BoardStats.BASIC_COLORS_COUNT; colorIndex++)
             {
                 int possibility = mLevelData == null ? REFILL_MAX : mLevelData.possibilities[colorIndex];
                 for (int index = 0; index < possibility; index++)
@@ -761,8 +761,8 @@ namespace MysteryMatch
             }
             mPiecePossibleList = possibleList.ToArray();
 
-            mColorPercentageTarget = new float[7];
-            for (int colorIndex = 0; colorIndex < 7; colorIndex++)
+            mColorPercentageTarget = new float[BoardStats.BASIC_COLORS_COUNT];
+            for (int colorIndex = 0; colorIndex < BoardStats.BASIC_COLORS_COUNT; colorIndex++)
             {
                 float possibility = mLevelData.possibilities[colorIndex];
                 mColorPercentageTarget[colorIndex] = possibility / totalPossibility;
@@ -866,7 +866,7 @@ namespace MysteryMatch
 
         protected void AddToCumulativeColors(GamePiece.MatchValueType value)
         {
-            if ((int)value >= 7)
+            if ((int)value >= (int)GamePiece.MatchValueType.Unknown)
             {
                 return;
             }
@@ -1058,7 +1058,7 @@ namespace MysteryMatch
         public void UpdateImportantColors()
         {
             ScoreCounter counter = null;
-            int colorsCount = 7;
+            int colorsCount = BoardStats.BASIC_COLORS_COUNT;
             for (int colorIndex = 0; colorIndex < colorsCount; colorIndex++)
             {
                 GamePiece.MatchValueType colorType = (GamePiece.MatchValueType)colorIndex;
@@ -2253,7 +2253,7 @@ namespace MysteryMatch
             int bonusPiecesCount = mMatchFinder.CountBonusPieces();
             int matchBonusCount = 0;
             mReshuffleColorsBuf.Clear();
-            for (int colorIndex = 0; colorIndex < 7; colorIndex++)
+            for (int colorIndex = 0; colorIndex < BoardStats.BASIC_COLORS_COUNT; colorIndex++)
             {
                 mReshuffleColorsBuf.Add(new ColorCountInfo((GamePiece.MatchValueType)colorIndex));
             }
