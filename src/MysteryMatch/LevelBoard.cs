@@ -561,8 +561,7 @@ namespace MysteryMatch
             {
                 for (int iy = 0; iy < mHeight; iy++)
                 {
-                    BoardTile tile = mTiles[ix, iy];
-                    tile.SetColliderEnabled(enabled);
+                    mTiles[ix, iy].SetColliderEnabled(enabled);
                 }
             }
         }
@@ -930,8 +929,7 @@ namespace MysteryMatch
             }
 
             int lastIndex = sortedColors.Count - 1;
-            int colorIndex = Mathf.Clamp(lastIndex - coverageIndex, 0, lastIndex);
-            return sortedColors[colorIndex].PieceColor;
+            return sortedColors[Mathf.Clamp(lastIndex - coverageIndex, 0, lastIndex)].PieceColor;
         }
 
         public int GetColorPiecesCount(GamePiece.MatchValueType valueType)
@@ -978,8 +976,7 @@ namespace MysteryMatch
             float[] columnSpeeds = new float[mWidth];
             for (int ix = 0; ix < columnSpeeds.GetLength(0); ix++)
             {
-                int speedIndex = Random.Range(0, mColumnCollapseSpeedValues.Length);
-                columnSpeeds[ix] = mColumnCollapseSpeedValues[speedIndex];
+                columnSpeeds[ix] = mColumnCollapseSpeedValues[Random.Range(0, mColumnCollapseSpeedValues.Length)];
             }
 
             foreach (MysteryGeneral.TileData tileData in mLevelData.tiles)
@@ -1147,8 +1144,7 @@ namespace MysteryMatch
             {
                 return false;
             }
-            ImportantColorInfo colorInfo = mImportantColors[colorIndex];
-            return colorInfo.IsImportantByReasons;
+            return mImportantColors[colorIndex].IsImportantByReasons;
         }
 
         public IEnumerator FillBoardCoroutine(bool doMatching = false, bool useLevelData = false)
@@ -1164,7 +1160,7 @@ namespace MysteryMatch
             for (int index = 0; index < sortedColors.Count; index++)
             {
                 int colorIndex = (int)sortedColors[index].PieceColor;
-                float coverage = (float)sortedColors[index].Count / (float)(mHeight * mWidth);
+                float coverage = (float)sortedColors[index].Count / (mHeight * mWidth);
                 float target = mColorPercentageTarget[colorIndex];
                 float coef = target < 0.01f ? 1f : coverage / target;
                 if (coverage < 0.001 && target > 0.01)
@@ -1796,14 +1792,12 @@ namespace MysteryMatch
             float fallDistance = 0f;
             foreach (int column in columnIndices)
             {
-                int speedIndex = Random.Range(0, mColumnCollapseSpeedValues.Length);
-                float columnSpeed = mColumnCollapseSpeedValues[speedIndex];
+                float columnSpeed = mColumnCollapseSpeedValues[Random.Range(0, mColumnCollapseSpeedValues.Length)];
                 mColumnCollapseDelays[column] = columnSpeed;
 
                 for (int iy = 0; iy < mHeight - 1; iy++)
                 {
-                    GamePiece piece = GetPieceAt(column, iy);
-                    if (piece != null)
+                    if (GetPieceAt(column, iy) != null)
                     {
                         continue;
                     }
@@ -1984,8 +1978,7 @@ namespace MysteryMatch
             {
                 for (int iy = 0; iy < mHeight; iy++)
                 {
-                    BoardTile tile = mTiles[ix, iy];
-                    tile.HighlightTileOff();
+                    mTiles[ix, iy].HighlightTileOff();
                 }
             }
         }
@@ -1997,8 +1990,7 @@ namespace MysteryMatch
             while (result == null && attemptsLeft > 0)
             {
                 attemptsLeft--;
-                int fieldIndex = Random.Range(0, mProbabilityField.Count);
-                BoardTile tile = mProbabilityField[fieldIndex];
+                BoardTile tile = mProbabilityField[Random.Range(0, mProbabilityField.Count)];
                 if (tile == null)
                 {
                     continue;
@@ -2929,8 +2921,7 @@ namespace MysteryMatch
             MyLog.AddLog("[MEDALLION][USAGE] Used with " + Medallion.CurMatchValue + " X " + chargeValue);
             MyLog.AddLog("[MEDALLION] Usages: { " + mMedallionUsages[0] + " - " + mMedallionUsages[1] + " - " + mMedallionUsages[2] + " }");
 
-            LinkedList<MedallionEffect> effects = Medallion.GetCurrentEffects(chargeValue);
-            foreach (MedallionEffect effect in effects)
+            foreach (MedallionEffect effect in Medallion.GetCurrentEffects(chargeValue))
             {
                 mMedallionEffectsQueue.Enqueue(effect);
             }
