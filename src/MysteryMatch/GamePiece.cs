@@ -769,22 +769,21 @@ namespace MysteryMatch
                     continue;
 
                 // An entry with no '-' gets a weight of 1.
-                int rfc = 1;
+                int probability = 1;
 
                 string[] gemTypeAndProbability = nextType.Split(new char[1] { '-' });
 
                 if (gemTypeAndProbability.Length > 1)
                 {
                     valueText = gemTypeAndProbability[0];
-                    rfc = CommonUtils.ParseIntSafe(gemTypeAndProbability[1], 0);
+                    probability = CommonUtils.ParseIntSafe(gemTypeAndProbability[1], 0);
                 }
                 else
                 {
                     valueText = nextType;
                 }
 
-                int intVal = CommonUtils.ParseIntSafe(valueText, 0);
-                GamePiece.MatchValueType enumVal = (GamePiece.MatchValueType)intVal;
+                GamePiece.MatchValueType enumVal = (GamePiece.MatchValueType)CommonUtils.ParseIntSafe(valueText, 0);
 
                 if (enumVal < GamePiece.MatchValueType.LightningHorz)
                     continue;
@@ -792,7 +791,7 @@ namespace MysteryMatch
                 if (ContainsBonusType(validTypes, enumVal))
                     continue;
 
-                validTypes.Add(new BonusTypeInfo(enumVal, rfc));
+                validTypes.Add(new BonusTypeInfo(enumVal, probability));
             }
 
             return validTypes;
