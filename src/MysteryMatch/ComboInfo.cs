@@ -76,8 +76,7 @@ namespace MysteryMatch
 		public void FindGeneralCenterItem()
 		{
 			Items.Sort( new GamePieceCoordsComparer() );
-			int centerItemInd = Items.Count / 2;			
-			CenterItem = Items[centerItemInd];
+			CenterItem = Items[Items.Count / 2];
 		}
 
 		public void MarkScheduledRemovingPieces()
@@ -169,11 +168,11 @@ namespace MysteryMatch
 				return;
 			}
 
-			if(Count >= 5)
+			if(Count >= DetectHelpers.FIVE_ROW_SIZE)
 			{
 				List<GamePiece> found = null;
 
-				if(Count >= 6)
+				if(Count >= DetectHelpers.SIX_ROW_SIZE)
 				{
 					found = DetectSixRowShape();
 					if(found != null)
@@ -185,7 +184,7 @@ namespace MysteryMatch
 						return;
 					}
 				}
-				if(Count >= 7)
+				if(Count >= DetectHelpers.BIG_TSHAPE_SIZE)
 				{
 					found = DetectBigTShape();
 					if(found != null)
@@ -535,8 +534,7 @@ namespace MysteryMatch
 		{
 			get 
 			{
-				GamePiece interacted = FindInteractedPiece(Items);
-				return interacted != null;
+				return FindInteractedPiece(Items) != null;
 			}
 		}
 
@@ -589,11 +587,11 @@ namespace MysteryMatch
 				return false;
 			}
 
-			if(Count >= 5)
+			if(Count >= DetectHelpers.FIVE_ROW_SIZE)
 			{
 				List<GamePiece> found = null;
 
-				if(Count >= 6)
+				if(Count >= DetectHelpers.SIX_ROW_SIZE)
 				{
 					found = DetectSixRowShape();
 					if(found != null)
@@ -601,7 +599,7 @@ namespace MysteryMatch
 						return true;
 					}
 				}
-				if(Count >= 7)
+				if(Count >= DetectHelpers.BIG_TSHAPE_SIZE)
 				{
 					found = DetectBigTShape();
 					if(found != null)
