@@ -102,10 +102,9 @@ namespace MysteryMatch
             }
             else
             {
-                GameObject prefab = (MarkType == TileMarkType.MARK_FIREFLY) ?
+                return (MarkType == TileMarkType.MARK_FIREFLY) ?
                     FireFliesPrefabs[(int)valueType] :
                     LizardsPrefabs[(int)valueType];
-                return prefab;
             }
         }
 
@@ -185,10 +184,9 @@ namespace MysteryMatch
             else
             {
                 int gemIndex = GetGemIndex();
-                GameObject prefab = (MarkType == TileMarkType.MARK_FIREFLY) ?
+                return (MarkType == TileMarkType.MARK_FIREFLY) ?
                     FirefliesIdle1Prefabs[gemIndex] :
                     LizardsIdle1Prefabs[gemIndex];
-                return prefab;
             }
         }
 
@@ -206,10 +204,9 @@ namespace MysteryMatch
             {
                 return null;
             }
-            GameObject prefab = (MarkType == TileMarkType.MARK_FIREFLY) ?
+            return (MarkType == TileMarkType.MARK_FIREFLY) ?
                 FireFliesAppearPrefabs[valueType] :
                 LizardsAppearPrefabs[valueType];
-            return prefab;
         }
 
         public void MoveToPiece(GamePiece gp)
@@ -259,8 +256,8 @@ namespace MysteryMatch
 
             // The tween lasts distance / 7.5 seconds, about 7.5 units per second. A distance of 15
             // gives 2 seconds.
-            float speed = Vector3.Distance(gameObject.transform.position, gp.transform.position) / 7.5f;
-            CurrentMoveTween = gameObject.transform.DOMove(gp.transform.position, speed, false);
+            float duration = Vector3.Distance(gameObject.transform.position, gp.transform.position) / 7.5f;
+            CurrentMoveTween = gameObject.transform.DOMove(gp.transform.position, duration, false);
 
             mTurnsToJump = GetNextJumpInterval();
             ChangeMarkColor(gp.MatchValue);
@@ -279,10 +276,9 @@ namespace MysteryMatch
             }
             else
             {
-                GameObject prefab = MarkType == TileMarkType.MARK_FIREFLY ?
+                return MarkType == TileMarkType.MARK_FIREFLY ?
                     FireFliesDisappearPrefabs[gemIndex] :
                     LizardsDisappearPrefabs[gemIndex];
-                return prefab;
             }
         }
 
@@ -423,8 +419,7 @@ namespace MysteryMatch
         {
             ResetIdleTime();
             // Stopping only sets a flag. Each idle task cleans up on its next frame.
-            List<GeneralDelayedTask> dt = mTaskQueue.GetTasksOfType<TileMarks.ButtonIdleStateTask>();
-            foreach (GeneralDelayedTask task in dt)
+            foreach (GeneralDelayedTask task in mTaskQueue.GetTasksOfType<TileMarks.ButtonIdleStateTask>())
             {
                 (task as TileMarks.ButtonIdleStateTask).Stop();
             }

@@ -47,9 +47,7 @@ namespace MysteryMatch.TileMarks
                 mTileMark.gameObject,
                 mIdlePrefab);
             mTileMark.IdleAnimationObj.transform.localScale = Vector3.one;
-            float animTime = CommonUtils.GetFirstAnimatorAnimationsLength(mTileMark.IdleAnimationObj, true);
-
-            float timeLeft = animTime;
+            float timeLeft = CommonUtils.GetFirstAnimatorAnimationsLength(mTileMark.IdleAnimationObj, true);
             // Stop can end the loop early. Otherwise it ends once the first animator clip's length
             // has passed.
             while (!mStopped)

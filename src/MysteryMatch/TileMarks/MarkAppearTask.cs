@@ -24,8 +24,7 @@ namespace MysteryMatch.TileMarks
         {
             mTileMark.SpriteObj.SetActive(false);
             GameObject appearObj = CommonUtils.CreateAndAddChildObject(mTileMark.gameObject, mAppearPrefab);
-            float animTime = CommonUtils.GetFirstAnimatorAnimationsLength(appearObj, true);
-            yield return new WaitForSeconds(animTime);
+            yield return new WaitForSeconds(CommonUtils.GetFirstAnimatorAnimationsLength(appearObj, true));
 
             mTileMark.SpriteObj.SetActive(true);
             ResourceManager.Instance.ReleaseObject(appearObj);

@@ -26,8 +26,7 @@ namespace MysteryMatch.TileMarks
         {
             mTileMark.SpriteObj.SetActive(false);
             GameObject disappearObj = CommonUtils.CreateAndAddChildObject(mTileMark.gameObject, mDisappearPrefab);
-            float animTime = CommonUtils.GetFirstAnimatorAnimationsLength(disappearObj, true);
-            yield return new WaitForSeconds(animTime);
+            yield return new WaitForSeconds(CommonUtils.GetFirstAnimatorAnimationsLength(disappearObj, true));
 
             ResourceManager.Instance.ReleaseObject(disappearObj);
             // Must run before the mark's object is released so that its pooled children go back
