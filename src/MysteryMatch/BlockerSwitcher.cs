@@ -104,8 +104,7 @@ namespace MysteryMatch {
         /// </summary>
         protected IEnumerator AppearingRoutine(GameObject spriteParent, BlockerDesc blockerDesc) {
             GameObject appearObj = CommonUtils.CreateAndAddChildObject(spriteParent, blockerDesc.AppearPrefab);
-            float appearAnimTime = CommonUtils.GetFirstAnimatorAnimationsLength(appearObj);
-            yield return new WaitForSeconds(appearAnimTime);
+            yield return new WaitForSeconds(CommonUtils.GetFirstAnimatorAnimationsLength(appearObj));
             ResourceManager.Instance.ReleaseObject(appearObj);
 
             ResourceManager.Instance.ReleaseObject(mIdleStateObj);
@@ -139,8 +138,7 @@ namespace MysteryMatch {
             // visual is released on the same frame.
             if (GamePiece.IsGemIndexValid(gemPrefabIndex)) {
                 disappearObj = CommonUtils.CreateAndAddChildObject(spriteParent, blockerDesc.DisappearBlockerColorPrefabs[gemPrefabIndex]);
-                float disappearAnimTime = CommonUtils.GetFirstAnimatorAnimationsLength(disappearObj);
-                yield return new WaitForSeconds(disappearAnimTime);
+                yield return new WaitForSeconds(CommonUtils.GetFirstAnimatorAnimationsLength(disappearObj));
             }
 
             if (idleObj != null) {
@@ -181,8 +179,7 @@ namespace MysteryMatch {
                 disappearObj = CommonUtils.CreateAndAddChildObject(spriteParent, secondDesc.DisappearBlockerColorPrefabs[gemPrefabIndex]);
                 // Draws the breaking outer layer above the newly shown lower-layer visuals.
                 CommonUtils.SetSpritesOrder(disappearObj, 100);
-                float disappearAnimTime = CommonUtils.GetFirstAnimatorAnimationsLength(disappearObj);
-                yield return new WaitForSeconds(disappearAnimTime);
+                yield return new WaitForSeconds(CommonUtils.GetFirstAnimatorAnimationsLength(disappearObj));
             }
 
             if (idleObj != null) {
