@@ -65,7 +65,7 @@ namespace MysteryMatch.MedForces
                 LinkedList<int> valuesExceptGiven = new LinkedList<int>();
                 // Builds the candidates 0..6 minus the medallion's color, so the random color
                 // never equals it.
-                for (int i = 0; i < 7; ++i)
+                for (int i = 0; i < BoardStats.BASIC_COLORS_COUNT; ++i)
                 {
                     if (i == (int) mBoard.Medallion.CurMatchValue)
                         continue;
