@@ -64,7 +64,7 @@ namespace MysteryMatch {
             // Between two configured turns: for configured turns 5 and 10, turn 7 gives
             // (7-5)/(10-5) = 0.4, so each field takes 40% of the way from turn 5's value toward
             // turn 10's.
-            float deviation = ((float)turnNo - (float)srcParams.TurnNo) / ((float)dstParams.TurnNo - (float)srcParams.TurnNo);
+            float deviation = ((float)turnNo - srcParams.TurnNo) / ((float)dstParams.TurnNo - srcParams.TurnNo);
 
             // One shared instance is reused for every blended turn, so a returned blend is
             // overwritten by the next call that also blends; callers must copy it if they keep it.
