@@ -73,7 +73,7 @@ namespace MysteryMatch
         public bool InventoryAvailable
         { get { return mLevelData != null ? mLevelData.inventoryAvailable : true; } }
         public int MedallionStartColor
-        { get { return mLevelData != null ? mLevelData.medallionStartColor : 7; } }
+        { get { return mLevelData != null ? mLevelData.medallionStartColor : (int)GamePiece.MatchValueType.Unknown; } }
         public MatchFinder MatchFinder
         { get { return mMatchFinder; } }
 
@@ -148,7 +148,7 @@ namespace MysteryMatch
         protected Queue<MedallionEffect> mMedallionEffectsQueue = new Queue<MedallionEffect>();
 
         // Refill buffers
-        protected float[] mDevCoefArr = new float[7];
+        protected float[] mDevCoefArr = new float[BoardStats.BASIC_COLORS_COUNT];
         protected List<GamePiece> mFillPieces = new List<GamePiece>();
         protected int[] mTempTargetChances = new int[] { 10, 10, 10, 10 };
         protected List<GamePiece.MatchValueType> mImportantColorsOnly = new List<GamePiece.MatchValueType>();
@@ -168,7 +168,7 @@ namespace MysteryMatch
         protected List<ScoreCounter> mScoreCounters = new List<ScoreCounter>();
 
         // Mark spawn points
-        protected List<BoardTile> mSpawnPointsLightnings = new List<BoardTile>();
+        protected List<BoardTile> mSpawnPointsFireflies = new List<BoardTile>();
         protected List<BoardTile> mSpawnPointsLizards = new List<BoardTile>();
         protected List<BoardTile> mSpawnPointsButtons = new List<BoardTile>();
 
@@ -268,7 +268,7 @@ namespace MysteryMatch
         //
         protected void IncrementScoreValue(int incValue, GamePiece.MatchValueType valueType, TileMark tileMark, ComboInfo combo)
         {
-            if ((int)valueType < 7)
+            if ((int)valueType < (int)GamePiece.MatchValueType.Unknown)
             {
                 // score counters
                 int index = (int)valueType;
@@ -561,8 +561,7 @@ namespace MysteryMatch
             {
                 for (int iy = 0; iy < mHeight; iy++)
                 {
-                    BoardTile tile = mTiles[ix, iy];
-                    tile.SetColliderEnabled(enabled);
+                    mTiles[ix, iy].SetColliderEnabled(enabled);
                 }
             }
         }
@@ -636,7 +635,7 @@ namespace MysteryMatch
 
             mRefillCheatValues = new int[1];
             mRefillCheatIndex = 0;
-            mColorScoreCounts = new int[7];
+            mColorScoreCounts = new int[BoardStats.BASIC_COLORS_COUNT];
             mWinConditionsComplete = false;
             mMainWinConditionsComplete = false;
 
@@ -701,7 +700,7 @@ namespace MysteryMatch
 
             IncCurrentTurnNumber();
 
-            mImportantColors = new ImportantColorInfo[7];
+            mImportantColors = new ImportantColorInfo[BoardStats.BASIC_COLORS_COUNT];
             for (int index = 0; index < mImportantColors.Length; index++)
             {
                 mImportantColors[index] = new ImportantColorInfo();
@@ -750,7 +749,7 @@ namespace MysteryMatch
         {
             List<int> possibleList = new List<int>();
             float totalPossibility = 0f;
-            for (int colorIndex = 0; colorIndex < 7; colorIndex++)
+            for (int colorIndex = 0; colorIndex < BoardStats.BASIC_COLORS_COUNT; colorIndex++)
             {
                 int possibility = mLevelData == null ? REFILL_MAX : mLevelData.possibilities[colorIndex];
                 for (int index = 0; index < possibility; index++)
@@ -761,8 +760,8 @@ namespace MysteryMatch
             }
             mPiecePossibleList = possibleList.ToArray();
 
-            mColorPercentageTarget = new float[7];
-            for (int colorIndex = 0; colorIndex < 7; colorIndex++)
+            mColorPercentageTarget = new float[BoardStats.BASIC_COLORS_COUNT];
+            for (int colorIndex = 0; colorIndex < BoardStats.BASIC_COLORS_COUNT; colorIndex++)
             {
                 float possibility = mLevelData.possibilities[colorIndex];
                 mColorPercentageTarget[colorIndex] = possibility / totalPossibility;
@@ -866,7 +865,7 @@ namespace MysteryMatch
 
         protected void AddToCumulativeColors(GamePiece.MatchValueType value)
         {
-            if ((int)value >= 7)
+            if ((int)value >= (int)GamePiece.MatchValueType.Unknown)
             {
                 return;
             }
@@ -930,8 +929,7 @@ namespace MysteryMatch
             }
 
             int lastIndex = sortedColors.Count - 1;
-            int colorIndex = Mathf.Clamp(lastIndex - coverageIndex, 0, lastIndex);
-            return sortedColors[colorIndex].PieceColor;
+            return sortedColors[Mathf.Clamp(lastIndex - coverageIndex, 0, lastIndex)].PieceColor;
         }
 
         public int GetColorPiecesCount(GamePiece.MatchValueType valueType)
@@ -978,8 +976,7 @@ namespace MysteryMatch
             float[] columnSpeeds = new float[mWidth];
             for (int ix = 0; ix < columnSpeeds.GetLength(0); ix++)
             {
-                int speedIndex = Random.Range(0, mColumnCollapseSpeedValues.Length);
-                columnSpeeds[ix] = mColumnCollapseSpeedValues[speedIndex];
+                columnSpeeds[ix] = mColumnCollapseSpeedValues[Random.Range(0, mColumnCollapseSpeedValues.Length)];
             }
 
             foreach (MysteryGeneral.TileData tileData in mLevelData.tiles)
@@ -1058,7 +1055,7 @@ namespace MysteryMatch
         public void UpdateImportantColors()
         {
             ScoreCounter counter = null;
-            int colorsCount = 7;
+            int colorsCount = BoardStats.BASIC_COLORS_COUNT;
             for (int colorIndex = 0; colorIndex < colorsCount; colorIndex++)
             {
                 GamePiece.MatchValueType colorType = (GamePiece.MatchValueType)colorIndex;
@@ -1147,8 +1144,7 @@ namespace MysteryMatch
             {
                 return false;
             }
-            ImportantColorInfo colorInfo = mImportantColors[colorIndex];
-            return colorInfo.IsImportantByReasons;
+            return mImportantColors[colorIndex].IsImportantByReasons;
         }
 
         public IEnumerator FillBoardCoroutine(bool doMatching = false, bool useLevelData = false)
@@ -1164,7 +1160,7 @@ namespace MysteryMatch
             for (int index = 0; index < sortedColors.Count; index++)
             {
                 int colorIndex = (int)sortedColors[index].PieceColor;
-                float coverage = (float)sortedColors[index].Count / (float)(mHeight * mWidth);
+                float coverage = (float)sortedColors[index].Count / (mHeight * mWidth);
                 float target = mColorPercentageTarget[colorIndex];
                 float coef = target < 0.01f ? 1f : coverage / target;
                 if (coverage < 0.001 && target > 0.01)
@@ -1791,19 +1787,17 @@ namespace MysteryMatch
             MyLog.AddLog("MEDALLION: " + Medallion.CurMatchValue + " X " + Medallion.ChargeValue);
         }
 
-        protected void CollapseColumnsCoroutine(List<int> columnIndices, float collapseTime)
+        protected void CollapseColumns(List<int> columnIndices, float collapseTime)
         {
             float fallDistance = 0f;
             foreach (int column in columnIndices)
             {
-                int speedIndex = Random.Range(0, mColumnCollapseSpeedValues.Length);
-                float columnSpeed = mColumnCollapseSpeedValues[speedIndex];
+                float columnSpeed = mColumnCollapseSpeedValues[Random.Range(0, mColumnCollapseSpeedValues.Length)];
                 mColumnCollapseDelays[column] = columnSpeed;
 
                 for (int iy = 0; iy < mHeight - 1; iy++)
                 {
-                    GamePiece piece = GetPieceAt(column, iy);
-                    if (piece != null)
+                    if (GetPieceAt(column, iy) != null)
                     {
                         continue;
                     }
@@ -1918,7 +1912,7 @@ namespace MysteryMatch
             }
 
             MyLog.AddLog("[Anim-DEBUG] Remove anim COMPLETED: " + mRemoveAnimationCount);
-            CollapseColumnsCoroutine(columnIndices, 0.05f);
+            CollapseColumns(columnIndices, 0.05f);
             mLastClickedTile = null;
             mLastTargetTile = null;
             yield return StartCoroutine(FillBoardCoroutine(false, false));
@@ -1984,8 +1978,7 @@ namespace MysteryMatch
             {
                 for (int iy = 0; iy < mHeight; iy++)
                 {
-                    BoardTile tile = mTiles[ix, iy];
-                    tile.HighlightTileOff();
+                    mTiles[ix, iy].HighlightTileOff();
                 }
             }
         }
@@ -1997,8 +1990,7 @@ namespace MysteryMatch
             while (result == null && attemptsLeft > 0)
             {
                 attemptsLeft--;
-                int fieldIndex = Random.Range(0, mProbabilityField.Count);
-                BoardTile tile = mProbabilityField[fieldIndex];
+                BoardTile tile = mProbabilityField[Random.Range(0, mProbabilityField.Count)];
                 if (tile == null)
                 {
                     continue;
@@ -2253,7 +2245,7 @@ namespace MysteryMatch
             int bonusPiecesCount = mMatchFinder.CountBonusPieces();
             int matchBonusCount = 0;
             mReshuffleColorsBuf.Clear();
-            for (int colorIndex = 0; colorIndex < 7; colorIndex++)
+            for (int colorIndex = 0; colorIndex < BoardStats.BASIC_COLORS_COUNT; colorIndex++)
             {
                 mReshuffleColorsBuf.Add(new ColorCountInfo((GamePiece.MatchValueType)colorIndex));
             }
@@ -2334,10 +2326,10 @@ namespace MysteryMatch
         public GamePiece GetRandomMarkSpawnPiece(TileMarkType markType)
         {
             BoardTile spawnTile = null;
-            if (markType == TileMarkType.MARK_FIREFLY && mSpawnPointsLightnings.Count > 0)
+            if (markType == TileMarkType.MARK_FIREFLY && mSpawnPointsFireflies.Count > 0)
             {
-                spawnTile = mSpawnPointsLightnings[0];
-                mSpawnPointsLightnings.RemoveAt(0);
+                spawnTile = mSpawnPointsFireflies[0];
+                mSpawnPointsFireflies.RemoveAt(0);
             }
             if (markType == TileMarkType.MARK_LIZARD && mSpawnPointsLizards.Count > 0)
             {
@@ -2877,7 +2869,7 @@ namespace MysteryMatch
 
         protected void InitMarkSpawnTiles()
         {
-            mSpawnPointsLightnings.Clear();
+            mSpawnPointsFireflies.Clear();
             mSpawnPointsLizards.Clear();
             mSpawnPointsButtons.Clear();
 
@@ -2893,7 +2885,7 @@ namespace MysteryMatch
                 BoardTile tile = GetTileAt(tileData.x, tileData.y);
                 if (spawnInfo[0])
                 {
-                    mSpawnPointsLightnings.Add(tile);
+                    mSpawnPointsFireflies.Add(tile);
                 }
                 if (spawnInfo[1])
                 {
@@ -2929,8 +2921,7 @@ namespace MysteryMatch
             MyLog.AddLog("[MEDALLION][USAGE] Used with " + Medallion.CurMatchValue + " X " + chargeValue);
             MyLog.AddLog("[MEDALLION] Usages: { " + mMedallionUsages[0] + " - " + mMedallionUsages[1] + " - " + mMedallionUsages[2] + " }");
 
-            LinkedList<MedallionEffect> effects = Medallion.GetCurrentEffects(chargeValue);
-            foreach (MedallionEffect effect in effects)
+            foreach (MedallionEffect effect in Medallion.GetCurrentEffects(chargeValue))
             {
                 mMedallionEffectsQueue.Enqueue(effect);
             }
